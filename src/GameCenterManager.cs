@@ -1,0 +1,98 @@
+using UnityEngine;
+using UnityEngine.SocialPlatforms;
+using System;
+using System.Collections;
+
+public class GameCenterManager : Singleton<GameCenterManager>
+{
+	IAchievement[] achs;
+
+	private void OnAchievementAchieved(AchievementModel achModel)
+	{
+		if(Social.localUser.authenticated)
+		{
+			Social.ReportProgress(achModel.achievementName, 100f, (result) => {});
+		}
+	}
+
+	public void UpdateGameCenterAchievementData()
+	{
+	}
+	
+	private bool IsAchsExists(string achName)
+	{
+		foreach (IAchievement ach in achs)
+		{
+			if (ach.id.Equals(achName)) {
+				return true;
+			}
+		}
+		return false;
+	}
+	
+	void OnLevelWasLoaded()
+	{
+		AuthUser();
+		StartCoroutine(TryRegisterListener());
+	}
+	
+	IEnumerator TryRegisterListener()
+	{
+		while (true) {
+			if(SelfCreatedSingleton<AchievementManager>.Instance != null)
+			{
+				break;
+			}
+
+			yield return null;
+		}
+		
+		SelfCreatedSingleton<AchievementManager>.Instance.OnAchievementAchieved -= OnAchievementAchieved;
+		SelfCreatedSingleton<AchievementManager>.Instance.OnAchievementAchieved += OnAchievementAchieved;
+	}
+	
+	protected override void OnDestroy()
+	{
+		base.OnDestroy();
+	}
+
+
+	public void AuthUser()
+	{
+		if(!Social.localUser.authenticated)
+		{
+			Social.localUser.Authenticate((bool result) => {
+				if(result)
+				{
+					Social.LoadAchievements(achs => {
+						this.achs = achs;
+					});
+				}
+			});
+		}
+	}
+
+	public bool IsLoggedIn()
+	{
+		if(!Social.localUser.authenticated)	{
+			return false;
+		#if UNITY_ANDROID
+		} else if (Social.localUser.authenticated && GooglePlayConnection.state != GPConnectionState.STATE_CONNECTED) {
+			return false;
+		#endif
+		}
+		return true;
+	}
+
+	void Start()
+	{
+		AuthUser();
+		
+		StartCoroutine(TryRegisterListener());
+
+		LeanTween.delayedCall(1f, () => 
+		{
+			UpdateGameCenterAchievementData();
+		});
+	}
+}
