@@ -1,0 +1,31 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+// The engine stand-in's world is one per process: the tests take turns.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+	/// <summary>Each test starts from an empty world and no saved data.</summary>
+	public abstract class World : IDisposable
+	{
+		protected World()
+		{
+			EngineHost.Reset();
+			PlayerPrefs.DeleteAll();
+		}
+
+		public void Dispose() { EngineHost.Reset(); }
+
+		/// <summary>A scene object with one component, as a scene file would hold it.</summary>
+		protected static T Make<T>(string name, Action<T> setUp = null) where T : Component
+		{
+			T c = new GameObject(name).AddComponent<T>();
+			if (setUp != null) setUp(c);
+			return c;
+		}
+
+		protected static void EmptyScene(string levelName) { EngineHost.RegisterScene(levelName, () => { }); }
+	}
+}
