@@ -1,55 +1,147 @@
 // Stand-in for LeanTween (tweening). Not the plugin's code: written from the game's calls.
-// Tweens advance once a frame in the engine stand-in's plugin step, with real interpolation.
+// Tweens advance once a frame in the engine stand-in's plugin step, in scaled time unless they use
+// estimated (unscaled) time, with the usual easing curves.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-public enum LeanTweenType { linear }
+public enum LeanTweenType
+{
+	linear, easeOutQuad, easeInQuad, easeInOutQuad, easeOutQuart, easeInOutQuart, easeOutBounce, easeOutExpo, easeOutElastic
+}
 
 public class LTDescr
 {
 	internal GameObject target;
-	internal float from, to, time, passed;
-	internal Action<float> onUpdateValue;
+	internal bool hasTarget, started;
+	internal float time, passed, delay;
+	internal bool useEstimatedTime;
+	internal LeanTweenType ease = LeanTweenType.linear;
+	/// <summary>Takes the start value when the tween starts (after its delay), then applies eased values.</summary>
+	internal Func<Action<float>> begin;
+	Action<float> apply;
 	public Action onComplete;
 
+	public LTDescr setEase(LeanTweenType easeType) { ease = easeType; return this; }
+	public LTDescr setDelay(float delay) { this.delay = delay; return this; }
+	public LTDescr setOnComplete(Action onComplete) { this.onComplete = onComplete; return this; }
+	public LTDescr setUseEstimatedTime(bool useEstimatedTime) { this.useEstimatedTime = useEstimatedTime; return this; }
+
 	/// <summary>Moves on by one frame; true when done.</summary>
-	internal bool Step(float delta)
+	internal bool Step()
 	{
+		float delta = useEstimatedTime ? LeanTween.UnscaledDelta : Time.deltaTime;
+		if (delay > 0f)
+		{
+			delay -= delta;
+			if (delay > 0f) return false;
+			delta = -delay;
+		}
+		if (!started)
+		{
+			started = true;
+			apply = begin == null ? null : begin();
+		}
 		passed += delta;
 		float ratio = time <= 0f ? 1f : Mathf.Clamp01(passed / time);
-		if (onUpdateValue != null) onUpdateValue(from + (to - from) * ratio);
+		if (apply != null) apply(Ease(ease, ratio));
 		return ratio >= 1f;
+	}
+
+	static float Ease(LeanTweenType type, float t)
+	{
+		switch (type)
+		{
+			case LeanTweenType.easeOutQuad: return 1f - (1f - t) * (1f - t);
+			case LeanTweenType.easeInQuad: return t * t;
+			case LeanTweenType.easeInOutQuad: return t < 0.5f ? 2f * t * t : 1f - 2f * (1f - t) * (1f - t);
+			case LeanTweenType.easeOutQuart: return 1f - (float)Math.Pow(1f - t, 4);
+			case LeanTweenType.easeInOutQuart: return t < 0.5f ? 8f * t * t * t * t : 1f - 8f * (float)Math.Pow(1f - t, 4);
+			case LeanTweenType.easeOutExpo: return t >= 1f ? 1f : 1f - (float)Math.Pow(2, -10 * t);
+			case LeanTweenType.easeOutElastic:
+				return t <= 0f || t >= 1f ? t : (float)(Math.Pow(2, -10 * t) * Math.Sin((t * 10 - 0.75) * (2 * Math.PI / 3)) + 1);
+			case LeanTweenType.easeOutBounce:
+				if (t < 1f / 2.75f) return 7.5625f * t * t;
+				if (t < 2f / 2.75f) { t -= 1.5f / 2.75f; return 7.5625f * t * t + 0.75f; }
+				if (t < 2.5f / 2.75f) { t -= 2.25f / 2.75f; return 7.5625f * t * t + 0.9375f; }
+				t -= 2.625f / 2.75f; return 7.5625f * t * t + 0.984375f;
+			default: return t;
+		}
 	}
 }
 
 public static class LeanTween
 {
 	static readonly List<LTDescr> tweens = new List<LTDescr>();
+	static float lastRealtime;
+	internal static float UnscaledDelta { get; private set; }
 
 	static LeanTween()
 	{
 		EngineHost.PluginUpdate += Update;
-		EngineHost.WorldReset += tweens.Clear;
+		EngineHost.WorldReset += () => { tweens.Clear(); lastRealtime = 0f; };
 	}
 
 	static void Update()
 	{
+		UnscaledDelta = Time.realtimeSinceStartup - lastRealtime;
+		lastRealtime = Time.realtimeSinceStartup;
 		foreach (LTDescr d in tweens.ToList())
 		{
 			if (!tweens.Contains(d)) continue;
-			if (d.target == null) { tweens.Remove(d); continue; }
-			if (!d.Step(Time.deltaTime)) continue;
+			if (d.hasTarget && d.target == null) { tweens.Remove(d); continue; }
+			if (!d.Step()) continue;
 			tweens.Remove(d);
 			if (d.onComplete != null) d.onComplete();
 		}
 	}
 
-	static LTDescr Add(LTDescr d) { tweens.Add(d); return d; }
+	static LTDescr Add(GameObject target, float time, Func<Action<float>> begin)
+	{
+		if (tweens.Count == 0) lastRealtime = Time.realtimeSinceStartup;
+		var d = new LTDescr { target = target, hasTarget = target != null, time = time, begin = begin };
+		tweens.Add(d);
+		return d;
+	}
+
+	static Action<float> Lerp(float from, float to, Action<float> set) { return r => set(from + (to - from) * r); }
 
 	public static LTDescr value(GameObject gameObject, Action<float> callOnUpdate, float from, float to, float time)
 	{
-		return Add(new LTDescr { target = gameObject, from = from, to = to, time = time, onUpdateValue = callOnUpdate });
+		return Add(gameObject, time, () => Lerp(from, to, callOnUpdate));
 	}
+
+	public static LTDescr moveX(GameObject gameObject, float to, float time)
+	{
+		Transform t = gameObject.transform;
+		return Add(gameObject, time, () => Lerp(t.position.x, to, v => t.position = new Vector3(v, t.position.y, t.position.z)));
+	}
+
+	public static LTDescr moveY(GameObject gameObject, float to, float time)
+	{
+		Transform t = gameObject.transform;
+		return Add(gameObject, time, () => Lerp(t.position.y, to, v => t.position = new Vector3(t.position.x, v, t.position.z)));
+	}
+
+	public static LTDescr scale(GameObject gameObject, Vector3 to, float time)
+	{
+		Transform t = gameObject.transform;
+		return Add(gameObject, time, () =>
+		{
+			Vector3 from = t.localScale;
+			return r => t.localScale = from + (to - from) * r;
+		});
+	}
+
+	public static LTDescr delayedCall(float delayTime, Action callback)
+	{
+		LTDescr d = Add(null, 0f, null).setDelay(delayTime);
+		d.onComplete = callback;
+		return d;
+	}
+
+	public static bool isTweening(GameObject gameObject) { return tweens.Any(d => d.target == gameObject); }
+
+	public static void cancel(GameObject gameObject) { tweens.RemoveAll(d => d.target == gameObject); }
 }

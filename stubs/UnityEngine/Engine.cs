@@ -21,6 +21,10 @@ namespace UnityEngine
 		public static event Action PluginUpdate;
 		/// <summary>Plugin stand-ins drop their state here when the world is reset.</summary>
 		public static event Action WorldReset;
+		/// <summary>The pointer going down (true) or up (false) at a screen point, for the gesture stand-in.</summary>
+		public static event Action<bool, Vector3> PointerEvent;
+		/// <summary>Addresses the game asked the device to open.</summary>
+		public static readonly List<string> OpenedUrls = new List<string>();
 
 		public static RuntimePlatform Platform { get { return Application.platform; } set { Application.platform = value; } }
 		public static bool IsDebugBuild { get { return Debug.isDebugBuild; } set { Debug.isDebugBuild = value; } }
@@ -32,7 +36,13 @@ namespace UnityEngine
 			foreach (Component c in Engine.objects.SelectMany(g => g.components)) c.destroyed = true;
 			Engine.objects.Clear(); Engine.coroutines.Clear(); Engine.invokes.Clear(); Engine.pendingAwake.Clear();
 			Engine.destroyQueue.Clear(); Engine.scenes.Clear(); Engine.resources.Clear(); Errors.Clear();
-			Engine.pendingLevel = null; Engine.building = false;
+			Engine.pendingLevel = null; Engine.building = Engine.templating = false;
+			OpenedUrls.Clear();
+			PointerEvent = null;
+			Pointer.Reset();
+			SetScreen(1024, 768);
+			Random.InitState(0);
+			SystemInfo.operatingSystem = "iPhone OS 8.1";
 			Time.Reset();
 			Application.platform = RuntimePlatform.WindowsEditor;
 			Application.loadedLevelName = "";
@@ -44,12 +54,51 @@ namespace UnityEngine
 		public static void RegisterScene(string levelName, Action build) { Engine.scenes[levelName] = build; }
 		public static void RegisterResource(string path, Object resource) { Engine.resources[path] = resource; }
 
+		/// <summary>Builds a prefab: objects kept out of the world, whose scripts wake only in their copies.</summary>
+		public static GameObject MakePrefab(Func<GameObject> build)
+		{
+			int before = Engine.objects.Count;
+			Engine.templating = true;
+			try
+			{
+				GameObject root = build();
+				Engine.objects.RemoveRange(before, Engine.objects.Count - before);
+				return root;
+			}
+			finally { Engine.templating = false; }
+		}
+
+		/// <summary>A normal quit: OnApplicationQuit to every running script.</summary>
+		public static void Quit() { Engine.ForEachStarted("OnApplicationQuit"); }
+
+		public static void SetScreen(int width, int height) { Screen.width = width; Screen.height = height; }
+		public static void SetOperatingSystem(string name) { SystemInfo.operatingSystem = name; }
+
+		#region Pointer
+		static Vector3 ToScreen(Vector2 world) { return Camera.main.WorldToScreenPoint(world); }
+		/// <summary>Presses at a world point seen through the main camera; applied at the next frame's start.</summary>
+		public static void Press(Vector2 world) { Pointer.queued.Enqueue(new KeyValuePair<bool?, Vector3>(true, ToScreen(world))); }
+		public static void MoveTo(Vector2 world) { Pointer.queued.Enqueue(new KeyValuePair<bool?, Vector3>(null, ToScreen(world))); }
+		public static void Release() { Pointer.queued.Enqueue(new KeyValuePair<bool?, Vector3>(false, Input.mousePosition)); }
+		/// <summary>Press and release at one point, a frame each.</summary>
+		public static void Tap(Vector2 world) { Press(world); Frame(); Release(); Frame(); }
+		/// <summary>Press at one point, move to another, release there, a frame each.</summary>
+		public static void Swipe(Vector2 from, Vector2 to)
+		{
+			Vector3 end = ToScreen(to);
+			Press(from); Frame(); MoveTo(to); Frame();
+			Pointer.queued.Enqueue(new KeyValuePair<bool?, Vector3>(false, end)); Frame();
+		}
+		internal static void RaisePointer(bool down, Vector3 screen) { if (PointerEvent != null) PointerEvent(down, screen); }
+		#endregion
+
 		/// <summary>Loads a level at once, as the player does with the first scene of the build.</summary>
 		public static void LoadLevel(string levelName) { Application.LoadLevel(levelName); Engine.EndOfFrame(); }
 
 		public static void Frame(float step = DefaultStep)
 		{
 			Time.Advance(step);
+			Pointer.Apply();
 			Engine.StartNew();
 			Engine.ForEachStarted("Update");
 			Engine.RunCoroutines();
@@ -91,7 +140,7 @@ namespace UnityEngine
 		internal static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
 		internal static readonly Dictionary<string, Object> resources = new Dictionary<string, Object>();
 		internal static string pendingLevel;
-		internal static bool building;
+		internal static bool building, templating;
 
 		#region Messages
 		static readonly Dictionary<KeyValuePair<Type, string>, MethodInfo> methodCache = new Dictionary<KeyValuePair<Type, string>, MethodInfo>();
@@ -119,10 +168,11 @@ namespace UnityEngine
 			{
 				return m.Invoke(c, m.GetParameters().Length == 1 ? new[] { arg } : null);
 			}
-			catch (TargetInvocationException e)
+			catch (Exception e)
 			{
-				EngineHost.Errors.Add(e.InnerException);
-				Debug.LogException(e.InnerException);
+				Exception thrown = e is TargetInvocationException ? e.InnerException : e;
+				EngineHost.Errors.Add(thrown);
+				Debug.LogException(thrown);
 				return null;
 			}
 		}
@@ -140,6 +190,7 @@ namespace UnityEngine
 
 		internal static void Added(Component c)
 		{
+			if (templating) return;
 			if (building) pendingAwake.Add(c);
 			else if (c.gameObject.activeInHierarchy) Activate(c);
 		}
@@ -376,6 +427,7 @@ namespace UnityEngine
 		public static string loadedLevelName { get; internal set; }
 		public static int loadedLevel { get; internal set; }
 		public static int targetFrameRate;
+		public static void OpenURL(string url) { EngineHost.OpenedUrls.Add(url); }
 
 		/// <summary>Loads at the end of the frame, as the player does; an unknown level is an error and nothing loads.</summary>
 		public static void LoadLevel(string name)
@@ -414,6 +466,17 @@ namespace UnityEngine
 	public static class Resources
 	{
 		public static Object Load(string path) { Object o; return Engine.resources.TryGetValue(path, out o) ? o : null; }
+		public static void UnloadUnusedAssets() { }
+		/// <summary>Every object of the type, inactive ones and registered resources included, in an array of that type.</summary>
+		public static Object[] FindObjectsOfTypeAll(Type type)
+		{
+			var found = Engine.objects.Concat(Engine.resources.Values.OfType<GameObject>().SelectMany(g => g.transform.Tree()))
+				.SelectMany(g => new Object[] { g }.Concat(g.components)).Concat(Engine.resources.Values)
+				.Where(type.IsInstanceOfType).Distinct().ToList();
+			var array = (Object[])Array.CreateInstance(type, found.Count);
+			for (int i = 0; i < found.Count; i++) array.SetValue(found[i], i);
+			return array;
+		}
 	}
 
 	/// <summary>Loads file:// addresses from the disk; no network here.</summary>

@@ -36,6 +36,9 @@ namespace UnityEngine
 			GameObject go = target as GameObject ?? (target as Component)?.gameObject;
 			if (go != null) go.transform.root.gameObject.keptOnLoad = true;
 		}
+		public static Object Instantiate(Object original) { return Copy.Of(original, null, null); }
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Copy.Of(original, position, rotation); }
+
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 		public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
 		public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
@@ -88,6 +91,8 @@ namespace UnityEngine
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(Type type)
 		{
+			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
+				if (GetComponent(r.type) == null) AddComponent(r.type);
 			var c = (Component)Activator.CreateInstance(type);
 			c.gameObject = this;
 			Engine.FillUnsetFields(c);
@@ -133,10 +138,67 @@ namespace UnityEngine
 		}
 	}
 
+	/// <summary>Instantiate: copies a game object's tree and components, pointing references inside the tree at the copies.</summary>
+	static class Copy
+	{
+		static readonly MethodInfo memberwise = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
+
+		internal static Object Of(Object original, Vector3? position, Quaternion? rotation)
+		{
+			if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
+			var source = original as GameObject ?? ((Component)original).gameObject;
+			var map = new Dictionary<Object, Object>();
+			GameObject root = Tree(source, null, map);
+			root.name = source.name + "(Clone)";
+			if (position.HasValue) root.transform.position = position.Value;
+			if (rotation.HasValue) root.transform.rotation = rotation.Value;
+			var copies = map.Values.OfType<Component>().Where(c => !(c is Transform)).ToList();
+			foreach (Component c in copies) Remap(c, map);
+			foreach (Component c in copies) Engine.Added(c);
+			return map[original];
+		}
+
+		static GameObject Tree(GameObject source, Transform parent, Dictionary<Object, Object> map)
+		{
+			var copy = new GameObject(source.name) { tag = source.tag, layer = source.layer };
+			if (!source.activeSelf) copy.SetActive(false);
+			map[source] = copy;
+			map[source.transform] = copy.transform;
+			copy.transform.SetParent(parent, false);
+			copy.transform.localPosition = source.transform.localPosition;
+			copy.transform.localRotation = source.transform.localRotation;
+			copy.transform.localScale = source.transform.localScale;
+			foreach (Component c in source.components.Where(c => !(c is Transform)))
+			{
+				var clone = (Component)memberwise.Invoke(c, null);
+				clone.gameObject = copy;
+				clone.destroyed = false;
+				var b = clone as MonoBehaviour;
+				if (b != null) b.awoken = b.started = false;
+				copy.components.Add(clone);
+				map[c] = clone;
+			}
+			foreach (Transform child in source.transform) Tree(child.gameObject, copy.transform, map);
+			return copy;
+		}
+
+		static void Remap(Component c, Dictionary<Object, Object> map)
+		{
+			for (Type t = c.GetType(); t != typeof(Component); t = t.BaseType)
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					var value = f.GetValue(c) as Object;
+					Object copy;
+					if (!ReferenceEquals(value, null) && map.TryGetValue(value, out copy)) f.SetValue(c, copy);
+				}
+		}
+	}
+
 	public class Component : Object
 	{
 		public GameObject gameObject { get; internal set; }
 		public Transform transform { get { return gameObject.transform; } }
+		public Camera camera { get { return GetComponent<Camera>(); } }
 		public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
 		public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
 		public bool CompareTag(string tag) { return gameObject.tag == tag; }

@@ -16,7 +16,12 @@ namespace Game.Tests
 			PlayerPrefs.DeleteAll();
 		}
 
-		public void Dispose() { EngineHost.Reset(); }
+		/// <summary>The game's scripts threw nothing the test did not expect and clear.</summary>
+		public void Dispose()
+		{
+			Assert.Empty(EngineHost.Errors);
+			EngineHost.Reset();
+		}
 
 		/// <summary>A scene object with one component, as a scene file would hold it.</summary>
 		protected static T Make<T>(string name, Action<T> setUp = null) where T : Component

@@ -1,0 +1,7 @@
+/// <summary>
+/// The texture filter RuntimeFilterChanger applies to every sprite collection.
+/// </summary>
+public enum FilterType {
+	Point,
+	Bilinear
+}

@@ -1,0 +1,73 @@
+// Stand-in for FingerGestures (tap and swipe recognition). Not the plugin's code: written from the
+// game's calls. A scene holds it as a component, as it holds the plugin's prefab; while enabled it
+// watches the engine stand-in's pointer: a release near its press is a tap, a longer
+// one a swipe. Each gesture is sent as OnTap/OnSwipe to the active scripts that handle it, with
+// StartSelection and Selection the objects under the finger at the press and at the release.
+using UnityEngine;
+
+public class Gesture
+{
+	public GameObject StartSelection;
+	public GameObject Selection;
+	public Vector2 StartPosition;
+	public Vector2 Position;
+}
+
+public class TapGesture : Gesture { }
+
+public class SwipeGesture : Gesture
+{
+	public FingerGestures.SwipeDirection Direction;
+}
+
+public class FingerGestures : MonoBehaviour
+{
+	public enum SwipeDirection { Right, Left, Up, Down }
+
+	/// <summary>Screen pixels a finger may move and still tap.</summary>
+	public const float TapTolerance = 20f;
+	Vector3 pressedAt;
+	GameObject pressedOn;
+
+	void OnEnable() { EngineHost.PointerEvent += OnPointer; }
+	void OnDisable() { EngineHost.PointerEvent -= OnPointer; }
+	void OnDestroy() { EngineHost.PointerEvent -= OnPointer; }
+
+	static GameObject Under(Vector3 screen)
+	{
+		Collider2D hit = Physics2D.Raycast(Camera.main.ScreenToWorldPoint(screen), Vector2.zero).collider;
+		return hit == null ? null : hit.gameObject;
+	}
+
+	void OnPointer(bool down, Vector3 screen)
+	{
+		if (down)
+		{
+			pressedAt = screen;
+			pressedOn = Under(screen);
+			return;
+		}
+		Vector2 move = screen - pressedAt;
+		Gesture gesture;
+		string message;
+		if (move.magnitude <= TapTolerance)
+		{
+			gesture = new TapGesture();
+			message = "OnTap";
+		}
+		else
+		{
+			var swipe = new SwipeGesture();
+			if (Mathf.Abs(move.x) >= Mathf.Abs(move.y)) swipe.Direction = move.x > 0 ? SwipeDirection.Right : SwipeDirection.Left;
+			else swipe.Direction = move.y > 0 ? SwipeDirection.Up : SwipeDirection.Down;
+			gesture = swipe;
+			message = "OnSwipe";
+		}
+		gesture.StartSelection = pressedOn;
+		gesture.Selection = Under(screen);
+		gesture.StartPosition = pressedAt;
+		gesture.Position = screen;
+		foreach (GameObject g in FindObjectsOfType<GameObject>())
+			g.SendMessage(message, gesture);
+	}
+}

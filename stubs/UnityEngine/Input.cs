@@ -1,0 +1,150 @@
+// Stand-in for the Unity engine (UnityEngine): cameras, the screen, the pointer and 2D colliders.
+// Not Unity's code: written from the game's calls. The host presses and releases the pointer at
+// world points (EngineHost); the press goes to the front-most enabled collider (smallest z).
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+	public struct Rect
+	{
+		public float x, y, width, height;
+		public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
+		public bool Contains(Vector2 point) { return point.x >= x && point.x < x + width && point.y >= y && point.y < y + height; }
+		public bool Contains(Vector3 point) { return Contains((Vector2)point); }
+	}
+
+	public static class Screen
+	{
+		public static int width { get; internal set; }
+		public static int height { get; internal set; }
+	}
+
+	/// <summary>An orthographic camera covering the whole screen.</summary>
+	public class Camera : Behaviour
+	{
+		public float orthographicSize = 5f;
+		public bool orthographic = true;
+
+		/// <summary>The first enabled camera tagged MainCamera.</summary>
+		public static Camera main
+		{
+			get
+			{
+				return Engine.objects.Where(g => g.tag == "MainCamera" && g.activeInHierarchy)
+					.Select(g => g.GetComponent<Camera>()).FirstOrDefault(c => c != null && c.enabled);
+			}
+		}
+		public Rect pixelRect { get { return new Rect(0, 0, Screen.width, Screen.height); } }
+		float UnitsPerPixel { get { return orthographicSize * 2f / Screen.height; } }
+
+		public Vector3 ScreenToWorldPoint(Vector3 p)
+		{
+			Vector3 c = transform.position;
+			return new Vector3(c.x + (p.x - Screen.width / 2f) * UnitsPerPixel, c.y + (p.y - Screen.height / 2f) * UnitsPerPixel, c.z + p.z);
+		}
+		public Vector3 WorldToScreenPoint(Vector3 p)
+		{
+			Vector3 c = transform.position;
+			return new Vector3((p.x - c.x) / UnitsPerPixel + Screen.width / 2f, (p.y - c.y) / UnitsPerPixel + Screen.height / 2f, p.z - c.z);
+		}
+	}
+
+	public static class Input
+	{
+		public static Vector3 mousePosition { get; internal set; }
+		internal static bool held, pressedThisFrame, releasedThisFrame;
+		public static bool GetMouseButton(int button) { return button == 0 && held; }
+		public static bool GetMouseButtonDown(int button) { return button == 0 && pressedThisFrame; }
+		public static bool GetMouseButtonUp(int button) { return button == 0 && releasedThisFrame; }
+	}
+
+	public class Collider2D : Behaviour
+	{
+		internal virtual bool Contains(Vector2 local) { return false; }
+		public bool OverlapPoint(Vector2 point)
+		{
+			return enabled && gameObject.activeInHierarchy && Contains(transform.InverseTransformPoint(new Vector3(point.x, point.y, transform.position.z)));
+		}
+	}
+
+	public class BoxCollider2D : Collider2D
+	{
+		public Vector2 size = new Vector2(1, 1);
+		public Vector2 center;
+		internal override bool Contains(Vector2 p)
+		{
+			return Mathf.Abs(p.x - center.x) <= size.x / 2f && Mathf.Abs(p.y - center.y) <= size.y / 2f;
+		}
+	}
+
+	public struct RaycastHit2D
+	{
+		public Collider2D collider { get; internal set; }
+		public Vector2 point { get; internal set; }
+		public Transform transform { get { return collider == null ? null : collider.transform; } }
+		public static implicit operator bool(RaycastHit2D hit) { return hit.collider != null; }
+	}
+
+	public static class Physics2D
+	{
+		/// <summary>With a zero direction: the front-most enabled collider lying under the origin.</summary>
+		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction)
+		{
+			Collider2D hit = Engine.objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Collider2D>())
+				.Where(c => c.OverlapPoint(origin)).OrderBy(c => c.transform.position.z).FirstOrDefault();
+			return new RaycastHit2D { collider = hit, point = origin };
+		}
+	}
+
+	/// <summary>The pointer as the player reads it: events queued by the host, applied at the frame's start.</summary>
+	internal static class Pointer
+	{
+		internal static readonly Queue<KeyValuePair<bool?, Vector3>> queued = new Queue<KeyValuePair<bool?, Vector3>>();
+		static GameObject pressed, over;
+
+		internal static void Reset() { queued.Clear(); pressed = over = null; Input.held = Input.pressedThisFrame = Input.releasedThisFrame = false; Input.mousePosition = Vector3.zero; }
+
+		static GameObject Under(Vector3 screen)
+		{
+			Camera cam = Camera.main;
+			if (cam == null) return null;
+			Collider2D c = Physics2D.Raycast(cam.ScreenToWorldPoint(screen), Vector2.zero).collider;
+			return c == null ? null : c.gameObject;
+		}
+
+		static void Send(GameObject g, string message)
+		{
+			if (g != null) g.SendMessage(message);
+		}
+
+		internal static void Apply()
+		{
+			Input.pressedThisFrame = Input.releasedThisFrame = false;
+			if (queued.Count == 0) return;
+			var e = queued.Dequeue();
+			Input.mousePosition = e.Value;
+			GameObject now = Under(e.Value);
+			if (e.Key == true)
+			{
+				Input.held = Input.pressedThisFrame = true;
+				pressed = over = now;
+				Send(now, "OnMouseDown");
+				EngineHost.RaisePointer(true, e.Value);
+			}
+			else if (e.Key == false)
+			{
+				Input.held = false;
+				Input.releasedThisFrame = true;
+				Send(pressed, "OnMouseUp");
+				pressed = over = null;
+				EngineHost.RaisePointer(false, e.Value);
+			}
+			else if (Input.held && now != over)
+			{
+				Send(over, "OnMouseExit");
+				over = now;
+			}
+		}
+	}
+}
