@@ -52,6 +52,7 @@ public class CameraTracker : CachedObject {
 	{
 		if (newPlayer != null) {
 			player = newPlayer;
+			playerMovement = newPlayer.GetComponent<Movement>();
 			// A one-second pan to the new player's clamped x. While it runs, CharacterSwitcher
 			// refuses further switches.
 			LeanTween.move(Camera.main.gameObject, new Vector3(

@@ -20,6 +20,31 @@ public class SwipeGesture : Gesture
 	public FingerGestures.SwipeDirection Direction;
 }
 
+public enum ContinuousGesturePhase { None, Started, Updated, Ended }
+
+/// <summary>A gesture that lasts: it starts, is updated while the finger moves, and ends.</summary>
+public class ContinuousGesture : Gesture
+{
+	public ContinuousGesturePhase Phase;
+}
+
+public class DragGesture : ContinuousGesture
+{
+	public Vector2 DeltaMove;
+}
+
+public class FingerDownEvent : Gesture { }
+
+public class FingerUpEvent : Gesture { }
+
+public class FingerMotionEvent : Gesture { }
+
+public class PinchGesture : ContinuousGesture
+{
+	public float Delta;
+	public float Gap;
+}
+
 public class FingerGestures : MonoBehaviour
 {
 	public enum SwipeDirection { Right, Left, Up, Down }

@@ -23,6 +23,7 @@ public class LTDescr
 	Action<float> apply;
 	public Action onComplete;
 
+	public LTDescr cancel() { LeanTween.Remove(this); return this; }
 	public LTDescr setEase(LeanTweenType easeType) { ease = easeType; return this; }
 	public LTDescr setDelay(float delay) { this.delay = delay; return this; }
 	public LTDescr setOnComplete(Action onComplete) { this.onComplete = onComplete; return this; }
@@ -97,6 +98,8 @@ public static class LeanTween
 		}
 	}
 
+	internal static void Remove(LTDescr d) { tweens.Remove(d); }
+
 	static LTDescr Add(GameObject target, float time, Func<Action<float>> begin)
 	{
 		if (tweens.Count == 0) lastRealtime = Time.realtimeSinceStartup;
@@ -122,6 +125,49 @@ public static class LeanTween
 	{
 		Transform t = gameObject.transform;
 		return Add(gameObject, time, () => Lerp(t.position.y, to, v => t.position = new Vector3(t.position.x, v, t.position.z)));
+	}
+
+	public static LTDescr moveZ(GameObject gameObject, float to, float time)
+	{
+		Transform t = gameObject.transform;
+		return Add(gameObject, time, () => Lerp(t.position.z, to, v => t.position = new Vector3(t.position.x, t.position.y, v)));
+	}
+
+	public static LTDescr moveLocalY(GameObject gameObject, float to, float time)
+	{
+		Transform t = gameObject.transform;
+		return Add(gameObject, time, () => Lerp(t.localPosition.y, to, v => t.localPosition = new Vector3(t.localPosition.x, v, t.localPosition.z)));
+	}
+
+	public static LTDescr moveLocal(GameObject gameObject, Vector3 to, float time)
+	{
+		Transform t = gameObject.transform;
+		return Add(gameObject, time, () =>
+		{
+			Vector3 from = t.localPosition;
+			return r => t.localPosition = from + (to - from) * r;
+		});
+	}
+
+	/// <summary>Turns the local Euler angles towards the given ones.</summary>
+	public static LTDescr rotateLocal(GameObject gameObject, Vector3 to, float time)
+	{
+		Transform t = gameObject.transform;
+		return Add(gameObject, time, () =>
+		{
+			Vector3 from = t.localEulerAngles;
+			return r => t.localEulerAngles = from + (to - from) * r;
+		});
+	}
+
+	public static LTDescr move(GameObject gameObject, Vector3 to, float time)
+	{
+		Transform t = gameObject.transform;
+		return Add(gameObject, time, () =>
+		{
+			Vector3 from = t.position;
+			return r => t.position = from + (to - from) * r;
+		});
 	}
 
 	public static LTDescr scale(GameObject gameObject, Vector3 to, float time)

@@ -34,7 +34,7 @@ namespace UnityEngine
 		{
 			foreach (GameObject g in Engine.objects.ToList()) g.destroyed = true;
 			foreach (Component c in Engine.objects.SelectMany(g => g.components)) c.destroyed = true;
-			Engine.objects.Clear(); Engine.coroutines.Clear(); Engine.invokes.Clear(); Engine.pendingAwake.Clear();
+			Engine.objects.Clear(); Engine.coroutines.Clear(); Engine.pendingAdditive.Clear(); Engine.invokes.Clear(); Engine.pendingAwake.Clear();
 			Engine.destroyQueue.Clear(); Engine.scenes.Clear(); Engine.resources.Clear(); Errors.Clear();
 			Engine.pendingLevel = null; Engine.building = Engine.templating = false;
 			OpenedUrls.Clear();
@@ -104,6 +104,7 @@ namespace UnityEngine
 			Engine.RunCoroutines();
 			Engine.RunInvokes();
 			if (PluginUpdate != null) PluginUpdate();
+			Engine.MoveBodies();
 			Engine.ForEachStarted("LateUpdate");
 			Engine.EndOfFrame();
 		}
@@ -140,6 +141,7 @@ namespace UnityEngine
 		internal static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
 		internal static readonly Dictionary<string, Object> resources = new Dictionary<string, Object>();
 		internal static string pendingLevel;
+		internal static readonly List<string> pendingAdditive = new List<string>();
 		internal static bool building, templating;
 
 		#region Messages
@@ -232,6 +234,11 @@ namespace UnityEngine
 		}
 		#endregion
 
+		internal static void MoveBodies()
+		{
+			foreach (Rigidbody2D body in objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Rigidbody2D>()).ToList()) body.Move();
+		}
+
 		#region Coroutines and Invoke
 		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
 		{
@@ -312,6 +319,12 @@ namespace UnityEngine
 			{
 				destroyQueue.Remove(due);
 				DestroyNow(due.Value);
+			}
+			foreach (string additive in pendingAdditive.ToList())
+			{
+				pendingAdditive.Remove(additive);
+				Build(scenes[additive]);
+				EngineHost.RaiseLevelLoaded(additive);
 			}
 			if (pendingLevel == null) return;
 			string level = pendingLevel;
@@ -427,6 +440,12 @@ namespace UnityEngine
 		public static string loadedLevelName { get; internal set; }
 		public static int loadedLevel { get; internal set; }
 		public static int targetFrameRate;
+		/// <summary>Builds the level's objects beside the loaded ones, at the end of the frame.</summary>
+		public static void LoadLevelAdditive(string name)
+		{
+			if (Engine.scenes.ContainsKey(name)) Engine.pendingAdditive.Add(name);
+			else Debug.LogError("Level '" + name + "' couldn't be loaded because it has not been added to the build settings.");
+		}
 		public static void OpenURL(string url) { EngineHost.OpenedUrls.Add(url); }
 
 		/// <summary>Loads at the end of the frame, as the player does; an unknown level is an error and nothing loads.</summary>
@@ -466,6 +485,14 @@ namespace UnityEngine
 	public static class Resources
 	{
 		public static Object Load(string path) { Object o; return Engine.resources.TryGetValue(path, out o) ? o : null; }
+		/// <summary>A component type asked of a prefab gives the prefab's component.</summary>
+		public static Object Load(string path, Type type)
+		{
+			Object o = Load(path);
+			var prefab = o as GameObject;
+			if (prefab != null && typeof(Component).IsAssignableFrom(type)) return prefab.GetComponent(type);
+			return type.IsInstanceOfType(o) ? o : null;
+		}
 		public static void UnloadUnusedAssets() { }
 		/// <summary>Every object of the type, inactive ones and registered resources included, in an array of that type.</summary>
 		public static Object[] FindObjectsOfTypeAll(Type type)

@@ -78,6 +78,22 @@ namespace UnityEngine
 		}
 	}
 
+	public class PolygonCollider2D : Collider2D { }
+
+	public class Collision2D
+	{
+		public GameObject gameObject { get; internal set; }
+	}
+
+	/// <summary>A 2D body: its velocity moves it each frame; a force changes the velocity by force / mass per second.</summary>
+	public class Rigidbody2D : Component
+	{
+		public Vector2 velocity;
+		public float mass = 1f;
+		public void AddForce(Vector2 force) { velocity = velocity + force * (Time.deltaTime / mass); }
+		internal void Move() { transform.position = transform.position + (Vector3)(velocity * Time.deltaTime); }
+	}
+
 	public struct RaycastHit2D
 	{
 		public Collider2D collider { get; internal set; }

@@ -39,6 +39,7 @@ namespace UnityEngine
 		public static Object Instantiate(Object original) { return Copy.Of(original, null, null); }
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Copy.Of(original, position, rotation); }
 
+		/// <summary>Objects on active game objects, disabled components included.</summary>
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 		public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
 		public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
@@ -46,8 +47,7 @@ namespace UnityEngine
 		{
 			if (typeof(GameObject).IsAssignableFrom(type))
 				return Engine.objects.Where(g => g.activeInHierarchy).ToArray();
-			return Engine.objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components)
-				.Where(c => type.IsInstanceOfType(c) && (!(c is Behaviour) || ((Behaviour)c).enabled)).ToArray();
+			return Engine.objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components).Where(type.IsInstanceOfType).ToArray();
 		}
 	}
 
@@ -70,6 +70,7 @@ namespace UnityEngine
 
 		public Transform transform { get { return (Transform)components[0]; } }
 		public GameObject gameObject { get { return this; } }
+		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public bool activeSelf { get { return active; } }
 		public bool activeInHierarchy { get { return active && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
 		public bool CompareTag(string tag) { return this.tag == tag; }
@@ -199,6 +200,9 @@ namespace UnityEngine
 		public GameObject gameObject { get; internal set; }
 		public Transform transform { get { return gameObject.transform; } }
 		public Camera camera { get { return GetComponent<Camera>(); } }
+		public Renderer renderer { get { return GetComponent<Renderer>(); } }
+		public Rigidbody2D rigidbody2D { get { return GetComponent<Rigidbody2D>(); } }
+		public Collider2D collider2D { get { return GetComponent<Collider2D>(); } }
 		public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
 		public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
 		public bool CompareTag(string tag) { return gameObject.tag == tag; }
@@ -293,6 +297,8 @@ namespace UnityEngine
 			return t;
 		}
 		public Transform FindChild(string name) { return Find(name); }
+		public bool IsChildOf(Transform parent) { return this == parent || (parentTransform != null && parentTransform.IsChildOf(parent)); }
+		public void DetachChildren() { foreach (Transform c in children.ToList()) c.SetParent(null, true); }
 		internal IEnumerable<GameObject> Tree()
 		{
 			yield return gameObject;

@@ -49,8 +49,36 @@ namespace UnityEngine
 		}
 	}
 
+	/// <summary>Draws nothing: keeps whether it would draw.</summary>
+	public class Renderer : Component
+	{
+		public bool enabled = true;
+	}
+
+	public class MeshRenderer : Renderer { }
+
+	/// <summary>A 3D box collider: the game reads only its centre (snapping spots).</summary>
+	public class BoxCollider : Component
+	{
+		public Vector3 center;
+		public Vector3 size = Vector3.one;
+	}
+
+	/// <summary>A sound asset: a name and a length; there is no sound data.</summary>
+	public class AudioClip : Object
+	{
+		public float length { get; private set; }
+		public AudioClip(string name, float length = 1f) { this.name = name; this.length = length; }
+	}
+
+	/// <summary>No sound here: marks the camera that would hear.</summary>
+	public class AudioListener : Behaviour { }
+
 	/// <summary>No sound here: a source only marks where the audio toolkit would play.</summary>
 	public class AudioSource : Behaviour { }
+
+	[AttributeUsage(AttributeTargets.Field)]
+	public sealed class SerializeField : Attribute { }
 
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute

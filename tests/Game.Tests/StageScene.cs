@@ -1,0 +1,89 @@
+using UnityEngine;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// What every stage holds: the camera with its tracker and borders, the walk area, the StageMaster
+	/// with the scene script, MasterScript and UIHandler, characters with their story and emoticon
+	/// bubbles, and floor buttons. The Settings object comes from the menu, as in the game.
+	/// </summary>
+	public class StageScene
+	{
+		public const string WalkSound = "WalkSound";
+		public Camera camera;
+		public GameObject walkArea, stageMaster;
+
+		/// <summary>Boots the game to the menu, so the menu makes the Settings object, then registers the stage.</summary>
+		public static void Boot()
+		{
+			Art.RegisterPrefabs();
+			MenuScene.Register();
+			EngineHost.LoadLevel("MainMenu");
+			EngineHost.Frame();
+		}
+
+		public void Camera(float x, float y, float left = -300f, float right = 300f)
+		{
+			var cam = new GameObject("Main Camera") { tag = "MainCamera" };
+			cam.transform.position = new Vector3(x, y, -10);
+			camera = cam.AddComponent<Camera>();
+			camera.orthographicSize = 384;
+			cam.AddComponent<tk2dCamera>();
+			cam.AddComponent<CameraTracker>();
+			new GameObject("LeftBorder") { tag = "CameraBorder" }.transform.position = new Vector3(left, 0, 0);
+			new GameObject("RightBorder") { tag = "CameraBorder" }.transform.position = new Vector3(right, 0, 0);
+			new GameObject("FingerGestures").AddComponent<FingerGestures>();
+		}
+
+		public void WalkArea(float y)
+		{
+			walkArea = new GameObject("WalkArea");
+			walkArea.transform.position = new Vector3(0, y, 5);
+			walkArea.AddComponent<BoxCollider2D>().size = new Vector2(2000, 300);
+			walkArea.AddComponent<MovementCoordinates>().tapPopup = Resources.Load("Prefabs/TapPopup");
+		}
+
+		/// <summary>A character with its walk clips, bubbles and sound; the scene's own clips come after.</summary>
+		public static GameObject Character(string name, string tag, float x, float y, float speed, string[] storyClips, params string[] clips)
+		{
+			var go = new GameObject(name) { tag = tag };
+			go.transform.position = new Vector3(x, y, 0);
+			Art.Animated(go, clips);
+			var movement = go.AddComponent<Movement>();
+			movement.speed = speed;
+			movement.walkSFX = new AudioClip(WalkSound);
+			GameObject story = Art.Child(go, "StoryBubble", new Vector3(0, 80, -1));
+			story.transform.localScale = new Vector3(0.001f, 0.001f, 0.001f);
+			Art.Animated(Art.Child(story, "Story", Vector3.zero), storyClips);
+			GameObject emoticon = Art.Child(go, "EmoticonBubble", new Vector3(0, 80, -1));
+			emoticon.transform.localScale = Vector3.zero;
+			Art.Animated(Art.Child(emoticon, "Emoticon", Vector3.zero), "E_NeedWorm/10", "E_NeedEnergy/10");
+			return go;
+		}
+
+		public static HitButton Button(string name, string floorTag, float x, float y, bool condition = true)
+		{
+			var go = new GameObject(name) { tag = floorTag };
+			go.transform.position = new Vector3(x, y, 0);
+			go.AddComponent<tk2dSprite>();
+			go.AddComponent<BoxCollider2D>().size = new Vector2(60, 60);
+			var button = go.AddComponent<HitButton>();
+			button.condition = condition;
+			return button;
+		}
+
+		/// <summary>The StageMaster: the scene script first, as its Awake must run before MasterScript's.</summary>
+		public T Master<T>() where T : InteractionBase
+		{
+			stageMaster = new GameObject("StageMaster") { tag = "StageMaster" };
+			T scene = stageMaster.AddComponent<T>();
+			stageMaster.AddComponent<MasterScript>();
+			stageMaster.AddComponent<UIHandler>();
+			return scene;
+		}
+
+		public static Vector2 At(Component c) { return c.transform.position; }
+		public static GameObject Hit(Vector2 p) { return Physics2D.Raycast(p, Vector2.zero).collider.gameObject; }
+		public static bool Shown(HitButton b) { return b.GetComponent<Collider2D>().enabled; }
+	}
+}

@@ -1,0 +1,123 @@
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// A two-character stage (Chicky and Cream) whose scene script is InteractionBase itself: the
+	/// loop every stage shares, without a stage's own story. The stage's intro is left out; control is
+	/// handed over as the scene scripts hand it, through RequestReinstate.
+	/// </summary>
+	public class StageTests : World
+	{
+		readonly StageScene stage = new StageScene();
+		GameObject chicky, cream, chickyButton, creamButton;
+		InteractionBase interaction;
+
+		public StageTests()
+		{
+			StageScene.Boot();
+			EngineHost.RegisterScene("Scene4", () =>
+			{
+				stage.Camera(-100, 0);
+				chicky = StageScene.Character("Chicky", "Player", -100, -150, 75, new[] { "SS4_Story/8" }, "Idle/4//loop", "Walk/4//loop", "SitDown/3", "StandUp/3");
+				cream = StageScene.Character("Cream", "InactivePlayer", 100, -150, 100, new[] { "SS4_Story/8" }, "Idle/4//loop", "Walk/4//loop", "SitDown/3", "StandUp/3");
+				stage.WalkArea(-150);
+				var ui = new GameObject("UIButtons") { tag = "UI" };
+				ui.transform.SetParent(stage.camera.transform, false);
+				ui.transform.localPosition = new Vector3(0, 300, 1);
+				chickyButton = UIButton(ui, "Chicky", -450);
+				creamButton = UIButton(ui, "Cream", -350);
+				new GameObject("CharacterSwitcher").AddComponent<CharacterSwitcher>();
+				interaction = stage.Master<InteractionBase>();
+			});
+			EngineHost.LoadLevel("Scene4");
+			EngineHost.Frame();
+			interaction.RequestReinstate(true);
+		}
+
+		static GameObject UIButton(GameObject parent, string name, float x)
+		{
+			GameObject button = Art.Child(parent, name, new Vector3(x, 0, 0));
+			button.AddComponent<tk2dSprite>();
+			button.AddComponent<BoxCollider2D>().size = new Vector2(80, 80);
+			button.AddComponent<UITransmitter>();
+			return button;
+		}
+
+		float X(GameObject go) { return go.transform.position.x; }
+		string Clip(GameObject go) { return go.GetComponent<tk2dSpriteAnimator>().CurrentClip.name; }
+		void Press(float x) { EngineHost.Press(new Vector2(x, -150)); EngineHost.Frame(); EngineHost.Release(); EngineHost.Frame(); }
+
+		[Fact]
+		public void PressingTheWalkAreaWalksTheActiveCharacterWithinTheFloorAndTheCameraFollows()
+		{
+			Press(50);
+			EngineHost.RunSeconds(1f);
+			Assert.InRange(X(chicky), -40f, 0f);
+			Assert.Equal("Walk", Clip(chicky));
+			Assert.True(chicky.GetComponent<Movement>().IsWalking());
+			EngineHost.RunSeconds(2f);
+			Assert.Equal(50f, X(chicky));
+			Assert.Equal("Idle", Clip(chicky));
+			Assert.Equal(100f, X(cream));
+			Assert.Equal(50f, stage.camera.transform.position.x, 1);
+
+			Press(1000);
+			EngineHost.RunSeconds(7f);
+			Assert.Equal(450f, X(chicky));
+			Assert.Equal(300f, stage.camera.transform.position.x);
+
+			new InputBlocker().BlockAllInput();
+			Press(0);
+			EngineHost.RunSeconds(1f);
+			Assert.Equal(450f, X(chicky));
+		}
+
+		[Fact]
+		public void TheOtherCharactersButtonSwitchesWhoPlaysAndWhatFollowsIt()
+		{
+			Assert.Equal("Character_butter_on", MenuScene.SpriteOf(chickyButton));
+			EngineHost.Tap(StageScene.At(creamButton.transform));
+			Assert.Equal("Player", cream.tag);
+			Assert.Equal("InactivePlayer", chicky.tag);
+			Assert.Equal("Character_cream_on", MenuScene.SpriteOf(creamButton));
+			Assert.Equal("Character_butter_off", MenuScene.SpriteOf(chickyButton));
+			Assert.Equal("StandUp", Clip(cream));
+
+			EngineHost.Tap(StageScene.At(chickyButton.transform));
+			Assert.Equal("Player", cream.tag);
+			EngineHost.RunSeconds(1.1f);
+			Assert.Equal(100f, stage.camera.transform.position.x, 1);
+
+			Press(-100);
+			EngineHost.RunSeconds(0.5f);
+			Assert.InRange(X(cream), 45f, 55f);
+			Assert.Equal(-100f, X(chicky));
+			Assert.InRange(stage.camera.transform.position.x - X(cream), -2f, 2f);
+		}
+
+		[Fact]
+		public void AnEmoticonBubbleShowsPlaysHidesAndGivesInputBack()
+		{
+			EngineHost.Tap(StageScene.At(creamButton.transform));
+			EngineHost.RunSeconds(1.1f);
+			cream.GetComponent<Movement>().EnableSpecialTrigger(1);
+			Transform bubble = cream.transform.Find("EmoticonBubble");
+
+			Press(0);
+			Assert.Equal("InputBlocker", StageScene.Hit(new Vector2(0, -150)).name);
+			Assert.False(creamButton.GetComponent<BoxCollider2D>().enabled);
+			EngineHost.RunSeconds(0.8f);
+			Assert.Equal(1f, bubble.localScale.x);
+			Assert.True(bubble.GetComponentInChildren<tk2dSpriteAnimator>().IsPlaying("E_NeedWorm"));
+			Assert.Equal(100f, X(cream));
+
+			EngineHost.RunSeconds(1.5f);
+			Assert.Equal(0f, bubble.localScale.x);
+			Assert.Same(stage.walkArea, StageScene.Hit(new Vector2(0, -150)));
+			Assert.True(creamButton.GetComponent<BoxCollider2D>().enabled);
+			Assert.Contains("S4_CreamNeedsWorm", AudioController.Played);
+		}
+	}
+}
