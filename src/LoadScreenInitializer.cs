@@ -3,12 +3,17 @@ using UnityEngine;
 /// <summary>
 /// Every level change of the game goes through here. The level about to load is recorded as the
 /// crash point (Settings.CRASH_INFO), which a normal quit deletes, so the menu can resume a chapter
-/// after a crash.
+/// after a crash. Leaving a stage for the menu takes a ChapterTransitionAtMenu along, so that the
+/// menu opens at the chapter just played.
 /// </summary>
 public class LoadScreenInitializer : MonoBehaviour {
 
 	public void LoadLevel(string levelName) {
 		FindObjectOfType<Settings>().UpdateCrashInfo(levelName);
+
+		if (levelName.Equals(Settings.MAIN_MENU) && FindObjectOfType<MasterScript>() != null) {
+			new GameObject("ChapterTransitionAtMenu").AddComponent<ChapterTransitionAtMenu>();
+		}
 
 		Application.LoadLevel(levelName);
 	}

@@ -144,6 +144,12 @@ public class NavigationBridge : MonoBehaviour {
 		}
 		
 		CheckLeftRightVisibility();
+		
+		// Back from a stage, the menu opens at the chapter just played.
+		ChapterTransitionAtMenu transition = FindObjectOfType<ChapterTransitionAtMenu>();
+		if (transition != null) {
+			transition.PanToChapterSelection();
+		}
 	}
 	
 	/// <summary>

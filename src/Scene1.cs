@@ -503,10 +503,10 @@ public class Scene1 : InteractionBase {
 		if(source.name.Equals("TopHay")) {
 			hiddenChickens[TOPHAYCHICKEN] = true;
 		}
-		else if(source.name.Equals("TopHay")) {
+		else if(source.name.Equals("BottomHay")) {
 			hiddenChickens[BTMHAYCHICKEN] = true;
 		}
-		else if(source.name.Equals("TopHay")) {
+		else if(source.name.Equals("Pail")) {
 			hiddenChickens[PAILCHICKEN] = true;
 		}
 

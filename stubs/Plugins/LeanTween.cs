@@ -187,7 +187,7 @@ public static class LeanTween
 		return d;
 	}
 
-	public static bool isTweening(GameObject gameObject) { return tweens.Any(d => d.target == gameObject); }
+	public static bool isTweening(GameObject gameObject) { return tweens.Any(d => d.hasTarget && ReferenceEquals(d.target, gameObject)); }
 
-	public static void cancel(GameObject gameObject) { tweens.RemoveAll(d => d.target == gameObject); }
+	public static void cancel(GameObject gameObject) { tweens.RemoveAll(d => d.hasTarget && ReferenceEquals(d.target, gameObject)); }
 }

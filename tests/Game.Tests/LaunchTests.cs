@@ -1,4 +1,5 @@
 using System.IO;
+using Scenes;
 using UnityEngine;
 using Xunit;
 
@@ -6,38 +7,27 @@ namespace Game.Tests
 {
 	public class LaunchTests : World
 	{
-		tk2dSprite blackscreen;
-
-		/// <summary>The launch scene: the splash with its black screen, and the OBB downloader.</summary>
-		void RegisterLaunch(bool downloadAtStart, bool withSplash = false)
+		void RegisterLaunch(bool downloadAtStart)
 		{
-			EngineHost.RegisterScene("launch", () =>
-			{
-				if (withSplash)
-				{
-					blackscreen = Make<tk2dSprite>("blackscreen");
-					Make<Splashscreen>("Splashscreen", s => s.blackscreen = blackscreen.gameObject);
-				}
-				else
-					Make<AndroidOBBDownloader>("Downloader", d => d.downloadAtStart = downloadAtStart);
-			});
+			LaunchScene.Register(false, true, downloadAtStart);
 			EmptyScene("MainMenu");
 		}
 
 		[Fact]
 		public void SplashFadesInTheBlackScreenThenLoadsTheMenu()
 		{
-			RegisterLaunch(false, withSplash: true);
+			LaunchScene launch = LaunchScene.Register(true, false);
+			EmptyScene("MainMenu");
 			EngineHost.LoadLevel("launch");
 			EngineHost.Frame();
 			EngineHost.Frame(0.25f);
-			Color halfway = blackscreen.color;
+			Color halfway = launch.blackscreen.color;
 			Assert.Equal(new[] { 1f, 1f, 1f }, new[] { halfway.r, halfway.g, halfway.b });
 			Assert.InRange(halfway.a, 0.45f, 0.55f);
 			Assert.Equal("launch", Application.loadedLevelName);
 
 			EngineHost.Frame(0.25f);
-			Assert.Equal(1f, blackscreen.color.a);
+			Assert.Equal(1f, launch.blackscreen.color.a);
 			Assert.Equal("MainMenu", Application.loadedLevelName);
 		}
 

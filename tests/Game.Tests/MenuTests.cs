@@ -1,4 +1,5 @@
 using System.Linq;
+using Scenes;
 using UnityEngine;
 using Xunit;
 

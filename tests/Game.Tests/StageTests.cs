@@ -1,3 +1,4 @@
+using Scenes;
 using UnityEngine;
 using Xunit;
 
@@ -95,6 +96,25 @@ namespace Game.Tests
 			Assert.InRange(X(cream), 45f, 55f);
 			Assert.Equal(-100f, X(chicky));
 			Assert.InRange(stage.camera.transform.position.x - X(cream), -2f, 2f);
+		}
+
+		[Fact]
+		public void BackToTheMenuFromAStageOpensChapterSelectionAtTheNextChapter()
+		{
+			interaction.LoadLevel("MainMenu");
+			EngineHost.Frame();
+			EngineHost.Frame();
+			var bridge = Object.FindObjectOfType<NavigationBridge>();
+			Assert.True(bridge.IsAtChapterSelection);
+			Assert.Equal(-1000f, bridge.chapterParent.transform.position.x);
+			EngineHost.RunSeconds(0.2f);
+			Assert.Equal(2000f, Camera.main.transform.position.y);
+
+			EngineHost.RunSeconds(1.8f);
+			Assert.Equal(-2000f, bridge.chapterParent.transform.position.x);
+			Assert.Equal(1f, bridge.chapterLeft.transform.localScale.x);
+			Assert.Equal(1f, bridge.chapterRight.transform.localScale.x);
+			Assert.Empty(Object.FindObjectsOfType<ChapterTransitionAtMenu>());
 		}
 
 		[Fact]

@@ -1,7 +1,7 @@
 using System.Linq;
 using UnityEngine;
 
-namespace Game.Tests
+namespace Scenes
 {
 	/// <summary>
 	/// The art data a scene carries, in its plainest form: animation clips written "Name/frames",

@@ -1,7 +1,7 @@
 using System.Linq;
 using UnityEngine;
 
-namespace Game.Tests
+namespace Scenes
 {
 	/// <summary>
 	/// The MainMenu scene's objects as the scene holds them: the camera on the title view (y 150), the

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-namespace Game.Tests
+namespace Scenes
 {
 	/// <summary>
 	/// What every stage holds: the camera with its tracker and borders, the walk area, the StageMaster
