@@ -53,6 +53,7 @@ namespace Scenes
 			EngineHost.RegisterResource("Prefabs/Achievement_SmallerFont", EngineHost.MakePrefab(() =>
 			{
 				var popup = new GameObject("Achievement_SmallerFont");
+				popup.transform.localScale = Vector3.zero;
 				Child(popup, "Icon", Vector3.zero).AddComponent<tk2dSprite>();
 				Child(popup, "Text", Vector3.zero).AddComponent<tk2dTextMesh>();
 				return popup;

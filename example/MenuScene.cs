@@ -18,6 +18,10 @@ namespace Scenes
 		public GameObject start, credits, achievement, back, chapterLeft, chapterRight, music, sfx, chapterParent;
 		public GameObject creditsParent, creditsClose, achievementParent, achievementClose, shader;
 		public GameObject[] chapters = new GameObject[5];
+		public GameObject pages;
+		public GameObject[] pageButtons = new GameObject[3];
+		/// <summary>The achievement panel's icons, by achievement code.</summary>
+		public readonly System.Collections.Generic.Dictionary<string, tk2dSprite> icons = new System.Collections.Generic.Dictionary<string, tk2dSprite>();
 
 		public static void RegisterDevModePrefab()
 		{
@@ -101,6 +105,7 @@ namespace Scenes
 			achievementParent = new GameObject("AchievementPanel");
 			achievementParent.transform.position = new Vector3(0, -650, -9.5f);
 			achievementClose = Button("AchievementClose", 300, -450, "Menu_Board_CloseBtn", achievementParent.transform);
+			AchievementPanel();
 
 			shader = Sprite("Shade", 0, 150, "Shade", cam.transform, 5000);
 			shader.transform.localPosition = new Vector3(0, 0, 1);
@@ -137,6 +142,33 @@ namespace Scenes
 
 			new GameObject("RateScript").AddComponent<RateScript>();
 			new GameObject("BGM").AddComponent<AutoplayBGM>();
+		}
+
+		/// <summary>
+		/// The achievement panel: pages of icons side by side in a container 600 wide each, and a button
+		/// for each page (named by its number) that slides the container to it.
+		/// </summary>
+		void AchievementPanel()
+		{
+			new GameObject("AchievementScroller").AddComponent<MainMenuAchievementScroller>();
+			pages = new GameObject("AchievementPages");
+			pages.transform.SetParent(achievementParent.transform, false);
+			string[] codes = { "ACH0_01", "ACH0_04", "ACH_01", "ACH_02", "ACH_03", "ACH2_03" };
+			for (int i = 0; i < codes.Length; i++)
+			{
+				var icon = new GameObject("Icon_" + codes[i]);
+				icon.transform.SetParent(pages.transform, false);
+				icon.transform.localPosition = new Vector3(i / 2 * 600 + i % 2 * 100, 0, 0);
+				icons[codes[i]] = icon.AddComponent<tk2dSprite>();
+				icon.AddComponent<AchievementIconUpdater>().achievementCode = codes[i];
+			}
+			for (int page = 0; page < pageButtons.Length; page++)
+			{
+				pageButtons[page] = Sprite(page.ToString(), -100 + page * 100, -850, "Page", achievementParent.transform, 50);
+				var item = pageButtons[page].AddComponent<MainMenuAchievementScrollerItem>();
+				item.container = pages;
+				item.localFocusPoint = -600 * page;
+			}
 		}
 
 		public static Vector2 At(GameObject go) { return go.transform.position; }

@@ -44,8 +44,9 @@ public class AchievementSystem : MonoBehaviour {
     private void TakeFromQueue()
     {
         // isShowingOther is cleared only when the shrink tween of the current pop-up completes, so
-        // queued codes wait until then.
-        if (!isShowingOther && achievementQueue.Count > 0)
+        // queued codes wait until then. A code that shows nothing (unknown or already earned)
+        // leaves isShowingOther false, so the next one is taken at once.
+        while (!isShowingOther && achievementQueue.Count > 0)
         {
             Achieve(achievementQueue[0]);
             // Remove by value deletes the first equal entry, which is index 0 here, so a later

@@ -133,6 +133,12 @@ public static class LeanTween
 		return Add(gameObject, time, () => Lerp(t.position.z, to, v => t.position = new Vector3(t.position.x, t.position.y, v)));
 	}
 
+	public static LTDescr moveLocalX(GameObject gameObject, float to, float time)
+	{
+		Transform t = gameObject.transform;
+		return Add(gameObject, time, () => Lerp(t.localPosition.x, to, v => t.localPosition = new Vector3(v, t.localPosition.y, t.localPosition.z)));
+	}
+
 	public static LTDescr moveLocalY(GameObject gameObject, float to, float time)
 	{
 		Transform t = gameObject.transform;
