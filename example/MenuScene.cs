@@ -15,6 +15,7 @@ namespace Scenes
 
 		public Camera camera;
 		public NavigationBridge bridge;
+		public GameObject gameCenter, googlePlay;
 		public GameObject start, credits, achievement, back, chapterLeft, chapterRight, music, sfx, chapterParent;
 		public GameObject creditsParent, creditsClose, achievementParent, achievementClose, shader;
 		public GameObject[] chapters = new GameObject[5];
@@ -73,6 +74,8 @@ namespace Scenes
 			start = Button("Start", 0, 100);
 			credits = Button("Credits", -300, 0);
 			achievement = Button("Achievement", -300, 300);
+			gameCenter = Button("GameCenter", 300, 300, "GameCenterBtn_Over");
+			googlePlay = Button("GooglePlay", 300, 420, "GooglePlayBtn_Over");
 			music = Button("Music", -400, 450, "BgmBtn_On");
 			sfx = Button("Sfx", -250, 450, "SndBtn_On");
 			back = Button("Back", -450, 2300);
@@ -113,6 +116,8 @@ namespace Scenes
 			bridge.start = start;
 			bridge.credits = credits;
 			bridge.achievement = achievement;
+			bridge.gameCenterButton = gameCenter;
+			bridge.googlePlayButton = googlePlay;
 			bridge.back = back;
 			bridge.chapterLeft = chapterLeft;
 			bridge.chapterRight = chapterRight;

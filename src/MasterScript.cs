@@ -59,6 +59,7 @@ public static int CAMERA_ORTHOSIZE = 5;
 		settings.AddComponent<AchievementSystem>();
 
 		settings.AddComponent<GooglePlayServicesManager>();
+		settings.AddComponent<GameCenterManager>();
 		}
 	}
 

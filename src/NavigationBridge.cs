@@ -97,6 +97,7 @@ public class NavigationBridge : MonoBehaviour {
 			gameObject.AddComponent<AchievementManager>().Init();
 			gameObject.AddComponent<AchievementSystem>();
 			gameObject.AddComponent<GooglePlayServicesManager>();
+			gameObject.AddComponent<GameCenterManager>();
 			
 		} else {
 			// Retrieve Settings object
@@ -219,7 +220,6 @@ public class NavigationBridge : MonoBehaviour {
 		
 		}  else if (source == googlePlayButton) {
 			GooglePlayServicesManager gp = settings.GetComponent<GooglePlayServicesManager>();
-			SA_Singleton<GooglePlayManager>.instance.ShowAchievementsUI();
 			if (gp.IsLoggedIn()) {
 				SA_Singleton<GooglePlayManager>.instance.ShowAchievementsUI();
 			} else {

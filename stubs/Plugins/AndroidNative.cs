@@ -95,16 +95,19 @@ public class GooglePlayConnection : SA_Singleton<GooglePlayConnection>
 {
 	/// <summary>Set by the host: whether the next sign-in succeeds.</summary>
 	public static bool SignInSucceeds;
+	/// <summary>How many times the game asked to connect.</summary>
+	public static int ConnectAttempts;
 	public static GPConnectionState state = GPConnectionState.STATE_DISCONNECTED;
 	public static event System.Action<GooglePlayConnectionResult> ActionConnectionResultReceived;
 
 	static GooglePlayConnection()
 	{
-		EngineHost.WorldReset += () => { SignInSucceeds = false; state = GPConnectionState.STATE_DISCONNECTED; ActionConnectionResultReceived = null; };
+		EngineHost.WorldReset += () => { SignInSucceeds = false; ConnectAttempts = 0; state = GPConnectionState.STATE_DISCONNECTED; ActionConnectionResultReceived = null; };
 	}
 
 	public void connect()
 	{
+		ConnectAttempts++;
 		state = SignInSucceeds ? GPConnectionState.STATE_CONNECTED : GPConnectionState.STATE_DISCONNECTED;
 		if (ActionConnectionResultReceived != null) ActionConnectionResultReceived(new GooglePlayConnectionResult { IsSuccess = SignInSucceeds });
 	}
