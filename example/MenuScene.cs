@@ -15,7 +15,7 @@ namespace Scenes
 
 		public Camera camera;
 		public NavigationBridge bridge;
-		public GameObject gameCenter, googlePlay;
+		public GameObject gameCenter, googlePlay, iCloud;
 		public GameObject start, credits, achievement, back, chapterLeft, chapterRight, music, sfx, chapterParent;
 		public GameObject creditsParent, creditsClose, achievementParent, achievementClose, shader;
 		public GameObject[] chapters = new GameObject[5];
@@ -76,6 +76,11 @@ namespace Scenes
 			achievement = Button("Achievement", -300, 300);
 			gameCenter = Button("GameCenter", 300, 300, "GameCenterBtn_Over");
 			googlePlay = Button("GooglePlay", 300, 420, "GooglePlayBtn_Over");
+			iCloud = Sprite("iCloud", 420, 420, "iCloudBtn");
+			iCloud.AddComponent<iCloudInteraction>();
+			var cloud = new GameObject("iCloud Manager");
+			cloud.AddComponent<iCloudManager>();
+			cloud.AddComponent<iCloudSystem>();
 			music = Button("Music", -400, 450, "BgmBtn_On");
 			sfx = Button("Sfx", -250, 450, "SndBtn_On");
 			back = Button("Back", -450, 2300);

@@ -29,8 +29,8 @@ public class ChapterSelection : MonoBehaviour {
 		}
 		else{
 			// A sprite whose name contains "1" is never marked locked, and chapterUnlocked keeps
-			// its inspector value.
-			if(!sprite.CurrentSprite.name.Contains("1")){
+			// its inspector value; a sprite already locked stays as it is.
+			if(!sprite.CurrentSprite.name.Contains("1") && !sprite.CurrentSprite.name.EndsWith("_Locked")){
 				sprite.SetSprite(sprite.CurrentSprite.name + "_Locked");
 				chapterUnlocked = false;
 			}

@@ -173,9 +173,9 @@ public class iCloudSystem : MonoBehaviour
 
     /// <summary>
     /// The type is chosen from the key's spelling: names containing "Playtime" become floats, names
-    /// with no underscore become strings (the chapter states and "Feathers"), and anything else
-    /// becomes an int. For example, "Chapter3_Ending1" is an int and "Chapter3" is a string. A new
-    /// key has to follow this scheme.
+    /// with no underscore become strings (the chapter states), and anything else, "Feathers"
+    /// included, becomes an int. For example, "Chapter3_Ending1" is an int and "Chapter3" is a
+    /// string. A new key has to follow this scheme.
     /// </summary>
     private void SaveKeyToPlayerPrefs(string key)
     {
@@ -185,10 +185,8 @@ public class iCloudSystem : MonoBehaviour
             {
                 PlayerPrefs.SetFloat(key, iCloudManager.Instance.GetFloatFromKey(key));
             }
-            else if (!key.Contains("_"))
+            else if (!key.Contains("_") && !key.Equals("Feathers"))
             {
-                // "Feathers" is saved as an int but read here with GetString. The store's type
-                // conversion decides what this yields.
                 PlayerPrefs.SetString(key, iCloudManager.Instance.GetStringFromKey(key));
             }
             else

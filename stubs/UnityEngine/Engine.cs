@@ -28,6 +28,7 @@ namespace UnityEngine
 
 		public static RuntimePlatform Platform { get { return Application.platform; } set { Application.platform = value; } }
 		public static bool IsDebugBuild { get { return Debug.isDebugBuild; } set { Debug.isDebugBuild = value; } }
+		public static NetworkReachability Reachability { get { return Application.internetReachability; } set { Application.internetReachability = value; } }
 
 		/// <summary>An empty world in the editor, at time 0. PlayerPrefs are kept, as on a device.</summary>
 		public static void Reset()
@@ -48,6 +49,7 @@ namespace UnityEngine
 			Application.loadedLevelName = "";
 			Application.loadedLevel = -1;
 			Debug.isDebugBuild = true;
+			Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 			if (WorldReset != null) WorldReset();
 		}
 
@@ -432,6 +434,8 @@ namespace UnityEngine
 		internal static void Reset() { time = deltaTime = realtimeSinceStartup = 0f; frameCount = 0; timeScale = 1f; }
 	}
 
+	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+
 	public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android }
 
 	public static class Application
@@ -440,6 +444,7 @@ namespace UnityEngine
 		public static string loadedLevelName { get; internal set; }
 		public static int loadedLevel { get; internal set; }
 		public static int targetFrameRate;
+		public static NetworkReachability internetReachability { get; internal set; }
 		/// <summary>Builds the level's objects beside the loaded ones, at the end of the frame.</summary>
 		public static void LoadLevelAdditive(string name)
 		{
