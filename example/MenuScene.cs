@@ -15,7 +15,7 @@ namespace Scenes
 
 		public Camera camera;
 		public NavigationBridge bridge;
-		public GameObject gameCenter, googlePlay, iCloud;
+		public GameObject gameCenter, googlePlay, iCloud, share, follow;
 		public GameObject start, credits, achievement, back, chapterLeft, chapterRight, music, sfx, chapterParent;
 		public GameObject creditsParent, creditsClose, achievementParent, achievementClose, shader;
 		public GameObject[] chapters = new GameObject[5];
@@ -38,6 +38,7 @@ namespace Scenes
 		{
 			var scene = new MenuScene();
 			RegisterDevModePrefab();
+			EngineHost.RegisterResource("Image/Logo", new Texture2D(256, 256) { name = "Logo" });
 			EngineHost.RegisterScene("MainMenu", scene.Build);
 			return scene;
 		}
@@ -78,6 +79,10 @@ namespace Scenes
 			googlePlay = Button("GooglePlay", 300, 420, "GooglePlayBtn_Over");
 			iCloud = Sprite("iCloud", 420, 420, "iCloudBtn");
 			iCloud.AddComponent<iCloudInteraction>();
+			share = Sprite("Share", 420, 300, "ShareBtn");
+			share.AddComponent<ShareScript>();
+			follow = Sprite("Follow", 420, 180, "FollowBtn");
+			follow.AddComponent<ShareScriptTaltevio>();
 			var cloud = new GameObject("iCloud Manager");
 			cloud.AddComponent<iCloudManager>();
 			cloud.AddComponent<iCloudSystem>();

@@ -57,6 +57,37 @@ public class AndroidPopUpBase
 	protected void Show() { Shown.Add(this); }
 }
 
+public class AndroidDialog : AndroidPopUpBase
+{
+	/// <summary>Two buttons: the first gives YES, the second NO.</summary>
+	public static AndroidDialog Create(string title, string message, string yes, string no)
+	{
+		var dialog = new AndroidDialog { title = title, message = message, buttons = new[] { yes, no } };
+		dialog.results = new[] { AndroidDialogResult.YES, AndroidDialogResult.NO };
+		dialog.Show();
+		return dialog;
+	}
+}
+
+public static class AndroidSocialGate
+{
+	public class ShareIntent
+	{
+		public string caption, message, packageNamePattern;
+		public Texture2D texture;
+	}
+
+	/// <summary>Every share the game started since the world was reset, for the host to read.</summary>
+	public static readonly List<ShareIntent> Started = new List<ShareIntent>();
+
+	static AndroidSocialGate() { EngineHost.WorldReset += Started.Clear; }
+
+	public static void StartShareIntent(string caption, string message, Texture2D texture, string packageNamePattern = "")
+	{
+		Started.Add(new ShareIntent { caption = caption, message = message, texture = texture, packageNamePattern = packageNamePattern });
+	}
+}
+
 public class AndroidRateUsPopUp : AndroidPopUpBase
 {
 	public string url;
