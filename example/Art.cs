@@ -4,9 +4,9 @@ using UnityEngine;
 namespace Scenes
 {
 	/// <summary>
-	/// The art data a scene carries, in its plainest form: animation clips written "Name/frames",
-	/// "Name/frames/eventFrame,eventFrame" or "Name/frames//loop", played at 10 frames a second, and
-	/// prefabs.
+	/// The art and audio data a scene carries, in its plainest form: animation clips written
+	/// "Name/frames", "Name/frames/eventFrame,eventFrame" or "Name/frames//loop", played at 10 frames
+	/// a second, prefabs and audio categories.
 	/// </summary>
 	public static class Art
 	{
@@ -47,9 +47,13 @@ namespace Scenes
 			return go;
 		}
 
-		/// <summary>The achievement pop-up (children "Icon" and "Text") and the walk area's tap marker.</summary>
-		public static void RegisterPrefabs()
+		/// <summary>
+		/// The achievement pop-up (children "Icon" and "Text"), the walk area's tap marker, and the
+		/// audio categories: the characters' sounds are sound effects too.
+		/// </summary>
+		public static void Register()
 		{
+			AudioController.RegisterCategory("CharacterSFX", "AllSFX");
 			EngineHost.RegisterResource("Prefabs/Achievement_SmallerFont", EngineHost.MakePrefab(() =>
 			{
 				var popup = new GameObject("Achievement_SmallerFont");

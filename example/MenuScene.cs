@@ -29,7 +29,10 @@ namespace Scenes
 			EngineHost.RegisterResource("Prefabs/DevMode", EngineHost.MakePrefab(() =>
 			{
 				var dev = new GameObject("DevMode");
-				dev.AddComponent<BoxCollider2D>();
+				dev.AddComponent<tk2dSprite>();
+				dev.AddComponent<BoxCollider2D>().size = new Vector2(60, 60);
+				dev.AddComponent<DeveloperMode>();
+				dev.AddComponent<UIAligner>().align = Align.TopLeft;
 				return dev;
 			}));
 		}

@@ -2,8 +2,8 @@ using UnityEngine;
 
 namespace Scenes
 {
-	/// <summary>The opening story: a storyboard of seven pages, the arrows either side and Skip.</summary>
-	public class OpeningStoryScene
+	/// <summary>The opening story: a storyboard of seven pages, the arrows either side, Skip and the pause menu.</summary>
+	public class OpeningStoryScene : StageScene
 	{
 		public OpeningStory story;
 		public GameObject left, right, skip, storyboard;
@@ -19,14 +19,16 @@ namespace Scenes
 		{
 			var cam = new GameObject("Main Camera") { tag = "MainCamera" };
 			cam.transform.position = new Vector3(0, 0, -10);
-			cam.AddComponent<Camera>().orthographicSize = 384;
+			camera = cam.AddComponent<Camera>();
+			camera.orthographicSize = 384;
 			cam.AddComponent<tk2dCamera>();
+			PauseMenu();
 			new GameObject("FingerGestures").AddComponent<FingerGestures>();
 			storyboard = new GameObject("Storyboard");
 			story = new GameObject("OpeningStory").AddComponent<OpeningStory>();
 			left = Arrow("LeftArrow", -450, 0);
 			right = Arrow("RightArrow", 450, 0);
-			skip = Arrow("Skip", 450, 300);
+			skip = Arrow("Skip", 450, -300);
 			// The scene hides the left arrow: the code does not at start.
 			left.transform.localScale = Vector3.zero;
 			left.GetComponent<BoxCollider2D>().enabled = false;

@@ -33,7 +33,7 @@ static class Program
 		EngineHost.LevelLoaded += name => Say("level loaded: " + name);
 
 		LaunchScene launch = LaunchScene.Register(true, true);
-		Art.RegisterPrefabs();
+		Art.Register();
 		MenuScene menu = MenuScene.Register();
 		OpeningStoryScene story = OpeningStoryScene.Register();
 		Scene1Scene scene1 = Scene1Scene.Register();

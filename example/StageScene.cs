@@ -12,11 +12,13 @@ namespace Scenes
 		public const string WalkSound = "WalkSound";
 		public Camera camera;
 		public GameObject walkArea, stageMaster;
+		public OptionMenu pauseButton;
+		public GameObject optionsPanel, resume, quit, music, sound, shade;
 
 		/// <summary>Boots the game to the menu, so the menu makes the Settings object, then registers the stage.</summary>
 		public static void Boot()
 		{
-			Art.RegisterPrefabs();
+			Art.Register();
 			MenuScene.Register();
 			EngineHost.LoadLevel("MainMenu");
 			EngineHost.Frame();
@@ -33,6 +35,44 @@ namespace Scenes
 			new GameObject("LeftBorder") { tag = "CameraBorder" }.transform.position = new Vector3(left, 0, 0);
 			new GameObject("RightBorder") { tag = "CameraBorder" }.transform.position = new Vector3(right, 0, 0);
 			new GameObject("FingerGestures").AddComponent<FingerGestures>();
+		}
+
+		/// <summary>
+		/// The pause button in the camera's corner (Camera/OptionMenu/OptionButton) and its panel, which
+		/// rests above the view, with Resume, Quit and the music and sound buttons; the shade in front.
+		/// </summary>
+		public void PauseMenu()
+		{
+			GameObject holder = Art.Child(camera.gameObject, "OptionMenu", new Vector3(0, 0, 2));
+			GameObject button = Art.Child(holder, "OptionButton", new Vector3(450, 330, 0));
+			button.AddComponent<tk2dSprite>().SortingOrder = 3;
+			button.AddComponent<BoxCollider2D>().size = new Vector2(60, 60);
+			pauseButton = button.AddComponent<OptionMenu>();
+			shade = Art.Child(camera.gameObject, "PauseShade", new Vector3(0, 0, 5));
+			shade.AddComponent<tk2dSprite>().color = Color.clear;
+			optionsPanel = new GameObject("OptionsPanel");
+			optionsPanel.transform.position = new Vector3(camera.transform.position.x, 800, -8);
+			optionsPanel.AddComponent<BoxCollider2D>().size = new Vector2(600, 400);
+			optionsPanel.GetComponent<BoxCollider2D>().enabled = false;
+			resume = PanelButton("Resume", -150, 50, "ResumeBtn_Up");
+			quit = PanelButton("Quit", 150, 50, "QuitBtn_Up");
+			music = PanelButton("Music", -150, -80, "BgmBtn_On");
+			sound = PanelButton("Sound", 150, -80, "SndBtn_On");
+			pauseButton.optionsParent = optionsPanel;
+			pauseButton.closeButton = resume;
+			pauseButton.quitButton = quit;
+			pauseButton.bgmButton = music;
+			pauseButton.sfxButton = sound;
+			pauseButton.shader = shade;
+		}
+
+		GameObject PanelButton(string name, float x, float y, string sprite)
+		{
+			GameObject go = Art.Child(optionsPanel, name, new Vector3(x, y, -1));
+			go.AddComponent<tk2dSprite>().SetSprite(sprite);
+			go.AddComponent<BoxCollider2D>().size = new Vector2(100, 100);
+			go.AddComponent<OptionMenuCloser>().optionButtonObj = pauseButton.gameObject;
+			return go;
 		}
 
 		public void WalkArea(float y)

@@ -10,6 +10,10 @@ public class AudioCategory
 {
 	public string Name;
 	public float Volume = 1f;
+	/// <summary>A category belongs to its parent's too (CharacterSFX to AllSFX, say).</summary>
+	public AudioCategory parentCategory;
+
+	internal bool BelongsTo(string name) { return Name == name || (parentCategory != null && parentCategory.BelongsTo(name)); }
 }
 
 public class AudioItem
@@ -79,6 +83,14 @@ public class AudioController : SingletonMonoBehaviour<AudioController>
 		return c;
 	}
 
+	/// <summary>For the host: a category under its parent, as the audio toolkit's data would give it.</summary>
+	public static AudioCategory RegisterCategory(string name, string parent)
+	{
+		AudioCategory c = GetCategory(name);
+		c.parentCategory = parent == null ? null : GetCategory(parent);
+		return c;
+	}
+
 	/// <summary>For the host: an item's category and length, as the audio toolkit's data would give them.</summary>
 	public static AudioItem RegisterItem(string audioID, string category, float length, bool loops = false)
 	{
@@ -131,7 +143,7 @@ public class AudioController : SingletonMonoBehaviour<AudioController>
 
 	public static List<AudioObject> GetPlayingAudioObjectsInCategory(string categoryName, bool includePausedAudio)
 	{
-		return playing.Where(o => o.IsPlaying() && o.category.Name == categoryName && (includePausedAudio || !o.IsPaused())).ToList();
+		return playing.Where(o => o.IsPlaying() && o.category.BelongsTo(categoryName) && (includePausedAudio || !o.IsPaused())).ToList();
 	}
 
 	public static bool IsPlaying(string audioID) { return playing.Any(o => o.audioID == audioID && o.IsPlaying()); }

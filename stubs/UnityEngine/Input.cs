@@ -25,6 +25,7 @@ namespace UnityEngine
 	{
 		public float orthographicSize = 5f;
 		public bool orthographic = true;
+		public bool isOrthoGraphic { get { return orthographic; } }
 
 		/// <summary>The first enabled camera tagged MainCamera.</summary>
 		public static Camera main

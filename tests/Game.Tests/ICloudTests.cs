@@ -15,7 +15,7 @@ namespace Game.Tests
 
 		public ICloudTests()
 		{
-			Art.RegisterPrefabs();
+			Art.Register();
 			menu = MenuScene.Register();
 			CoreXT.IsDevice = true;
 		}

@@ -11,7 +11,7 @@ namespace Game.Tests
 
 		public OnlineServicesTests()
 		{
-			Art.RegisterPrefabs();
+			Art.Register();
 			menu = MenuScene.Register();
 		}
 

@@ -11,7 +11,7 @@ namespace Game.Tests
 
 		public RateAndShareTests()
 		{
-			Art.RegisterPrefabs();
+			Art.Register();
 			menu = MenuScene.Register();
 			EmptyScene("Scene4");
 		}

@@ -5,45 +5,26 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>
-	/// A two-character stage (Chicky and Cream) whose scene script is InteractionBase itself: the
-	/// loop every stage shares, without a stage's own story. The stage's intro is left out; control is
-	/// handed over as the scene scripts hand it, through RequestReinstate.
+	/// The loop every stage shares, on a stage with both characters whose scene script is
+	/// InteractionBase itself. The stage's intro is left out; control is handed over as the scene
+	/// scripts hand it, through RequestReinstate.
 	/// </summary>
 	public class StageTests : World
 	{
-		readonly StageScene stage = new StageScene();
-		GameObject chicky, cream, chickyButton, creamButton;
-		InteractionBase interaction;
+		readonly TeamStage stage;
+		GameObject chicky { get { return stage.chicky; } }
+		GameObject cream { get { return stage.cream; } }
+		GameObject chickyButton { get { return stage.chickyButton; } }
+		GameObject creamButton { get { return stage.creamButton; } }
+		InteractionBase interaction { get { return stage.interaction; } }
 
 		public StageTests()
 		{
 			StageScene.Boot();
-			EngineHost.RegisterScene("Scene4", () =>
-			{
-				stage.Camera(-100, 0);
-				chicky = StageScene.Character("Chicky", "Player", -100, -150, 75, new[] { "SS4_Story/8" }, "Idle/4//loop", "Walk/4//loop", "SitDown/3", "StandUp/3");
-				cream = StageScene.Character("Cream", "InactivePlayer", 100, -150, 100, new[] { "SS4_Story/8" }, "Idle/4//loop", "Walk/4//loop", "SitDown/3", "StandUp/3");
-				stage.WalkArea(-150);
-				var ui = new GameObject("UIButtons") { tag = "UI" };
-				ui.transform.SetParent(stage.camera.transform, false);
-				ui.transform.localPosition = new Vector3(0, 300, 1);
-				chickyButton = UIButton(ui, "Chicky", -450);
-				creamButton = UIButton(ui, "Cream", -350);
-				new GameObject("CharacterSwitcher").AddComponent<CharacterSwitcher>();
-				interaction = stage.Master<InteractionBase>();
-			});
+			stage = TeamStage.Register<InteractionBase>("Scene4");
 			EngineHost.LoadLevel("Scene4");
 			EngineHost.Frame();
 			interaction.RequestReinstate(true);
-		}
-
-		static GameObject UIButton(GameObject parent, string name, float x)
-		{
-			GameObject button = Art.Child(parent, name, new Vector3(x, 0, 0));
-			button.AddComponent<tk2dSprite>();
-			button.AddComponent<BoxCollider2D>().size = new Vector2(80, 80);
-			button.AddComponent<UITransmitter>();
-			return button;
 		}
 
 		float X(GameObject go) { return go.transform.position.x; }

@@ -31,6 +31,10 @@ namespace Game.Tests
 			return c;
 		}
 
-		protected static void EmptyScene(string levelName) { EngineHost.RegisterScene(levelName, () => { }); }
+		/// <summary>A level the test only goes to: its camera, and nothing else.</summary>
+		protected static void EmptyScene(string levelName)
+		{
+			EngineHost.RegisterScene(levelName, () => new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>());
+		}
 	}
 }
