@@ -10,8 +10,8 @@ using UnityEngine;
 /// - its floor (EnableButton/DisableButton): the player stands on its floor, and it is not used up;
 /// - the scene (ForceDisappear/ForceAppear): hidden while an action runs, shown again after it;
 /// - the range: the active character stands within leftRange to the left and rightRange to the right
-///   of it. A button hidden by ForceDisappear comes back by itself once the character has left its
-///   range and walks in again.
+///   of it (with manualUpdate, HitButtonManualUpdate's allowed target instead). A button hidden by
+///   ForceDisappear comes back by itself once the character has left its range and walks in again.
 /// </summary>
 public class HitButton : MonoBehaviour {
 
@@ -20,6 +20,7 @@ public class HitButton : MonoBehaviour {
 	public bool condition = true;
 	public float leftRange = Mathf.Infinity;
 	public float rightRange = Mathf.Infinity;
+	public bool manualUpdate;
 
 	private bool _floorEnabled;
 	private bool _forcedHidden;
@@ -58,7 +59,9 @@ public class HitButton : MonoBehaviour {
 	}
 
 	void Update() {
-		Refresh();
+		if (!manualUpdate) {
+			Refresh();
+		}
 	}
 
 	void OnMouseUp() {
@@ -70,7 +73,7 @@ public class HitButton : MonoBehaviour {
 	}
 
 	private bool InRange() {
-		GameObject player = GameObject.FindGameObjectWithTag("Player");
+		GameObject player = manualUpdate ? GetComponent<HitButtonManualUpdate>()._allowedTarget : GameObject.FindGameObjectWithTag("Player");
 		if (player == null) {
 			return true;
 		}
@@ -86,7 +89,7 @@ public class HitButton : MonoBehaviour {
 		return condition && _floorEnabled && !_forcedHidden && inRange;
 	}
 
-	private void Refresh() {
+	internal void Refresh() {
 		bool show = IsAllowed();
 		if (show == _shown) {
 			return;

@@ -105,7 +105,7 @@ public class Puzzle3 : MonoBehaviour
 
 		for (int j = 0; j < chosenShells.Length; ++j)
 		{
-			makeup[j] = null;
+			chosenShells[j] = null;
 		}
 
 		// Every shell in the tray becomes visible and clickable again.

@@ -110,7 +110,7 @@ public class S5Bluebird : MonoBehaviour
 							
 							LeanTween.scale(emoticonParent, Vector3.zero, 0.3f).setEase(LeanTweenType.easeOutQuad).setDelay(2f).onComplete = delegate() {
 								
-								scene.RequestReinstate();
+								scene.RequestReinstate(true);
 								
 								_bluebirdButtonBtm.GetComponent<HitButton>().SetCondition(true);
 								

@@ -217,7 +217,7 @@ public class UIHandler : MonoBehaviour {
 	}
 
 	//Custom 2
-	public void SetVisibleCreamOnly(bool setToShow, bool setIconToLeft)
+	public void SetVisibleCreamOnly(bool setToShow, bool setIconToLeft = false)
 	{
 		foreach (GameObject button in UI_Buttons)
 		{

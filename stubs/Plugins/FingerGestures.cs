@@ -3,6 +3,7 @@
 // watches the engine stand-in's pointer: a release near its press is a tap, a longer
 // one a swipe. Each gesture is sent as OnTap/OnSwipe to the active scripts that handle it, with
 // StartSelection and Selection the objects under the finger at the press and at the release.
+using System;
 using UnityEngine;
 
 public class Gesture
@@ -47,7 +48,7 @@ public class PinchGesture : ContinuousGesture
 
 public class FingerGestures : MonoBehaviour
 {
-	public enum SwipeDirection { Right, Left, Up, Down }
+	public enum SwipeDirection { Right, Left, Up, Down, UpRight, DownRight, UpLeft, DownLeft }
 
 	/// <summary>Screen pixels a finger may move and still tap.</summary>
 	public const float TapTolerance = 20f;
@@ -82,9 +83,11 @@ public class FingerGestures : MonoBehaviour
 		}
 		else
 		{
-			var swipe = new SwipeGesture();
-			if (Mathf.Abs(move.x) >= Mathf.Abs(move.y)) swipe.Direction = move.x > 0 ? SwipeDirection.Right : SwipeDirection.Left;
-			else swipe.Direction = move.y > 0 ? SwipeDirection.Up : SwipeDirection.Down;
+			// Eight directions, 45 degrees each, starting from Right and turning anticlockwise.
+			SwipeDirection[] around = { SwipeDirection.Right, SwipeDirection.UpRight, SwipeDirection.Up, SwipeDirection.UpLeft,
+				SwipeDirection.Left, SwipeDirection.DownLeft, SwipeDirection.Down, SwipeDirection.DownRight };
+			float angle = Mathf.Atan2(move.y, move.x) * Mathf.Rad2Deg;
+			var swipe = new SwipeGesture { Direction = around[((int)Math.Round(angle / 45f) + 8) % 8] };
 			gesture = swipe;
 			message = "OnSwipe";
 		}

@@ -8,7 +8,7 @@ using UnityEngine;
 
 public enum LeanTweenType
 {
-	linear, easeOutQuad, easeInQuad, easeInOutQuad, easeOutQuart, easeInOutQuart, easeOutBounce, easeOutExpo, easeOutElastic
+	linear, easeOutQuad, easeInQuad, easeInOutQuad, easeOutQuart, easeInOutQuart, easeOutBounce, easeOutExpo, easeOutElastic, easeOutSine
 }
 
 public class LTDescr
@@ -16,7 +16,7 @@ public class LTDescr
 	internal GameObject target;
 	internal bool hasTarget, started;
 	internal float time, passed, delay;
-	internal bool useEstimatedTime;
+	internal bool useEstimatedTime, orientToPath;
 	internal LeanTweenType ease = LeanTweenType.linear;
 	/// <summary>Takes the start value when the tween starts (after its delay), then applies eased values.</summary>
 	internal Func<Action<float>> begin;
@@ -28,6 +28,8 @@ public class LTDescr
 	public LTDescr setDelay(float delay) { this.delay = delay; return this; }
 	public LTDescr setOnComplete(Action onComplete) { this.onComplete = onComplete; return this; }
 	public LTDescr setUseEstimatedTime(bool useEstimatedTime) { this.useEstimatedTime = useEstimatedTime; return this; }
+	/// <summary>A spline tween turns its object (about z) to the way it moves.</summary>
+	public LTDescr setOrientToPath(bool doesOrient) { orientToPath = doesOrient; return this; }
 
 	/// <summary>Moves on by one frame; true when done.</summary>
 	internal bool Step()
@@ -59,6 +61,7 @@ public class LTDescr
 			case LeanTweenType.easeInOutQuad: return t < 0.5f ? 2f * t * t : 1f - 2f * (1f - t) * (1f - t);
 			case LeanTweenType.easeOutQuart: return 1f - (float)Math.Pow(1f - t, 4);
 			case LeanTweenType.easeInOutQuart: return t < 0.5f ? 8f * t * t * t * t : 1f - 8f * (float)Math.Pow(1f - t, 4);
+			case LeanTweenType.easeOutSine: return (float)Math.Sin(t * Math.PI / 2);
 			case LeanTweenType.easeOutExpo: return t >= 1f ? 1f : 1f - (float)Math.Pow(2, -10 * t);
 			case LeanTweenType.easeOutElastic:
 				return t <= 0f || t >= 1f ? t : (float)(Math.Pow(2, -10 * t) * Math.Sin((t * 10 - 0.75) * (2 * Math.PI / 3)) + 1);
@@ -166,6 +169,59 @@ public static class LeanTween
 		});
 	}
 
+	/// <summary>
+	/// Moves along a Catmull-Rom spline: the first and last points only shape it, and it passes
+	/// through the others, spending an equal share of the time between each two.
+	/// </summary>
+	static LTDescr Spline(GameObject gameObject, Vector3[] path, float time, bool local)
+	{
+		Transform t = gameObject.transform;
+		LTDescr d = null;
+		d = Add(gameObject, time, () =>
+		{
+			Vector3[] pts = (Vector3[])path.Clone();
+			return r =>
+			{
+				int segments = pts.Length - 3;
+				float u = Mathf.Clamp01(r) * segments;
+				int i = Math.Min((int)u, segments - 1);
+				float f = u - i;
+				Vector3 p0 = pts[i], p1 = pts[i + 1], p2 = pts[i + 2], p3 = pts[i + 3];
+				Vector3 at = 0.5f * ((2f * p1) + (p2 - p0) * f + (2f * p0 - 5f * p1 + 4f * p2 - p3) * (f * f) + (3f * p1 - p0 - 3f * p2 + p3) * (f * f * f));
+				Vector3 from = local ? t.localPosition : t.position;
+				if (d.orientToPath && (at - from).magnitude > 1e-4f)
+					t.localEulerAngles = new Vector3(0, 0, Mathf.Atan2(at.y - from.y, at.x - from.x) * Mathf.Rad2Deg);
+				if (local) t.localPosition = at; else t.position = at;
+			};
+		});
+		return d;
+	}
+
+	public static LTDescr moveSpline(GameObject gameObject, Vector3[] to, float time) { return Spline(gameObject, to, time, false); }
+	public static LTDescr moveSplineLocal(GameObject gameObject, Vector3[] to, float time) { return Spline(gameObject, to, time, true); }
+
+	/// <summary>Turns the object by the given degrees about an axis of its own.</summary>
+	public static LTDescr rotateAround(GameObject gameObject, Vector3 axis, float add, float time)
+	{
+		Transform t = gameObject.transform;
+		return Add(gameObject, time, () =>
+		{
+			Quaternion from = t.localRotation;
+			return r =>
+			{
+				float h = add * r * Mathf.Deg2Rad / 2f, s = Mathf.Sin(h);
+				Vector3 n = axis / axis.magnitude;
+				t.localRotation = from * new Quaternion(n.x * s, n.y * s, n.z * s, Mathf.Cos(h));
+			};
+		});
+	}
+
+	public static LTDescr rotateZ(GameObject gameObject, float to, float time)
+	{
+		Transform t = gameObject.transform;
+		return Add(gameObject, time, () => Lerp(t.localEulerAngles.z, to, v => t.localEulerAngles = new Vector3(t.localEulerAngles.x, t.localEulerAngles.y, v)));
+	}
+
 	public static LTDescr move(GameObject gameObject, Vector3 to, float time)
 	{
 		Transform t = gameObject.transform;
@@ -184,6 +240,13 @@ public static class LeanTween
 			Vector3 from = t.localScale;
 			return r => t.localScale = from + (to - from) * r;
 		});
+	}
+
+	public static LTDescr delayedCall(GameObject gameObject, float delayTime, Action callback)
+	{
+		LTDescr d = Add(gameObject, 0f, null).setDelay(delayTime);
+		d.onComplete = callback;
+		return d;
 	}
 
 	public static LTDescr delayedCall(float delayTime, Action callback)

@@ -23,6 +23,7 @@ public class tk2dBaseSprite : MonoBehaviour
 
 	public tk2dSpriteDefinition CurrentSprite { get { return current; } }
 	public void SetSprite(string spriteName) { current = new tk2dSpriteDefinition { name = spriteName }; }
+	public void SetSprite(tk2dSpriteCollectionData newCollection, string spriteName) { Collection = newCollection; SetSprite(spriteName); }
 }
 
 public class tk2dSprite : tk2dBaseSprite
@@ -42,8 +43,13 @@ public class tk2dSpriteCollectionData : MonoBehaviour
 
 public class tk2dCameraResolutionOverride
 {
+	public enum AutoScaleMode { None, FitWidth, FitHeight, FitVisible, StretchToFit, ClosestMultipleOfTwo, PixelPerfect, Fill }
+	public enum MatchByType { Resolution, AspectRatio, Wildcard }
+
 	public string name = "";
 	public int width, height;
+	public AutoScaleMode autoScaleMode;
+	public MatchByType matchBy;
 }
 
 public class tk2dCamera : MonoBehaviour
@@ -59,6 +65,7 @@ public class tk2dCamera : MonoBehaviour
 
 public class tk2dSpriteAnimationFrame
 {
+	public tk2dSpriteCollectionData spriteCollection;
 	public bool triggerEvent;
 	public int eventInt;
 }

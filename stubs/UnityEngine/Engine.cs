@@ -39,6 +39,7 @@ namespace UnityEngine
 			Engine.destroyQueue.Clear(); Engine.scenes.Clear(); Engine.resources.Clear(); Errors.Clear();
 			Engine.pendingLevel = null; Engine.building = Engine.templating = false;
 			OpenedUrls.Clear();
+			GUILayout.drawn.Clear();
 			PointerEvent = null;
 			Pointer.Reset();
 			SetScreen(1024, 768);
@@ -108,8 +109,18 @@ namespace UnityEngine
 			if (PluginUpdate != null) PluginUpdate();
 			Engine.MoveBodies();
 			Engine.ForEachStarted("LateUpdate");
+			GUILayout.drawn.Clear();
+			Engine.ForEachStarted("OnGUI");
 			Engine.EndOfFrame();
+			Input.keysDown.Clear();
+			Input.keysUp.Clear();
 		}
+
+		/// <summary>A key pressed or released during the next frame.</summary>
+		public static void PressKey(KeyCode key) { Input.keysDown.Add(key); }
+		public static void ReleaseKey(KeyCode key) { Input.keysUp.Add(key); }
+		/// <summary>The labels the game drew in the last frame.</summary>
+		public static IList<string> Labels { get { return GUILayout.drawn; } }
 		public static void RunFrames(int count, float step = DefaultStep) { for (int i = 0; i < count; i++) Frame(step); }
 		public static void RunSeconds(float seconds, float step = DefaultStep)
 		{
@@ -485,6 +496,13 @@ namespace UnityEngine
 		public static void DeleteKey(string key) { store.Remove(key); }
 		public static void DeleteAll() { store.Clear(); }
 		public static void Save() { }
+	}
+
+	/// <summary>Draws nothing: keeps the labels of the frame for the host to read.</summary>
+	public static class GUILayout
+	{
+		internal static readonly List<string> drawn = new List<string>();
+		public static void Label(string text) { drawn.Add(text); }
 	}
 
 	public static class Resources

@@ -37,6 +37,7 @@ namespace UnityEngine
 			}
 		}
 		public Rect pixelRect { get { return new Rect(0, 0, Screen.width, Screen.height); } }
+		public float aspect { get { return (float)Screen.width / Screen.height; } }
 		float UnitsPerPixel { get { return orthographicSize * 2f / Screen.height; } }
 
 		public Vector3 ScreenToWorldPoint(Vector3 p)
@@ -51,8 +52,14 @@ namespace UnityEngine
 		}
 	}
 
+	public enum KeyCode { RightArrow }
+
 	public static class Input
 	{
+		internal static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>(), keysUp = new HashSet<KeyCode>();
+		/// <summary>Keys pressed (or released) in this frame: the host sets them for the next frame.</summary>
+		public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
+		public static bool GetKeyUp(KeyCode key) { return keysUp.Contains(key); }
 		public static Vector3 mousePosition { get; internal set; }
 		internal static bool held, pressedThisFrame, releasedThisFrame;
 		public static bool GetMouseButton(int button) { return button == 0 && held; }
@@ -79,7 +86,27 @@ namespace UnityEngine
 		}
 	}
 
-	public class PolygonCollider2D : Collider2D { }
+	public class CircleCollider2D : Collider2D
+	{
+		public float radius = 0.5f;
+		public Vector2 center;
+		internal override bool Contains(Vector2 p) { return (p - center).magnitude <= radius; }
+	}
+
+	/// <summary>A polygon of local points; a point inside (even-odd rule) is hit.</summary>
+	public class PolygonCollider2D : Collider2D
+	{
+		public Vector2[] points = new Vector2[0];
+		internal override bool Contains(Vector2 p)
+		{
+			bool inside = false;
+			for (int i = 0, j = points.Length - 1; i < points.Length; j = i++)
+				if ((points[i].y > p.y) != (points[j].y > p.y) &&
+					p.x < (points[j].x - points[i].x) * (p.y - points[i].y) / (points[j].y - points[i].y) + points[i].x)
+					inside = !inside;
+			return inside;
+		}
+	}
 
 	public class Collision2D
 	{
