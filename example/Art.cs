@@ -6,7 +6,8 @@ namespace Scenes
 	/// <summary>
 	/// The art and audio data a scene carries, in its plainest form: animation clips written
 	/// "Name/frames", "Name/frames/eventFrame,eventFrame" or "Name/frames//loop", played at 10 frames
-	/// a second, prefabs and audio categories.
+	/// a second unless a fifth part gives the rate ("Name/300///100"), GAF movie clips, prefabs and
+	/// audio categories.
 	/// </summary>
 	public static class Art
 	{
@@ -19,7 +20,7 @@ namespace Scenes
 			var clip = new tk2dSpriteAnimationClip
 			{
 				name = part[0],
-				fps = Fps,
+				fps = part.Length > 4 ? float.Parse(part[4]) : Fps,
 				wrapMode = part.Length > 3 && part[3] == "loop" ? tk2dSpriteAnimationClip.WrapMode.Loop : tk2dSpriteAnimationClip.WrapMode.Once,
 				frames = Enumerable.Range(0, frames).Select(i => new tk2dSpriteAnimationFrame()).ToArray()
 			};
@@ -37,6 +38,25 @@ namespace Scenes
 			var animator = go.AddComponent<tk2dSpriteAnimator>();
 			animator.Library = library;
 			return animator;
+		}
+
+		/// <summary>More clips for an animator's library.</summary>
+		public static void AddClips(GameObject go, params string[] clips)
+		{
+			var library = go.GetComponent<tk2dSpriteAnimation>();
+			library.clips = library.clips.Concat(clips.Select(Clip)).ToArray();
+		}
+
+		/// <summary>A GAF movie clip holding the named sequences one after another, each of the given length.</summary>
+		public static GAFMovieClip Movie(GameObject go, float fps, GAFWrapMode wrap, int framesEach, params string[] sequences)
+		{
+			var clip = go.AddComponent<GAFMovieClip>();
+			clip.fps = fps;
+			clip.wrapMode = wrap;
+			for (int i = 0; i < sequences.Length; i++)
+				clip.sequences.Add(new GAFSequenceData(sequences[i], (uint)(i * framesEach + 1), (uint)((i + 1) * framesEach)));
+			clip.framesCount = (uint)(System.Math.Max(1, sequences.Length) * framesEach);
+			return clip;
 		}
 
 		public static GameObject Child(GameObject parent, string name, Vector3 localPosition)

@@ -3,13 +3,15 @@ using UnityEngine;
 /// <summary>
 /// Blocks every tap while a menu move or a cutscene runs. The block is one for the whole game: a
 /// fresh InputBlocker releases what another one blocked. It works without the tap handlers checking
-/// it: a collider in front of everything takes every press, so no button, walk area or UI element
-/// is hit while it stands.
+/// it: a collider just in front of the main camera's near side, in front of everything the camera
+/// shows, takes every press, so no button, walk area or UI element is hit while it stands. A puzzle
+/// lies at the scene camera's own depth and is seen through its own camera, so a scene blocked
+/// behind its puzzle leaves the puzzle free.
 /// </summary>
 public class InputBlocker {
 
-	// Far in front of every scene object and wide enough to cover any view of any scene.
-	private const float BLOCKER_Z = -1000f;
+	// Just past the camera's position, and wide enough to cover any view of any scene.
+	private const float BLOCKER_DEPTH = 0.01f;
 	private const float BLOCKER_SIZE = 100000f;
 
 	private static GameObject blocker;
@@ -18,9 +20,9 @@ public class InputBlocker {
 		// The blocker dies with its scene, so each scene starts free and makes its own when needed.
 		if (blocker == null) {
 			blocker = new GameObject("InputBlocker");
-			blocker.transform.position = new Vector3(0, 0, BLOCKER_Z);
 			blocker.AddComponent<BoxCollider2D>().size = new Vector2(BLOCKER_SIZE, BLOCKER_SIZE);
 		}
+		blocker.transform.position = new Vector3(0, 0, Camera.main.transform.position.z + BLOCKER_DEPTH);
 		blocker.SetActive(true);
 	}
 

@@ -76,7 +76,7 @@ public class GAFMovieClip : MonoBehaviour
 	/// <summary>Moves to the sequence's first frame; an unknown name is an error and nothing changes.</summary>
 	public void setSequence(string sequenceName, bool playImmediately)
 	{
-		GAFSequenceData next = sequences.FirstOrDefault(s => s.name == sequenceName);
+		GAFSequenceData next = sequenceName == "Default" ? new GAFSequenceData("Default", 1, framesCount) : sequences.FirstOrDefault(s => s.name == sequenceName);
 		if (next == null) { Debug.LogError("GAF: no sequence named '" + sequenceName + "'"); return; }
 		sequence = next;
 		frame = next.startFrame;
