@@ -109,6 +109,7 @@ namespace UnityEngine
 			if (PluginUpdate != null) PluginUpdate();
 			Engine.MoveBodies();
 			Engine.ForEachStarted("LateUpdate");
+			Engine.UpdateVisibility();
 			GUILayout.drawn.Clear();
 			Engine.ForEachStarted("OnGUI");
 			Engine.EndOfFrame();
@@ -246,6 +247,19 @@ namespace UnityEngine
 				if (!b.destroyed && b.enabled && b.gameObject.activeInHierarchy) Send(b, message);
 		}
 		#endregion
+
+		/// <summary>A renderer is seen while enabled with its position inside the main camera's view.</summary>
+		internal static void UpdateVisibility()
+		{
+			Camera cam = Camera.main;
+			foreach (Renderer r in objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Renderer>()).ToList())
+			{
+				bool seen = cam != null && r.enabled && cam.pixelRect.Contains(cam.WorldToScreenPoint(r.transform.position));
+				if (seen == r.isVisible || r.destroyed) continue;
+				r.isVisible = seen;
+				r.gameObject.SendMessage(seen ? "OnBecameVisible" : "OnBecameInvisible");
+			}
+		}
 
 		internal static void MoveBodies()
 		{

@@ -53,6 +53,8 @@ namespace UnityEngine
 	public class Renderer : Component
 	{
 		public bool enabled = true;
+		/// <summary>Whether the main camera sees it, as of the last frame.</summary>
+		public bool isVisible { get; internal set; }
 	}
 
 	public class MeshRenderer : Renderer { }
