@@ -53,6 +53,12 @@ public class Puzzle2 : MonoBehaviour
 	private bool _running;
 
 	#region RUNTIME FUNCTIONS
+	void Awake()
+	{
+		// Parked off screen, as the other puzzles park themselves, until Scene4 brings it to its camera.
+		main.transform.position = new Vector3(0f, 3000f, main.transform.position.z);
+	}
+
 	void Start()
 	{
 		scene = GameObject.FindGameObjectWithTag("StageMaster").GetComponent<InteractionBase>() as Scene4;

@@ -47,7 +47,7 @@ public class AndroidPopUpBase
 				int i = System.Array.IndexOf(open.buttons, NextAnswer);
 				if (i < 0) continue;
 				open.answered = true;
-				if (open.OnComplete != null) open.OnComplete(open.results[i]);
+				if (open.OnComplete != null) EngineHost.Call(() => open.OnComplete(open.results[i]));
 			}
 		};
 	}

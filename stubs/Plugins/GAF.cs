@@ -44,7 +44,7 @@ public class GAFMovieClip : MonoBehaviour
 	int triggerCount;
 	readonly Dictionary<string, KeyValuePair<uint, Action<GAFMovieClip>>> triggers = new Dictionary<string, KeyValuePair<uint, Action<GAFMovieClip>>>();
 
-	static GAFMovieClip() { EngineHost.PluginUpdate += () => { foreach (var c in FindObjectsOfType<GAFMovieClip>()) c.Advance(); }; }
+	static GAFMovieClip() { EngineHost.PluginUpdate += () => { foreach (var c in FindObjectsOfType<GAFMovieClip>()) EngineHost.Call(c.Advance); }; }
 
 	public GAFSequenceData currentSequence
 	{

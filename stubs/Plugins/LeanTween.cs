@@ -95,9 +95,11 @@ public static class LeanTween
 		{
 			if (!tweens.Contains(d)) continue;
 			if (d.hasTarget && d.target == null) { tweens.Remove(d); continue; }
-			if (!d.Step()) continue;
+			bool done = false;
+			EngineHost.Call(() => done = d.Step());
+			if (!done) continue;
 			tweens.Remove(d);
-			if (d.onComplete != null) d.onComplete();
+			if (d.onComplete != null) EngineHost.Call(d.onComplete);
 		}
 	}
 

@@ -103,7 +103,7 @@ public class tk2dSpriteAnimator : MonoBehaviour
 	int frame = -1;
 	bool playing, paused;
 
-	static tk2dSpriteAnimator() { EngineHost.PluginUpdate += () => { foreach (var a in FindObjectsOfType<tk2dSpriteAnimator>()) a.Advance(); }; }
+	static tk2dSpriteAnimator() { EngineHost.PluginUpdate += () => { foreach (var a in FindObjectsOfType<tk2dSpriteAnimator>()) EngineHost.Call(a.Advance); }; }
 
 	public tk2dSpriteAnimationClip CurrentClip { get { return clip; } }
 	public tk2dSpriteAnimationClip DefaultClip { get { return Library == null || defaultClipId >= Library.clips.Length ? null : Library.clips[defaultClipId]; } }

@@ -107,7 +107,7 @@ namespace U3DXT.iOS.GUI
 				{
 					open.Dequeue();
 					string button = Answers.Dequeue();
-					if (AlertDismissed != null) AlertDismissed(null, new AlertViewDismissedEventArgs(button));
+					if (AlertDismissed != null) EngineHost.Call(() => AlertDismissed(null, new AlertViewDismissedEventArgs(button)));
 				}
 			};
 		}

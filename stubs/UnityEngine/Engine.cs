@@ -140,6 +140,20 @@ namespace UnityEngine
 			return true;
 		}
 
+		/// <summary>
+		/// Runs a game callback for a plugin stand-in: an exception is logged and kept, and play goes on,
+		/// as the player does.
+		/// </summary>
+		public static void Call(Action callback)
+		{
+			try { callback(); }
+			catch (Exception e)
+			{
+				Errors.Add(e);
+				Debug.LogException(e);
+			}
+		}
+
 		internal static void RaiseLevelLoaded(string levelName) { if (LevelLoaded != null) LevelLoaded(levelName); }
 	}
 

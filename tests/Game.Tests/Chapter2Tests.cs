@@ -1,0 +1,162 @@
+using Scenes;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>Chapter 2: Scene4 and the ant tunnel puzzle.</summary>
+	public class Chapter2Tests : World
+	{
+		readonly Scene4Scene stage;
+		Puzzle2Scene Ants { get { return Scene4Scene.AntsPuzzle; } }
+
+		public Chapter2Tests()
+		{
+			StageScene.Boot();
+			stage = Scene4Scene.Register();
+			EngineHost.LoadLevel("Scene4");
+			EngineHost.Frame();
+		}
+
+		static void Tap(Component c, float seconds) { EngineHost.Tap(c.transform.position); EngineHost.RunSeconds(seconds); }
+
+		/// <summary>Opens the ants puzzle as Scene4 does once the sisters find the nest.</summary>
+		void OpenAntsPuzzle()
+		{
+			stage.stageMaster.SendMessage("StartAntsPuzzle");
+			EngineHost.RunSeconds(2.6f);
+			Assert.Equal("PuzzleCamera", Camera.main.name);
+		}
+
+		/// <summary>Turns each junction's arrow, tap by tap, to the junction given for it.</summary>
+		void PointArrows(params int[] toByJunction)
+		{
+			for (int n = 1; n <= 14; n++)
+			{
+				if (toByJunction[n] < 0) continue;
+				for (int taps = 0; Ants.arrows[n].GetPointingDirection() != toByJunction[n]; taps++)
+				{
+					Assert.True(taps < 3);
+					Tap(Ants.arrows[n], 0.05f);
+				}
+			}
+		}
+
+		static int[] Straight() { return new[] { -1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15 }; }
+		string Counter { get { return Ants.counter.GetComponent<tk2dTextMesh>().text; } }
+
+		[Fact]
+		public void ArrowsCycleThroughTheirTunnelsAndTheStraightPathCatchesAllFifteenAnts()
+		{
+			OpenAntsPuzzle();
+			P2ArrowBehavior first = Ants.arrows[1];
+			int before = first.GetPointingDirection();
+			int[] paths = Ants.puzzle.GetPaths(1);
+			Assert.Equal(new[] { 0, 2, 7 }, paths);
+			Tap(first, 0.05f);
+			Assert.Equal(paths[(System.Array.IndexOf(paths, before) + 1) % 3], first.GetPointingDirection());
+			Assert.Contains("P2_SwitchArrow", AudioController.Played);
+
+			PointArrows(Straight());
+			Assert.Equal("1 / 15", Counter);
+			Tap(Ants.solve.transform, 3.5f);
+			Assert.Equal("3 / 15", Counter);
+			EngineHost.RunSeconds(21f);
+			Assert.Equal("15 / 15", Counter);
+			Assert.Equal(1, PlayerPrefs.GetInt("ACH2_04"));
+			EngineHost.RunSeconds(4f);
+			Assert.Equal("Main Camera", Camera.main.name);
+			Assert.Null(GameObject.FindGameObjectWithTag("PuzzleContainer"));
+		}
+
+		[Fact]
+		public void AReusedTunnelCollapsesTooFewAntsAreNotEnoughAndTheButtonsWork()
+		{
+			OpenAntsPuzzle();
+			int[] back = Straight();
+			back[1] = 0;
+			PointArrows(back);
+			Tap(Ants.solve.transform, 3.5f);
+			Assert.True(Ants.rocks.isPlaying() || Ants.rocks.getCurrentFrameNumber() > 1);
+			Assert.Equal("Cream_Fail", Ants.cream.currentSequence.name);
+			EngineHost.RunSeconds(2f);
+			Assert.Equal("1 / 15", Counter);
+			Assert.Equal(Ants.play.arrow0.transform.localPosition, Ants.queen.transform.localPosition);
+
+			int[] shortcut = Straight();
+			shortcut[3] = 14;
+			PointArrows(shortcut);
+			Tap(Ants.solve.transform, 9f);
+			Assert.Equal("Cream_NotEnough", Ants.cream.currentSequence.name);
+			Assert.Equal(0, PlayerPrefs.GetInt("ACH2_04"));
+
+			Tap(Ants.quit.transform, 1f);
+			Assert.Equal("Main Camera", Camera.main.name);
+			Assert.Equal("FailPuzzle2", stage.cream.GetComponent<tk2dSpriteAnimator>().CurrentClip.name);
+
+			OpenAntsPuzzle();
+			Tap(Ants.skip.transform, 1f);
+			Assert.Equal(0, PlayerPrefs.GetInt("ACH2_04"));
+			EngineHost.RunSeconds(1f);
+			Assert.Equal("Main Camera", Camera.main.name);
+		}
+	
+		static float X(GameObject go) { return go.transform.position.x; }
+		bool Visible(int worm) { return stage.worms[worm - 1].renderer.enabled && stage.worms[worm - 1].GetComponent<WormIndividual>()._hasAppeared; }
+
+		/// <summary>Walks the active character to x, as a press on the walk area does, and waits for it to stop.</summary>
+		static void WalkTo(float x)
+		{
+			EngineHost.Press(new Vector2(x, -150));
+			EngineHost.Frame();
+			EngineHost.Release();
+			EngineHost.RunFrames(2);
+			GameObject player = GameObject.FindGameObjectWithTag("Player");
+			Assert.True(EngineHost.RunUntil(() => !player.GetComponent<Movement>().IsWalking(), 12f));
+			EngineHost.RunSeconds(0.2f);
+		}
+
+		/// <summary>The opening: Chicky out of the house, Cream squeezed out with four taps and the kick.</summary>
+		void FreeCream()
+		{
+			EngineHost.RunSeconds(7f);
+			Assert.True(StageScene.Shown(stage.house));
+			for (int i = 0; i < 3; i++) Tap(stage.house, 1f);
+			Assert.False(GameObject.Find("CreamSubstitute").renderer.enabled);
+			Assert.True(GameObject.Find("HouseCrack").renderer.enabled);
+			Tap(stage.house, 4f);
+			Assert.Equal("Player", stage.cream.tag);
+			Assert.True(stage.cream.renderer.enabled);
+			Assert.False(StageScene.Shown(stage.house));
+			Assert.True(Visible(2));
+			Tap(stage.chickyButton.transform, 1.2f);
+			Assert.Equal("Player", stage.chicky.tag);
+		}
+
+		[Fact]
+		public void TheWormsSurfaceInTurnAndFiveRoundsOfTheChaseEarnSneakyBait()
+		{
+			FreeCream();
+			WalkTo(0);
+			Assert.False(Visible(2));
+			Assert.True(Visible(3));
+			WalkTo(150);
+			EngineHost.RunSeconds(1.5f);
+			Assert.Equal("CatchWorm", stage.cream.GetComponent<tk2dSpriteAnimator>().CurrentClip.name);
+			Assert.True(Visible(1));
+			Assert.True(stage.rock.condition && stage.callChicks.condition);
+			for (int round = 1; round <= 5; round++)
+			{
+				Assert.Equal(0, PlayerPrefs.GetInt("ACH2_01"));
+				WalkTo(-200);
+				Assert.True(Visible(2));
+				if (round == 5) break;
+				WalkTo(0);
+				WalkTo(150);
+				Assert.True(Visible(1));
+			}
+			EngineHost.RunSeconds(0.5f);
+			Assert.Equal(1, PlayerPrefs.GetInt("ACH2_01"));
+		}
+	}
+}
