@@ -69,6 +69,8 @@ namespace Scenes
 			// A button here shows when the character comes near it.
 			foreach (HitButton b in new[] { house, rock, callChicks, eatWorm, fence, antsNow, ants, exit })
 				b.leftRange = b.rightRange = 150;
+			// Reached from where the fence cutscene leaves Chicky (x 235).
+			ants.leftRange = 200;
 
 			var animations = new GameObject("Animations") { tag = "TriggerAnimation" };
 			GameObject creamSub = Art.Child(animations, "CreamSubstitute", new Vector3(-320, -150, 0));
@@ -76,7 +78,7 @@ namespace Scenes
 			for (int i = 1; i <= 2; i++)
 			{
 				GameObject chick = Art.Child(animations, "TinyChickyW" + i, new Vector3(200 + 40 * i, -100, 0));
-				Art.Animated(chick, "ChickIdle/3", "S4_ChickCheckWorm1/6", "S4_ChickCheckWorm2/8");
+				Art.Animated(chick, "ChickIdle/3", "S4_ChickCheckWorm1/6", "S4_ChickCheckWorm2/60");
 				chick.AddComponent<PlayAnimationAtRandom>().clips = new[] { "ChickIdle" };
 			}
 			Art.Animated(Art.Child(animations, "Puddle", new Vector3(420, -160, 0)), "S4_FencePostDrops/6/3");

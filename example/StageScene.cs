@@ -91,7 +91,7 @@ namespace Scenes
 			Art.Animated(go, clips);
 			var movement = go.AddComponent<Movement>();
 			movement.speed = speed;
-			movement.walkSFX = new AudioClip(WalkSound);
+			movement.walkSFX = new AudioClip(name + WalkSound);
 			GameObject story = Art.Child(go, "StoryBubble", new Vector3(0, 80, -1));
 			story.transform.localScale = new Vector3(0.001f, 0.001f, 0.001f);
 			Art.Animated(Art.Child(story, "Story", Vector3.zero), storyClips);

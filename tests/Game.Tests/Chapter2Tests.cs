@@ -158,5 +158,79 @@ namespace Game.Tests
 			EngineHost.RunSeconds(0.5f);
 			Assert.Equal(1, PlayerPrefs.GetInt("ACH2_01"));
 		}
+	
+		void Switch(GameObject button)
+		{
+			Tap(button.transform, 1.2f);
+		}
+
+		[Fact]
+		public void Scene4PlayedThroughEndsWithBothSistersOverThePuddle()
+		{
+			FreeCream();
+			WalkTo(0);
+			WalkTo(150);
+			EngineHost.RunSeconds(1.5f);
+			Assert.True(Visible(1));
+
+			WalkTo(0);
+			Tap(stage.rock, 4f);
+			Assert.Equal(-48.2f, X(stage.chicky), 1);
+			Assert.True(stage.wormEvent._side1);
+			Assert.True(GameObject.Find("Rock").renderer.enabled);
+			WalkTo(-200);
+			Assert.True(Visible(2));
+
+			WalkTo(200);
+			Tap(stage.callChicks, 5.5f);
+			Assert.True(stage.wormEvent._side3);
+			WalkTo(0);
+			Assert.True(Visible(4));
+			Assert.True(stage.eatWorm.condition);
+
+			Switch(stage.creamButton);
+			Tap(stage.eatWorm, 8f);
+			Assert.Equal(0f, stage.worms[3].GetComponent<tk2dSprite>().color.a, 2);
+			Assert.False(stage.cream.GetComponent<Movement>()._specialTrigger);
+			Assert.True(stage.cream.GetComponent<LookAtActiveChar>().enabled);
+
+			Switch(stage.chickyButton);
+			WalkTo(330);
+			Tap(stage.fence, 2f);
+			Assert.Equal("E_Cream", stage.chicky.transform.Find("EmoticonBubble/Emoticon").GetComponent<tk2dSpriteAnimator>().CurrentClip.name);
+			Assert.False(stage.scene._pushFenceTrigger);
+
+			Switch(stage.creamButton);
+			WalkTo(300);
+			Tap(stage.fence, 4f);
+			Assert.True(stage.scene._pushFenceTrigger);
+			Assert.Equal(375f, X(stage.chicky), 1);
+			Assert.Equal(375f, X(stage.cream), 1);
+			for (int push = 0; push < 3; push++) Tap(stage.fence, 1.5f);
+			EngineHost.RunSeconds(5f);
+			Assert.False(stage.fencePost.renderer.enabled);
+			Assert.True(GameObject.Find("AntsNest").renderer.enabled);
+			Assert.True(stage.exit.condition && stage.ants.condition && !stage.fence.condition);
+			Assert.Equal(2, stage.cream.GetComponent<Movement>()._specialTriggerCode);
+
+			Assert.Equal("Player", stage.chicky.tag);
+			Tap(stage.ants, 8f);
+			Assert.Equal("PuzzleCamera", Camera.main.name);
+			PointArrows(Straight());
+			Tap(Ants.solve.transform, 30f);
+			Assert.Equal(1, PlayerPrefs.GetInt("ACH2_04"));
+			EngineHost.RunSeconds(6f);
+			Assert.Equal("Main Camera", Camera.main.name);
+			Assert.Equal("Player", stage.cream.tag);
+
+			Tap(stage.exit, 2f);
+			Assert.Contains("S4_CreamWalkOnWater", AudioController.Played);
+			Assert.Equal("Scene4", Application.loadedLevelName);
+			WalkTo(295);
+			Tap(stage.exit, 2f);
+			Assert.Equal(1, PlayerPrefs.GetInt("ACH2_02"));
+			Assert.Equal("Unlocked", PlayerPrefs.GetString("Chapter3"));
+			Assert.Equal("MainMenu", Application.loadedLevelName);
+		}
 	}
 }

@@ -41,13 +41,13 @@ namespace Game.Tests
 			EngineHost.Frame();
 			EngineHost.Release();
 			EngineHost.RunSeconds(0.5f);
-			Assert.True(AudioController.IsPlaying(StageScene.WalkSound));
+			Assert.True(AudioController.IsPlaying("Chicky" + StageScene.WalkSound));
 
 			Tap(stage.pauseButton.gameObject, 0.6f);
 			Assert.Equal(new[] { true }, pauses);
 			Assert.Equal(0.0001f, Time.timeScale);
 			Assert.False(AudioController.IsPlaying("S4_Birds"));
-			Assert.False(AudioController.IsPlaying(StageScene.WalkSound));
+			Assert.False(AudioController.IsPlaying("Chicky" + StageScene.WalkSound));
 			Assert.Equal(stage.camera.transform.position.y, stage.optionsPanel.transform.position.y);
 			Assert.Equal(0.5f, ShadeAlpha, 3);
 			float frozenAt = ChickyX;
@@ -58,7 +58,7 @@ namespace Game.Tests
 			Assert.Equal(new[] { true, false }, pauses);
 			Assert.Equal(1f, Time.timeScale);
 			Assert.True(AudioController.IsPlaying("S4_Birds"));
-			Assert.True(AudioController.IsPlaying(StageScene.WalkSound));
+			Assert.True(AudioController.IsPlaying("Chicky" + StageScene.WalkSound));
 			EngineHost.Tap(stage.pauseButton.transform.position);
 			Assert.Equal(2, pauses.Count);
 			EngineHost.RunSeconds(0.6f);
