@@ -5,7 +5,8 @@ namespace Scenes
 {
 	/// <summary>
 	/// The art and audio data a scene carries, in its plainest form: animation clips written
-	/// "Name/frames", "Name/frames/eventFrame,eventFrame" or "Name/frames//loop", played at 10 frames
+	/// "Name/frames", "Name/frames/eventFrame,eventFrame" (an event's number after a colon,
+	/// "Name/frames/2:1,4:2") or "Name/frames//loop", played at 10 frames
 	/// a second unless a fifth part gives the rate ("Name/300///100"), GAF movie clips, prefabs and
 	/// audio categories.
 	/// </summary>
@@ -25,7 +26,13 @@ namespace Scenes
 				frames = Enumerable.Range(0, frames).Select(i => new tk2dSpriteAnimationFrame()).ToArray()
 			};
 			if (part.Length > 2 && part[2] != "")
-				foreach (string e in part[2].Split(',')) clip.frames[int.Parse(e)].triggerEvent = true;
+				foreach (string e in part[2].Split(','))
+				{
+					string[] at = e.Split(':');
+					tk2dSpriteAnimationFrame frame = clip.frames[int.Parse(at[0])];
+					frame.triggerEvent = true;
+					if (at.Length > 1) frame.eventInt = int.Parse(at[1]);
+				}
 			return clip;
 		}
 

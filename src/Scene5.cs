@@ -1261,7 +1261,7 @@ public class Scene5 : InteractionBase {
 		if(_corgiChaseBall) {
 			
 			StopAllCoroutines();
-			CancelInvoke("PlayCorgiRandom()");
+			CancelInvoke("CorgiChecksCreamOut");
 		}
 		else {
 			
