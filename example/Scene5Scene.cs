@@ -66,7 +66,7 @@ namespace Scenes
 			float[] at = { 0, 246.5549f, 200, 270, 385.8015f, -250, -370, 531.5389f, -370, -330, 180, 171, 100, 58, 236.778f };
 			bool[] shown = { false, false, false, true, false, false, false, true, false, false, true, false, false, false, true };
 			for (int i = 1; i <= 14; i++)
-				buttons[i] = Button("1F_B" + i, "FirstFloorButton", at[i], i == 14 ? 168 : -60, shown[i]);
+				buttons[i] = Button("1F_B" + i, "FirstFloorButton", at[i], i == 14 ? 168 : i == 10 ? 20 : -60, shown[i]);
 
 			var animations = new GameObject("Animations") { tag = "TriggerAnimation" };
 			corgi = Art.Child(animations, "Corgi", new Vector3(0, -150, 0));
@@ -159,7 +159,7 @@ namespace Scenes
 			for (int b = 0; b < 3; b++)
 			{
 				batches[b] = new GameObject("RainBatch" + (b + 1));
-				for (int d = 0; d < 2; d++) Art.Animated(Art.Child(batches[b], "Drop" + d, new Vector3(100 * d, 300, 0)), "Drop/3");
+				for (int d = 0; d < 2; d++) Art.Animated(Art.Child(batches[b], "Drop" + d, new Vector3(100 * d, 300, 0)), "Drop/3//loop");
 			}
 			rain.rainBatch1 = rain1 = batches[0];
 			rain.rainBatch2 = batches[1];

@@ -111,6 +111,71 @@ namespace Game.Tests
 			Assert.Equal(1, PlayerPrefs.GetInt("ACH3_02"));
 		}
 
+		static void Press(float x, float seconds)
+		{
+			EngineHost.Press(new Vector2(x, -150));
+			EngineHost.Frame();
+			EngineHost.Release();
+			EngineHost.RunSeconds(seconds);
+		}
+
+		Transform Button(int n) { return stage.buttons[n].transform; }
+		static string Clip(GameObject go) { return go.GetComponent<tk2dSpriteAnimator>().CurrentClip.name; }
+
+		[Theory]
+		[InlineData(false, 1)]
+		[InlineData(true, 2)]
+		public void Scene5PlayedThroughEndsWithTheEagleOnEitherEnding(bool highPressure, int ending)
+		{
+			// The first ending already recorded: the second earns ACH3_03.
+			if (highPressure) PlayerPrefs.SetInt("Chapter3_Ending1", 1);
+			Prologue();
+			Press(0, 12f);
+			Assert.True(StageScene.Shown(stage.buttons[1]) && StageScene.Shown(stage.buttons[2]));
+
+			Tap(Button(1), 5f);
+			Assert.True(stage.scene._plugIsOnFloor);
+			Tap(Button(2), 5f);
+			Assert.True(stage.scene._hasTriggeredPlug);
+			Tap(Button(1), 5f);
+			Assert.True(GameObject.Find("RightBucket").renderer.enabled);
+			Tap(Button(4), 5f);
+			Assert.Equal(2, stage.chicky.GetComponent<Movement>().GetLibrary());
+			Press(0, 20f);
+			Assert.Equal(-138f, stage.chicky.transform.position.x, 0);
+			Assert.True(StageScene.Shown(stage.buttons[6]));
+
+			Press(-330, 8f);
+			Tap(Button(6), 8f);
+			Assert.True(StageScene.Shown(stage.buttons[8]));
+			Tap(Button(8), 3f);
+			Assert.True(StageScene.Shown(stage.buttons[9]));
+			Tap(Button(9), 3f);
+			Assert.True(StageScene.Shown(stage.buttons[9]));
+			Tap(Button(9), 40f);
+			Assert.Equal("StruggleInPail", Clip(stage.cream));
+
+			Tap(stage.bluebird.transform, 12f);
+			Assert.True(StageScene.Shown(stage.buttons[11]));
+			Tap(Button(11), 8f);
+			Assert.True(stage.scene._canNowPump);
+			Tap(Button(7), 8f);
+			Assert.Equal("PuzzleCamera", Camera.main.name);
+			Lay(highPressure ? Red : Green);
+			Assert.True(EngineHost.RunUntil(() => Pipes.solve.activeSelf, 30f));
+			EngineHost.RunSeconds(0.6f);
+			Tap(Pipes.solve.transform, 12f);
+			Assert.True(StageScene.Shown(stage.buttons[13]));
+			Assert.False(stage.corgi.activeSelf);
+			if (highPressure) Assert.True(stage.rain1.transform.GetChild(0).GetComponent<tk2dSpriteAnimator>().Playing);
+
+			Tap(Button(13), 25f);
+			Assert.Equal(1, PlayerPrefs.GetInt("Chapter3_Ending" + ending));
+			Assert.Equal("Unlocked", PlayerPrefs.GetString("Chapter4"));
+			Assert.Equal(highPressure ? 1 : 0, PlayerPrefs.GetInt("ACH3_03"));
+			Assert.Equal("MainMenu", Application.loadedLevelName);
+		}
+
 		static void Sing(string[] tone, params int[] notes)
 		{
 			foreach (int note in notes) Tap(GameObject.Find(tone[note]).transform, 0.5f);
