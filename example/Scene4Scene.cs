@@ -121,15 +121,6 @@ namespace Scenes
 			scene.fencePostCutscene = Art.Movie(fenceCutscene, 300, GAFWrapMode.Once, 240);
 			scene.antsNest = nest;
 		}
-
-		static GameObject UIButton(GameObject parent, string name, float x)
-		{
-			GameObject button = Art.Child(parent, name, new Vector3(x, 0, 0));
-			button.AddComponent<tk2dSprite>();
-			button.AddComponent<BoxCollider2D>().size = new Vector2(80, 80);
-			button.AddComponent<UITransmitter>();
-			return button;
-		}
 	}
 
 	/// <summary>

@@ -112,6 +112,16 @@ namespace Scenes
 			return button;
 		}
 
+		/// <summary>A character button of the UI (its name is the character's).</summary>
+		public static GameObject UIButton(GameObject parent, string name, float x)
+		{
+			GameObject button = Art.Child(parent, name, new Vector3(x, 0, 0));
+			button.AddComponent<tk2dSprite>();
+			button.AddComponent<BoxCollider2D>().size = new Vector2(80, 80);
+			button.AddComponent<UITransmitter>();
+			return button;
+		}
+
 		/// <summary>The StageMaster: the scene script first, as its Awake must run before MasterScript's.</summary>
 		public T Master<T>() where T : InteractionBase
 		{

@@ -1,8 +1,10 @@
-// Stand-in for FingerGestures (tap and swipe recognition). Not the plugin's code: written from the
-// game's calls. A scene holds it as a component, as it holds the plugin's prefab; while enabled it
-// watches the engine stand-in's pointer: a release near its press is a tap, a longer
-// one a swipe. Each gesture is sent as OnTap/OnSwipe to the active scripts that handle it, with
-// StartSelection and Selection the objects under the finger at the press and at the release.
+// Stand-in for FingerGestures (tap, swipe, drag and pinch recognition). Not the plugin's code:
+// written from the game's calls. A scene holds it as a component, as it holds the plugin's prefab;
+// while enabled it watches the engine stand-in's pointer: a release near its press is a tap, a longer
+// one a swipe, and a held finger that moves away from its press drags until it is lifted. Each
+// gesture is sent as OnTap/OnSwipe/OnDrag to the active scripts that handle it, with StartSelection
+// and Selection the objects under the finger at the press and at the release. The pointer has one
+// finger, so the host pinches with Pinch.
 using System;
 using UnityEngine;
 
@@ -54,6 +56,7 @@ public class FingerGestures : MonoBehaviour
 	public const float TapTolerance = 20f;
 	Vector3 pressedAt;
 	GameObject pressedOn;
+	bool pressed, dragging;
 
 	void OnEnable() { EngineHost.PointerEvent += OnPointer; }
 	void OnDisable() { EngineHost.PointerEvent -= OnPointer; }
@@ -67,11 +70,17 @@ public class FingerGestures : MonoBehaviour
 
 	void OnPointer(bool down, Vector3 screen)
 	{
+		pressed = down;
 		if (down)
 		{
 			pressedAt = screen;
 			pressedOn = Under(screen);
 			return;
+		}
+		if (dragging)
+		{
+			dragging = false;
+			Send("OnDrag", new DragGesture { Phase = ContinuousGesturePhase.Ended }, screen);
 		}
 		Vector2 move = screen - pressedAt;
 		Gesture gesture;
@@ -91,11 +100,33 @@ public class FingerGestures : MonoBehaviour
 			gesture = swipe;
 			message = "OnSwipe";
 		}
+		Send(message, gesture, screen);
+	}
+
+	void Update()
+	{
+		if (pressed && !dragging && (Input.mousePosition - pressedAt).magnitude > TapTolerance)
+		{
+			dragging = true;
+			Send("OnDrag", new DragGesture { Phase = ContinuousGesturePhase.Started }, Input.mousePosition);
+		}
+	}
+
+	void Send(string message, Gesture gesture, Vector3 screen)
+	{
 		gesture.StartSelection = pressedOn;
 		gesture.Selection = Under(screen);
 		gesture.StartPosition = pressedAt;
 		gesture.Position = screen;
 		foreach (GameObject g in FindObjectsOfType<GameObject>())
 			g.SendMessage(message, gesture);
+	}
+
+	/// <summary>Host: two fingers start a pinch, opening by delta (closing when negative).</summary>
+	public static void Pinch(float delta)
+	{
+		var pinch = new PinchGesture { Phase = ContinuousGesturePhase.Started, Gap = 100f, Delta = delta };
+		foreach (GameObject g in FindObjectsOfType<GameObject>())
+			g.SendMessage("OnPinch", pinch);
 	}
 }

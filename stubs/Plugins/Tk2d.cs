@@ -101,7 +101,7 @@ public class tk2dSpriteAnimator : MonoBehaviour
 	tk2dSpriteAnimationClip clip;
 	float clipTime;
 	int frame = -1;
-	bool playing, paused;
+	bool playing, paused, restarted;
 
 	static tk2dSpriteAnimator() { EngineHost.PluginUpdate += () => { foreach (var a in FindObjectsOfType<tk2dSpriteAnimator>()) EngineHost.Call(a.Advance); }; }
 
@@ -131,6 +131,7 @@ public class tk2dSpriteAnimator : MonoBehaviour
 		if (clip == null) { Debug.LogError("Unable to find clip named '" + name + "' in library"); return; }
 		playing = true;
 		paused = false;
+		restarted = true;
 		clipTime = startFrame;
 		frame = startFrame - 1;
 	}
@@ -148,7 +149,9 @@ public class tk2dSpriteAnimator : MonoBehaviour
 		tk2dSpriteAnimationClip running = clip;
 		if (frame >= 0) clipTime += Time.deltaTime * clip.fps;
 		int target = (int)clipTime;
-		while (frame < target && playing && clip == running)
+		restarted = false;
+		// A clip restarted by an event's handler goes on from the next frame of the player.
+		while (frame < target && playing && clip == running && !restarted)
 		{
 			frame++;
 			if (frame >= count && running.Loops && count > 0) { frame = 0; clipTime -= count; target -= count; }
