@@ -110,5 +110,93 @@ namespace Game.Tests
 			Tap(Ropes.solve.transform, 2f);
 			Assert.Equal("S7_HangingHayDrop", barn.scene.hangingHay.GetComponent<tk2dSpriteAnimator>().CurrentClip.name);
 		}
+
+		static void Press(float x, float seconds)
+		{
+			EngineHost.Press(new Vector2(x, -150));
+			EngineHost.Frame();
+			EngineHost.Release();
+			EngineHost.RunSeconds(seconds);
+		}
+
+		static string Clip(GameObject go) { return go.GetComponent<tk2dSpriteAnimator>().CurrentClip.name; }
+
+		[Fact]
+		public void Scene7PlayedThroughFreesChickyAndLeavesThroughTheManhole()
+		{
+			Scene7Scene barn = Barn();
+			System.Func<string, Transform> button = field => barn.Button(field).transform;
+			Press(160, 8f);
+			Assert.True(StageScene.Shown(barn.Button("_p2Left").GetComponent<HitButton>()));
+
+			Tap(button("_p2Left"), 10f);
+			Assert.Equal(-450f, barn.bench.transform.position.x, 1);
+			Tap(button("_p1Up"), 2f);
+			Tap(button("_p1Puzzle"), 3f);
+			Assert.Equal("PuzzleCamera", Camera.main.name);
+			Tap(Ropes.solution[0], 0.2f);
+			Tap(Ropes.solution[1], 0.2f);
+			Tap(Ropes.solve.transform, 5f);
+			Assert.True(barn.leftCowHead.renderer.enabled);
+			Tap(button("_p1Down"), 2f);
+			Tap(button("_button4"), 8f);
+			Assert.Equal(1, PlayerPrefs.GetInt("ACH4_03"));
+
+			Tap(button("_button2"), 3f);
+			for (int feed = 1; feed <= 4; feed++)
+			{
+				Tap(button("_plateButton4"), 14f);
+				Assert.Equal(3, barn.cream.GetComponent<Movement>().GetLibrary());
+				Tap(button("_button4"), 14f);
+				Assert.True(barn.scene._plateHasMilk);
+				Tap(button(feed < 4 ? "_plateButton4" : "_plateButton3"), 14f);
+				Tap(button("_button2"), 12f);
+				Assert.False(barn.scene._plateHasMilk);
+				Assert.Equal(feed < 3 ? 0 : 1, PlayerPrefs.GetInt("ACH4_02"));
+			}
+			Assert.Equal(495.4769f, barn.calf.transform.position.x, 1);
+			Assert.True(StageScene.Shown(barn.Button("_button7").GetComponent<HitButton>()));
+
+			Tap(button("_p1Right"), 16f);
+			Tap(button("_p2Right"), 16f);
+			Assert.Equal(530f, barn.bench.transform.position.x, 1);
+			Tap(button("_p3Up"), 3f);
+			Tap(button("_button7"), 3f);
+			Tap(button("_button8"), 4f);
+			Assert.True(barn.chicky.renderer.enabled);
+			Tap(button("_button5"), 6f);
+			Tap(button("_button6"), 12f);
+			Assert.Equal("Unlocked", PlayerPrefs.GetString("Chapter5"));
+			Assert.Equal("MainMenu", Application.loadedLevelName);
+		}
+
+		[Fact]
+		public void FliesBuzzOnlyOnScreenAndWhackingBothEarnsTheirAchievement()
+		{
+			AudioController.RegisterItem("S7_Fly1Buzz", "AllSFX", 5f);
+			AudioController.RegisterItem("S7_ChickyStruggleInRope", "AllSFX", 5f);
+			Scene7Scene barn = Barn();
+			EngineHost.RunSeconds(1f);
+			Assert.True(AudioController.IsPlaying("S7_Fly1Buzz"));
+			Assert.True(AudioController.IsPlaying("S7_ChickyStruggleInRope"));
+			Press(160, 8f);
+			Press(690, 12f);
+			Assert.False(AudioController.IsPlaying("S7_Fly1Buzz"));
+			EngineHost.RunSeconds(2f);
+			Assert.False(AudioController.IsPlaying("S7_Fly1Buzz"));
+
+			foreach (GameObject fly in new[] { barn.fly2, barn.fly1 })
+			{
+				if (fly == barn.fly1) Press(-100, 12f);
+				Assert.True(EngineHost.RunUntil(() => fly.GetComponent<BoxCollider2D>().enabled, 2f));
+				Tap(fly.transform, 1f);
+				Assert.True(fly.GetComponent<S7Flies>().IsDead());
+			}
+			Assert.Equal(1, PlayerPrefs.GetInt("ACH4_04"));
+			Press(-440, 6f);
+			Assert.False(AudioController.IsPlaying("S7_ChickyStruggleInRope"));
+			EngineHost.RunSeconds(2.5f);
+			Assert.False(AudioController.IsPlaying("S7_ChickyStruggleInRope"));
+		}
 	}
 }
