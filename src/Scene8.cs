@@ -2515,6 +2515,8 @@ public class Scene8 : InteractionBase
 
 	private void OnPause(bool isPaused)
 	{
+		// Only the ending's music is handled here, and there is none before the ending.
+		if (endingBGM == null) return;
 		if (isPaused)
 		{
 			// The elapsed time is the clip length minus the time left. For a 120 s clip with 30 s
@@ -2524,7 +2526,7 @@ public class Scene8 : InteractionBase
 		}
 		else
 		{
-			AudioController.PlayMusic("SE_EndingCutscene", settings.GetBGMMaxVolume(), 0f, pauseTime);
+			endingBGM = AudioController.PlayMusic("SE_EndingCutscene", settings.GetBGMMaxVolume(), 0f, pauseTime);
 			endingBGM.FadeIn(0.2f);
 		}
 	}

@@ -1,0 +1,102 @@
+using UnityEngine;
+
+namespace Scenes
+{
+	/// <summary>
+	/// Scene8, the farm road: the sisters come up through the manhole beside the farmer pumping the
+	/// truck's tyre; the truck with its latches and cage, the birdhouse, the bluebird, the toolbox and
+	/// the ending cutscene. The key puzzle (Puzzle6) is loaded beside it.
+	/// </summary>
+	public class Scene8Scene : StageScene
+	{
+		public GameObject chicky, cream;
+		public Scene8 scene;
+
+		public static Scene8Scene Register()
+		{
+			var s = new Scene8Scene();
+			EngineHost.RegisterScene("Scene8", s.Build);
+			return s;
+		}
+
+		static GameObject Thing(string name, float x, float y, params string[] clips)
+		{
+			var go = new GameObject(name);
+			go.transform.position = new Vector3(x, y, 0);
+			if (clips.Length > 0) Art.Animated(go, clips); else go.AddComponent<tk2dSprite>();
+			return go;
+		}
+
+		static GameObject Movie(string name, float x, params string[] sequences)
+		{
+			GameObject go = Thing(name, x, -100);
+			Art.Movie(go, 30, GAFWrapMode.Once, 30, sequences);
+			return go;
+		}
+
+		void Build()
+		{
+			Camera(300, 0, -120, 1665);
+			PauseMenu();
+			chicky = Character("Chicky", "Player", 150, -150, 100, new[] { "S8_CageUnlocked/6" }, "Idle/4//loop", "Walk/4//loop",
+				"SitDown/3", "StandUp/3", "EnterChapter5/6/2");
+			cream = Character("Cream", "InactivePlayer", 120, -150, 100, new string[0], "Idle/4//loop", "Walk/4//loop",
+				"SitDown/3", "StandUp/3", "EnterChapter5/6/2,4");
+			cream.AddComponent<LookAtActiveChar>();
+			WalkArea(-150);
+			GameObject ui = Art.Child(camera.gameObject, "UI", new Vector3(0, 300, 1));
+			ui.tag = "UI";
+			UIButton(ui, "Chicky", -450);
+			UIButton(ui, "Cream", -350);
+			new GameObject("CharacterSwitcher").AddComponent<CharacterSwitcher>();
+			Thing("GrayShader", 0, 0).tag = "ToBeChanged";
+			var buttons = new GameObject[13];
+			for (int i = 1; i <= 12; i++) buttons[i] = Button("1F_S8B" + i, "FirstFloorButton", 100 * i, -60, false).gameObject;
+
+			scene = Master<Scene8>();
+			stageMaster.AddComponent<PuzzleCameraChanger>();
+			for (int i = 1; i <= 12; i++) typeof(Scene8).GetField("_button" + i).SetValue(scene, buttons[i]);
+			foreach (string part in new[] { "disableWhenPuzzle1", "disableWhenPuzzle2", "disableWhenPuzzle3" })
+			{
+				GameObject go = Thing(part, 800, -100);
+				go.AddComponent<BoxCollider2D>();
+				typeof(Scene8).GetField(part).SetValue(scene, go);
+			}
+			scene.disableWhenPuzzle4 = Thing("DisableWhenPuzzle4", 800, -100);
+			scene.chickySub = Thing("ChickySub", 150, -150, "Idle/4");
+			scene.chickySub2 = Thing("ChickySub2", 150, -150, "Idle/4");
+			scene.chickySub3 = Thing("ChickySub3", 150, -150, "Idle/4");
+			scene.chickyStorySub = Movie("ChickyStorySub", 150).GetComponent<GAFMovieClip>();
+			scene.storySubMask = Thing("StorySubMask", 150, 0);
+			scene.truckInputBlocker = Thing("TruckInputBlocker", 900, -100);
+			scene.truckInputBlocker.AddComponent<BoxCollider2D>().enabled = false;
+			scene.truckHead = Thing("TruckHead", 1000, -80);
+			scene.truckFrontTyre = Thing("TruckFrontTyre", 1000, -150, "S8_TruckTyrePump/6/3");
+			scene.truckBackTyre = Thing("TruckBackTyre", 1300, -150);
+			scene.truckSide = Thing("TruckSide", 1150, -100);
+			scene.truckBackdoor = Thing("TruckBackdoor", 1400, -100, "S8_TruckDoorOpen/4");
+			scene.truckLatch = Thing("TruckLatch", 1400, -100);
+			scene.truckBackload = Thing("TruckBackload", 1300, -60);
+			scene.manhole = Thing("Manhole", 130, -170);
+			scene.manhole.renderer.enabled = false;
+			scene.bluebird = Thing("Bluebird", 600, 100, "S8_BirdIdle/4//loop");
+			scene.bluebirdSub = Thing("BluebirdSub", 600, 100, "S8_BirdIdle/4");
+			scene.birdhouse = Thing("Birdhouse", 500, 0);
+			scene.birdhouseGAF = Movie("BirdhouseGAF", 500);
+			scene.farmer = Movie("Farmer", 900, "PumpLoop", "PumpLoop_noKey");
+			scene.farmerSub = Movie("FarmerSub", 900);
+			scene.farmerReceiver = new GameObject("FarmerReceiver");
+			scene.farmerBehindTruckReceiver = new GameObject("FarmerBehindTruckReceiver");
+			scene.airLeak = Thing("AirLeak", 1000, -150);
+			scene.tube = Movie("Tube", 950, "PumpLoop");
+			scene.pumpSubR = Thing("PumpSubR", 950, -150);
+			scene.pumpSubL = Thing("PumpSubL", 950, -150);
+			scene.toolbox = Thing("Toolbox", 300, -150);
+			scene.toolboxIconParent = new GameObject("ToolboxIcons");
+			scene.toolIcon = Thing("ToolIcon", 0, 0);
+			scene.endingCutscene = Movie("EndingCutscene", 3000).GetComponent<GAFMovieClip>();
+			scene.cutsceneCollider = Thing("CutsceneCollider", 3000, 0).AddComponent<BoxCollider2D>();
+			scene.cutsceneCollider.enabled = false;
+		}
+	}
+}
