@@ -25,9 +25,8 @@ namespace Scenes
 
 		static GameObject Thing(string name, string tag, float x, float y, params string[] clips)
 		{
-			var go = new GameObject(name) { tag = tag };
-			go.transform.position = new Vector3(x, y, 0);
-			if (clips.Length > 0) Art.Animated(go, clips); else go.AddComponent<tk2dSprite>();
+			GameObject go = Thing(name, x, y, clips);
+			go.tag = tag;
 			return go;
 		}
 

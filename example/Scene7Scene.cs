@@ -23,14 +23,6 @@ namespace Scenes
 			return s;
 		}
 
-		static GameObject Thing(string name, float x, float y, params string[] clips)
-		{
-			var go = new GameObject(name);
-			go.transform.position = new Vector3(x, y, 0);
-			if (clips.Length > 0) Art.Animated(go, clips); else go.AddComponent<tk2dSprite>();
-			return go;
-		}
-
 		static GameObject Bubble(string name, float x, float y)
 		{
 			GameObject bubble = Thing(name, x, y);

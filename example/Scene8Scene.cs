@@ -19,14 +19,6 @@ namespace Scenes
 			return s;
 		}
 
-		static GameObject Thing(string name, float x, float y, params string[] clips)
-		{
-			var go = new GameObject(name);
-			go.transform.position = new Vector3(x, y, 0);
-			if (clips.Length > 0) Art.Animated(go, clips); else go.AddComponent<tk2dSprite>();
-			return go;
-		}
-
 		static GameObject Movie(string name, float x, params string[] sequences)
 		{
 			GameObject go = Thing(name, x, -100);

@@ -112,6 +112,15 @@ namespace Scenes
 			return button;
 		}
 
+		/// <summary>A scene object at x, y: an animated sprite with the clips given, else a plain sprite.</summary>
+		public static GameObject Thing(string name, float x, float y, params string[] clips)
+		{
+			var go = new GameObject(name);
+			go.transform.position = new Vector3(x, y, 0);
+			if (clips.Length > 0) Art.Animated(go, clips); else go.AddComponent<tk2dSprite>();
+			return go;
+		}
+
 		/// <summary>A character button of the UI (its name is the character's).</summary>
 		public static GameObject UIButton(GameObject parent, string name, float x)
 		{
