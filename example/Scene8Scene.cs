@@ -31,7 +31,7 @@ namespace Scenes
 			Camera(300, 0, -120, 1665);
 			PauseMenu();
 			chicky = Character("Chicky", "Player", 150, -150, 100, new[] { "S8_CageUnlocked/6" }, "Idle/4//loop", "Walk/4//loop",
-				"SitDown/3", "StandUp/3", "EnterChapter5/6/2");
+				"SitDown/3", "StandUp/3", "EnterChapter5/6/2", "TurnLeft/3", "UnderTruckUnplug/6/1:0,2:1,4:2", "UnderTruckUnplugSuccess/4");
 			cream = Character("Cream", "InactivePlayer", 120, -150, 100, new string[0], "Idle/4//loop", "Walk/4//loop",
 				"SitDown/3", "StandUp/3", "EnterChapter5/6/2,4");
 			cream.AddComponent<LookAtActiveChar>();
@@ -44,6 +44,7 @@ namespace Scenes
 			Thing("GrayShader", 0, 0).tag = "ToBeChanged";
 			var buttons = new GameObject[13];
 			for (int i = 1; i <= 12; i++) buttons[i] = Button("1F_S8B" + i, "FirstFloorButton", 100 * i, -60, false).gameObject;
+			buttons[2].transform.position = new Vector3(560, -100, 0);
 
 			scene = Master<Scene8>();
 			stageMaster.AddComponent<PuzzleCameraChanger>();
@@ -75,12 +76,14 @@ namespace Scenes
 			scene.bluebirdSub = Thing("BluebirdSub", 600, 100, "S8_BirdIdle/4");
 			scene.birdhouse = Thing("Birdhouse", 500, 0);
 			scene.birdhouseGAF = Movie("BirdhouseGAF", 500);
-			scene.farmer = Movie("Farmer", 900, "PumpLoop", "PumpLoop_noKey");
+			scene.farmer = Movie("Farmer", 620, "PumpLoop", "PumpLoop_noKey", "NoticeGasLeaking", "CheckTyre", "ThinkingLoop",
+				"PlugIn", "GetPumper");
 			scene.farmerSub = Movie("FarmerSub", 900);
-			scene.farmerReceiver = new GameObject("FarmerReceiver");
+			scene.farmerReceiver = Thing("FarmerReceiver", 620, -100);
+			scene.farmerReceiver.AddComponent<S8Pump>();
 			scene.farmerBehindTruckReceiver = new GameObject("FarmerBehindTruckReceiver");
-			scene.airLeak = Thing("AirLeak", 1000, -150);
-			scene.tube = Movie("Tube", 950, "PumpLoop");
+			scene.airLeak = Thing("AirLeak", 1000, -150, "S8_TyreAirLeak/4");
+			scene.tube = Movie("Tube", 580, "PumpLoop", "Unplug", "PickUp", "PlugIn", "GetPumper");
 			scene.pumpSubR = Thing("PumpSubR", 950, -150);
 			scene.pumpSubL = Thing("PumpSubL", 950, -150);
 			scene.toolbox = Thing("Toolbox", 300, -150);

@@ -40,5 +40,23 @@ namespace Game.Tests
 			Pause(false);
 			Assert.True(AudioController.IsPlaying("SE_EndingCutscene"));
 		}
+
+		int Heard(string sound) { return AudioController.Played.FindAll(s => s == sound).Count; }
+
+		[Fact]
+		public void EachUnplugOfThePumpTubeCountsAndTheEighthEarnsItsAchievement()
+		{
+			for (int unplug = 1; unplug <= 8; unplug++)
+			{
+				HitButton tube = stage.scene._button2.GetComponent<HitButton>();
+				Assert.True(EngineHost.RunUntil(() => StageScene.Shown(tube), 30f));
+				int pumpedBefore = Heard("S8_PumpAirDown");
+				EngineHost.RunSeconds(1f);
+				Assert.Equal(1, Heard("S8_PumpAirDown") - pumpedBefore);
+				EngineHost.Tap(tube.transform.position);
+				EngineHost.RunSeconds(8f);
+				Assert.Equal(unplug < 8 ? 0 : 1, PlayerPrefs.GetInt("ACH5_02"));
+			}
+		}
 	}
 }
