@@ -11,11 +11,13 @@ namespace Scenes
 	{
 		public GameObject chicky, cream;
 		public Scene8 scene;
+		public static Puzzle6Scene KeyPuzzle;
 
 		public static Scene8Scene Register()
 		{
 			var s = new Scene8Scene();
 			EngineHost.RegisterScene("Scene8", s.Build);
+			KeyPuzzle = Puzzle6Scene.Register();
 			return s;
 		}
 
@@ -77,7 +79,8 @@ namespace Scenes
 			scene.birdhouse = Thing("Birdhouse", 500, 0);
 			scene.birdhouseGAF = Movie("BirdhouseGAF", 500);
 			scene.farmer = Movie("Farmer", 620, "PumpLoop", "PumpLoop_noKey", "NoticeGasLeaking", "CheckTyre", "ThinkingLoop",
-				"PlugIn", "GetPumper");
+				"PlugIn", "GetPumper", "WalkToBehindTruck", "WalkToBehindTruck_noKey", "FeedCowLoop", "FeedCowLoop_noKey", "GetHay",
+				"GetHay_noKey", "NoticeGasLeaking2", "PreparePlugIn", "WalkToHeadTruck", "WalkToHeadTruck_noKey");
 			scene.farmerSub = Movie("FarmerSub", 900);
 			scene.farmerReceiver = Thing("FarmerReceiver", 620, -100);
 			scene.farmerReceiver.AddComponent<S8Pump>();
@@ -92,6 +95,80 @@ namespace Scenes
 			scene.endingCutscene = Movie("EndingCutscene", 3000).GetComponent<GAFMovieClip>();
 			scene.cutsceneCollider = Thing("CutsceneCollider", 3000, 0).AddComponent<BoxCollider2D>();
 			scene.cutsceneCollider.enabled = false;
+		}
+	}
+
+	/// <summary>
+	/// Puzzle6, the key: pushed along a slot between walls (their precise shapes while a finger is
+	/// down, looser ones otherwise) to the success point, flipped to fit; Cream's warnings come from
+	/// the farmer's side. Loaded beside Scene8.
+	/// </summary>
+	public class Puzzle6Scene : PuzzleScene
+	{
+		public Puzzle6 puzzle;
+		public GameObject key, successPoint, flip, reset, quit, skip, lowWall;
+
+		public static Puzzle6Scene Register()
+		{
+			var s = new Puzzle6Scene();
+			EngineHost.RegisterScene("Puzzle6", s.Build);
+			return s;
+		}
+
+		static void Walls(GameObject parent, float margin, bool enabled)
+		{
+			foreach (float y in new[] { 60f, -40f })
+			{
+				GameObject wall = Art.Child(parent, (y > 0 ? "Top" : "Bottom") + "Collider", new Vector3(0, y + (y > 0 ? margin : -margin), -1));
+				wall.AddComponent<BoxCollider2D>().size = new Vector2(600, 20);
+				wall.GetComponent<BoxCollider2D>().enabled = enabled;
+			}
+		}
+
+		void Build()
+		{
+			Root("Puzzle6", "PuzzleContainer");
+			GameObject script = Art.Child(root, "PuzzleScript", Vector3.zero);
+			script.tag = "PuzzleScript";
+			puzzle = script.AddComponent<Puzzle6>();
+			puzzle.main = root;
+			GameObject precise = Art.Child(root, "PreciseColliders", Vector3.zero);
+			Walls(precise, 0, false);
+			lowWall = precise.transform.Find("BottomCollider").gameObject;
+			GameObject friendly = Art.Child(root, "FriendlyColliders", Vector3.zero);
+			Walls(friendly, 5, true);
+			successPoint = Art.Child(root, "SuccessPoint", new Vector3(250, -2, -1));
+			successPoint.AddComponent<BoxCollider2D>().size = new Vector2(20, 60);
+			key = Art.Child(root, "Key", new Vector3(-106, -2, -1));
+			key.AddComponent<tk2dSprite>();
+			key.AddComponent<PolygonCollider2D>().points = new[] { new Vector2(-40, -5), new Vector2(40, -5), new Vector2(40, 35), new Vector2(-40, 35) };
+			key.AddComponent<Rigidbody2D>().mass = 0.0002f;
+			var behavior = key.AddComponent<P6KeyBehavior>();
+			behavior.cam = camera;
+			behavior.successPoint = successPoint;
+			GameObject grip = Art.Child(key, "Grip", Vector3.zero);
+			behavior.keyCollider = grip.AddComponent<BoxCollider2D>();
+			behavior.keyCollider.size = new Vector2(100, 40);
+			var handler = grip.AddComponent<P6KeyColliderHandler>();
+			handler.key = key;
+			handler.preciseColliders = precise;
+			handler.friendlyColliders = friendly;
+			var touch = script.AddComponent<P6TouchController>();
+			touch.key = key;
+			touch.preciseColliders = precise;
+			touch.friendlyColliders = friendly;
+			handler.touchCont = touch;
+			puzzle.key = key;
+			GameObject warning = Art.Child(root, "CreamWarning", new Vector3(-300, 200, 0));
+			Art.Movie(warning, 100, GAFWrapMode.Once, 214, "pumping", "finish pump", "walking", "must leave");
+			puzzle.creamWarning = warning;
+			puzzle.bubbleOutline = Art.Child(warning, "Outline", Vector3.zero);
+			puzzle.mask1 = Art.Child(warning, "Mask1", Vector3.zero);
+			puzzle.mask2 = Art.Child(warning, "Mask2", Vector3.zero);
+			flip = Button("Flip", 6, 150, -330);
+			reset = Button("Reset", 6, -300, -330);
+			quit = Button("Quit", 6, -150, -330);
+			skip = MaskedSkip(6, 0, -330);
 		}
 	}
 }

@@ -3,8 +3,9 @@
 // while enabled it watches the engine stand-in's pointer: a release near its press is a tap, a longer
 // one a swipe, and a held finger that moves away from its press drags until it is lifted. Each
 // gesture is sent as OnTap/OnSwipe/OnDrag to the active scripts that handle it, with StartSelection
-// and Selection the objects under the finger at the press and at the release. The pointer has one
-// finger, so the host pinches with Pinch.
+// and Selection the objects under the finger at the press and at the release; the finger itself is
+// sent as OnFingerDown/OnFingerUp, and each frame it is held as OnFingerMove or OnFingerStationary.
+// The pointer has one finger, so the host pinches with Pinch.
 using System;
 using UnityEngine;
 
@@ -57,6 +58,7 @@ public class FingerGestures : MonoBehaviour
 	Vector3 pressedAt;
 	GameObject pressedOn;
 	bool pressed, dragging;
+	Vector3 lastAt;
 
 	void OnEnable() { EngineHost.PointerEvent += OnPointer; }
 	void OnDisable() { EngineHost.PointerEvent -= OnPointer; }
@@ -73,10 +75,12 @@ public class FingerGestures : MonoBehaviour
 		pressed = down;
 		if (down)
 		{
-			pressedAt = screen;
+			pressedAt = lastAt = screen;
 			pressedOn = Under(screen);
+			Send("OnFingerDown", new FingerDownEvent(), screen);
 			return;
 		}
+		Send("OnFingerUp", new FingerUpEvent(), screen);
 		if (dragging)
 		{
 			dragging = false;
@@ -105,11 +109,18 @@ public class FingerGestures : MonoBehaviour
 
 	void Update()
 	{
-		if (pressed && !dragging && (Input.mousePosition - pressedAt).magnitude > TapTolerance)
+		if (!pressed) return;
+		Vector3 at = Input.mousePosition;
+		Vector2 move = at - lastAt;
+		lastAt = at;
+		Send(move == Vector2.zero ? "OnFingerStationary" : "OnFingerMove", new FingerMotionEvent(), at);
+		if (!dragging && (at - pressedAt).magnitude > TapTolerance)
 		{
 			dragging = true;
-			Send("OnDrag", new DragGesture { Phase = ContinuousGesturePhase.Started }, Input.mousePosition);
+			Send("OnDrag", new DragGesture { Phase = ContinuousGesturePhase.Started, DeltaMove = move }, at);
 		}
+		else if (dragging && move != Vector2.zero)
+			Send("OnDrag", new DragGesture { Phase = ContinuousGesturePhase.Updated, DeltaMove = move }, at);
 	}
 
 	void Send(string message, Gesture gesture, Vector3 screen)

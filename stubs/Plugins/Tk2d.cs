@@ -16,10 +16,22 @@ public class tk2dBaseSprite : MonoBehaviour
 {
 	public Color color = Color.white;
 	public bool FlipX;
-	public bool FlipY;
+	bool flipY;
 	public int SortingOrder;
 	public tk2dSpriteCollectionData Collection;
 	tk2dSpriteDefinition current = new tk2dSpriteDefinition { name = "" };
+
+	/// <summary>Flipping upside down turns the sprite's physics shape (a polygon collider beside it) over too.</summary>
+	public bool FlipY
+	{
+		get { return flipY; }
+		set
+		{
+			PolygonCollider2D shape = value == flipY ? null : GetComponent<PolygonCollider2D>();
+			if (shape != null) shape.points = shape.points.Select(p => new Vector2(p.x, -p.y)).ToArray();
+			flipY = value;
+		}
+	}
 
 	public tk2dSpriteDefinition CurrentSprite { get { return current; } }
 	public void SetSprite(string spriteName) { current = new tk2dSpriteDefinition { name = spriteName }; }

@@ -107,6 +107,7 @@ namespace UnityEngine
 			Engine.RunCoroutines();
 			Engine.RunInvokes();
 			if (PluginUpdate != null) PluginUpdate();
+			Engine.ForEachStarted("FixedUpdate");
 			Engine.MoveBodies();
 			Engine.ForEachStarted("LateUpdate");
 			Engine.UpdateVisibility();

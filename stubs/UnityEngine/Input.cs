@@ -12,6 +12,7 @@ namespace UnityEngine
 		public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
 		public bool Contains(Vector2 point) { return point.x >= x && point.x < x + width && point.y >= y && point.y < y + height; }
 		public bool Contains(Vector3 point) { return Contains((Vector2)point); }
+		public bool Overlaps(Rect other) { return other.x < x + width && x < other.x + other.width && other.y < y + height && y < other.y + other.height; }
 	}
 
 	public static class Screen
@@ -70,6 +71,15 @@ namespace UnityEngine
 	public class Collider2D : Behaviour
 	{
 		internal virtual bool Contains(Vector2 local) { return false; }
+		/// <summary>The local corners (or points) that bound the shape.</summary>
+		internal virtual Vector2[] Outline() { return new Vector2[0]; }
+		internal Rect Bounds()
+		{
+			Vector2[] world = Outline().Select(p => (Vector2)transform.TransformPoint(p)).ToArray();
+			if (world.Length == 0) return new Rect(transform.position.x, transform.position.y, 0, 0);
+			float xMin = world.Min(p => p.x), yMin = world.Min(p => p.y);
+			return new Rect(xMin, yMin, world.Max(p => p.x) - xMin, world.Max(p => p.y) - yMin);
+		}
 		public bool OverlapPoint(Vector2 point)
 		{
 			return enabled && gameObject.activeInHierarchy && Contains(transform.InverseTransformPoint(new Vector3(point.x, point.y, transform.position.z)));
@@ -84,6 +94,7 @@ namespace UnityEngine
 		{
 			return Mathf.Abs(p.x - center.x) <= size.x / 2f && Mathf.Abs(p.y - center.y) <= size.y / 2f;
 		}
+		internal override Vector2[] Outline() { return new[] { center - size / 2f, center + size / 2f }; }
 	}
 
 	public class CircleCollider2D : Collider2D
@@ -91,12 +102,14 @@ namespace UnityEngine
 		public float radius = 0.5f;
 		public Vector2 center;
 		internal override bool Contains(Vector2 p) { return (p - center).magnitude <= radius; }
+		internal override Vector2[] Outline() { return new[] { center - Vector2.one * radius, center + Vector2.one * radius }; }
 	}
 
 	/// <summary>A polygon of local points; a point inside (even-odd rule) is hit.</summary>
 	public class PolygonCollider2D : Collider2D
 	{
 		public Vector2[] points = new Vector2[0];
+		internal override Vector2[] Outline() { return points; }
 		internal override bool Contains(Vector2 p)
 		{
 			bool inside = false;
@@ -113,13 +126,43 @@ namespace UnityEngine
 		public GameObject gameObject { get; internal set; }
 	}
 
-	/// <summary>A 2D body: its velocity moves it each frame; a force changes the velocity by force / mass per second.</summary>
+	/// <summary>
+	/// A 2D body: its velocity moves it each frame; a force changes the velocity by force / mass per
+	/// second. It meets the colliders under its own root object (standing in for physics layers): a
+	/// move that brings it into one (their bounds overlapping) is taken back and stops the body, and
+	/// each collider newly touched is sent as OnCollisionEnter2D.
+	/// </summary>
 	public class Rigidbody2D : Component
 	{
 		public Vector2 velocity;
 		public float mass = 1f;
+		List<Collider2D> contacts = new List<Collider2D>();
 		public void AddForce(Vector2 force) { velocity = velocity + force * (Time.deltaTime / mass); }
-		internal void Move() { transform.position = transform.position + (Vector3)(velocity * Time.deltaTime); }
+		internal void Move()
+		{
+			Vector3 before = transform.position;
+			transform.position = before + (Vector3)(velocity * Time.deltaTime);
+			List<Collider2D> touching = Touching();
+			List<Collider2D> fresh = touching.Where(c => !contacts.Contains(c)).ToList();
+			if (fresh.Count > 0 && transform.position != before)
+			{
+				transform.position = before;
+				velocity = Vector2.zero;
+				touching = Touching();
+			}
+			contacts = touching;
+			foreach (Collider2D c in fresh)
+				if (!destroyed) gameObject.SendMessage("OnCollisionEnter2D", new Collision2D { gameObject = c.gameObject });
+		}
+
+		List<Collider2D> Touching()
+		{
+			List<Collider2D> own = gameObject.components.OfType<Collider2D>().Where(c => c.enabled).ToList();
+			return Engine.objects.Where(g => g.activeInHierarchy && g != gameObject && g.transform.root == transform.root
+					&& !g.transform.IsChildOf(transform) && !transform.IsChildOf(g.transform))
+				.SelectMany(g => g.components.OfType<Collider2D>()).Where(c => c.enabled)
+				.Where(c => own.Any(o => o.Bounds().Overlaps(c.Bounds()))).ToList();
+		}
 	}
 
 	public struct RaycastHit2D

@@ -13,7 +13,6 @@ namespace Game.Tests
 		{
 			StageScene.Boot();
 			stage = Scene8Scene.Register();
-			EngineHost.RegisterScene("Puzzle6", () => new GameObject("KeyPuzzle"));
 			AudioController.RegisterItem("SE_EndingCutscene", "Music", 120f);
 			EngineHost.LoadLevel("Scene8");
 			EngineHost.Frame();
@@ -57,6 +56,70 @@ namespace Game.Tests
 				EngineHost.RunSeconds(8f);
 				Assert.Equal(unplug < 8 ? 0 : 1, PlayerPrefs.GetInt("ACH5_02"));
 			}
+		}
+
+		Puzzle6Scene Key { get { return Scene8Scene.KeyPuzzle; } }
+
+		void OpenKeyPuzzle()
+		{
+			stage.stageMaster.SendMessage("StartUnlatchPuzzle");
+			EngineHost.RunSeconds(3f);
+			Assert.Equal("PuzzleCamera", Camera.main.name);
+		}
+
+		/// <summary>Presses the key and drags it right, a step a frame, then lets go.</summary>
+		void PushKey(int frames)
+		{
+			Vector2 from = Key.key.transform.position;
+			EngineHost.Press(from);
+			EngineHost.Frame();
+			for (int step = 1; step <= frames; step++)
+			{
+				EngineHost.MoveTo(from + new Vector2(10 * step, 0));
+				EngineHost.Frame();
+			}
+			EngineHost.Release();
+			EngineHost.RunFrames(2);
+		}
+
+		[Fact]
+		public void TheKeyIsPushedByDragsFlipsBackAgainstAWallAndResetsAndQuitFails()
+		{
+			OpenKeyPuzzle();
+			EngineHost.Tap(Key.flip.transform.position);
+			EngineHost.RunSeconds(0.5f);
+			Assert.False(Key.key.GetComponent<tk2dSprite>().FlipY);
+			Assert.Contains("S8P_CannotFlipKey", AudioController.Played);
+
+			float start = Key.key.transform.localPosition.x;
+			PushKey(10);
+			Assert.True(Key.key.transform.localPosition.x > start + 5);
+			EngineHost.Tap(Key.reset.transform.position);
+			EngineHost.Frame();
+			Assert.Equal(new Vector3(-106, -2, -1), Key.key.transform.localPosition);
+
+			EngineHost.Tap(Key.quit.transform.position);
+			EngineHost.RunSeconds(1f);
+			Assert.Equal("Main Camera", Camera.main.name);
+		}
+
+		[Fact]
+		public void PushingTheKeyIntoPlaceOnTheFirstTrySolvesItAndPlaysTheEnding()
+		{
+			OpenKeyPuzzle();
+			PushKey(60);
+			EngineHost.RunSeconds(2f);
+			Assert.Equal(1, PlayerPrefs.GetInt("ACH5_04"));
+			Assert.Equal(1, PlayerPrefs.GetInt("Chapter5_Ending1"));
+		}
+
+		[Fact]
+		public void CreamWarnsEveryFiveSecondsAndTheFifthWarningClosesThePuzzle()
+		{
+			OpenKeyPuzzle();
+			Assert.True(EngineHost.RunUntil(() => Camera.main.name == "Main Camera", 60f));
+			for (int warning = 1; warning <= 4; warning++) Assert.Contains("S8P_Warning" + warning, AudioController.Played);
+			Assert.Equal(0, PlayerPrefs.GetInt("Chapter5_Ending1"));
 		}
 	}
 }
