@@ -93,6 +93,7 @@ namespace Game.Tests
 			Tap(Ants.quit.transform, 1f);
 			Assert.Equal("Main Camera", Camera.main.name);
 			Assert.Equal("FailPuzzle2", stage.cream.GetComponent<tk2dSpriteAnimator>().CurrentClip.name);
+			EngineHost.RunSeconds(1f);
 
 			OpenAntsPuzzle();
 			Tap(Ants.skip.transform, 1f);

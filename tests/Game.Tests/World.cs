@@ -10,6 +10,14 @@ namespace Game.Tests
 	/// <summary>Each test starts from an empty world and no saved data.</summary>
 	public abstract class World : IDisposable
 	{
+		// The plugin stand-ins join the engine's frame when first used; starting them here keeps their
+		// order in a frame (animators, movie clips, tweens) the same whichever test runs first.
+		static World()
+		{
+			foreach (Type plugin in new[] { typeof(tk2dSpriteAnimator), typeof(GAFMovieClip), typeof(LeanTween) })
+				System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(plugin.TypeHandle);
+		}
+
 		protected World()
 		{
 			EngineHost.Reset();
