@@ -11,10 +11,12 @@ namespace Game.Tests
 	public abstract class World : IDisposable
 	{
 		// The plugin stand-ins join the engine's frame when first used; starting them here keeps their
-		// order in a frame (animators, movie clips, tweens) the same whichever test runs first.
+		// order in a frame (animators, movie clips, tweens, dialogs, alerts, downloads) the same whichever
+		// test runs first.
 		static World()
 		{
-			foreach (Type plugin in new[] { typeof(tk2dSpriteAnimator), typeof(GAFMovieClip), typeof(LeanTween) })
+			foreach (Type plugin in new[] { typeof(tk2dSpriteAnimator), typeof(GAFMovieClip), typeof(LeanTween),
+				typeof(AndroidPopUpBase), typeof(U3DXT.iOS.GUI.GUIXT), typeof(GooglePlayDownloader) })
 				System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(plugin.TypeHandle);
 		}
 
