@@ -9,7 +9,7 @@ namespace Scenes
 	/// </summary>
 	public class Scene4Scene : StageScene
 	{
-		public GameObject chicky, cream, chickyButton, creamButton, fencePost, happyRay;
+		public GameObject chicky, cream, fencePost, happyRay;
 		public GameObject[] worms = new GameObject[4];
 		public HitButton house, callChicks, rock, eatWorm, fence, antsNow, ants, exit;
 		public EventWorm wormEvent;
@@ -51,11 +51,7 @@ namespace Scenes
 			cream.renderer.enabled = false;
 			cream.AddComponent<LookAtActiveChar>().enabled = false;
 			WalkArea(-150);
-			GameObject ui = Art.Child(camera.gameObject, "UI", new Vector3(0, 300, 1));
-			ui.tag = "UI";
-			chickyButton = UIButton(ui, "Chicky", -450);
-			creamButton = UIButton(ui, "Cream", -350);
-			new GameObject("CharacterSwitcher").AddComponent<CharacterSwitcher>();
+			CharacterUI();
 
 			house = Button("1F_EM1", "FirstFloorButton", -330, -60, false);
 			rock = Button("1F_EM3", "FirstFloorButton", -60, -60, false);

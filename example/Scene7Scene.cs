@@ -55,11 +55,7 @@ namespace Scenes
 			chicky.AddComponent<BoxCollider2D>().enabled = false;
 			cream.AddComponent<LookAtActiveChar>().enabled = false;
 			WalkArea(-150);
-			GameObject ui = Art.Child(camera.gameObject, "UI", new Vector3(0, 300, 1));
-			ui.tag = "UI";
-			UIButton(ui, "Chicky", -450);
-			UIButton(ui, "Cream", -350);
-			new GameObject("CharacterSwitcher").AddComponent<CharacterSwitcher>();
+			CharacterUI();
 
 			var buttons = new GameObject[Buttons.Length];
 			for (int i = 0; i < Buttons.Length; i++)

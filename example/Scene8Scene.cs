@@ -38,11 +38,7 @@ namespace Scenes
 				"SitDown/3", "StandUp/3", "EnterChapter5/6/2,4");
 			cream.AddComponent<LookAtActiveChar>();
 			WalkArea(-150);
-			GameObject ui = Art.Child(camera.gameObject, "UI", new Vector3(0, 300, 1));
-			ui.tag = "UI";
-			UIButton(ui, "Chicky", -450);
-			UIButton(ui, "Cream", -350);
-			new GameObject("CharacterSwitcher").AddComponent<CharacterSwitcher>();
+			CharacterUI();
 			Thing("GrayShader", 0, 0).tag = "ToBeChanged";
 			var buttons = new GameObject[13];
 			for (int i = 1; i <= 12; i++) buttons[i] = Button("1F_S8B" + i, "FirstFloorButton", 100 * i, -60, false).gameObject;

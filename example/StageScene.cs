@@ -11,7 +11,7 @@ namespace Scenes
 	{
 		public const string WalkSound = "WalkSound";
 		public Camera camera;
-		public GameObject walkArea, stageMaster;
+		public GameObject walkArea, stageMaster, chickyButton, creamButton;
 		public OptionMenu pauseButton;
 		public GameObject optionsPanel, resume, quit, music, sound, shade;
 
@@ -119,6 +119,16 @@ namespace Scenes
 			go.transform.position = new Vector3(x, y, 0);
 			if (clips.Length > 0) Art.Animated(go, clips); else go.AddComponent<tk2dSprite>();
 			return go;
+		}
+
+		/// <summary>The UI under the camera with each character's button, and the switcher they work.</summary>
+		public void CharacterUI()
+		{
+			GameObject ui = Art.Child(camera.gameObject, "UI", new Vector3(0, 300, 1));
+			ui.tag = "UI";
+			chickyButton = UIButton(ui, "Chicky", -450);
+			creamButton = UIButton(ui, "Cream", -350);
+			new GameObject("CharacterSwitcher").AddComponent<CharacterSwitcher>();
 		}
 
 		/// <summary>A character button of the UI (its name is the character's).</summary>

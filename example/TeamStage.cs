@@ -9,7 +9,7 @@ namespace Scenes
 	/// </summary>
 	public class TeamStage : StageScene
 	{
-		public GameObject chicky, cream, chickyButton, creamButton;
+		public GameObject chicky, cream;
 		public InteractionBase interaction;
 
 		public static TeamStage Register<T>(string levelName) where T : InteractionBase
@@ -27,11 +27,7 @@ namespace Scenes
 			chicky = Character("Chicky", "Player", -100, -150, 75, story, clips);
 			cream = Character("Cream", "InactivePlayer", 100, -150, 100, story, clips);
 			WalkArea(-150);
-			GameObject ui = Art.Child(camera.gameObject, "UI", new Vector3(0, 300, 1));
-			ui.tag = "UI";
-			chickyButton = UIButton(ui, "Chicky", -450);
-			creamButton = UIButton(ui, "Cream", -350);
-			new GameObject("CharacterSwitcher").AddComponent<CharacterSwitcher>();
+			CharacterUI();
 			PauseMenu();
 			new GameObject("FrameCounter") { tag = "DeveloperMode" };
 			interaction = Master<T>();
