@@ -105,6 +105,16 @@ public static class LeanTween
 
 	internal static void Remove(LTDescr d) { tweens.Remove(d); }
 
+	/// <summary>A tween of a vector from where it stands when the tween begins to the given one.</summary>
+	static LTDescr Towards(GameObject target, Vector3 to, float time, Func<Vector3> get, Action<Vector3> set)
+	{
+		return Add(target, time, () =>
+		{
+			Vector3 from = get();
+			return r => set(from + (to - from) * r);
+		});
+	}
+
 	static LTDescr Add(GameObject target, float time, Func<Action<float>> begin)
 	{
 		if (tweens.Count == 0) lastRealtime = Time.realtimeSinceStartup;
@@ -153,22 +163,14 @@ public static class LeanTween
 	public static LTDescr moveLocal(GameObject gameObject, Vector3 to, float time)
 	{
 		Transform t = gameObject.transform;
-		return Add(gameObject, time, () =>
-		{
-			Vector3 from = t.localPosition;
-			return r => t.localPosition = from + (to - from) * r;
-		});
+		return Towards(gameObject, to, time, () => t.localPosition, v => t.localPosition = v);
 	}
 
 	/// <summary>Turns the local Euler angles towards the given ones.</summary>
 	public static LTDescr rotateLocal(GameObject gameObject, Vector3 to, float time)
 	{
 		Transform t = gameObject.transform;
-		return Add(gameObject, time, () =>
-		{
-			Vector3 from = t.localEulerAngles;
-			return r => t.localEulerAngles = from + (to - from) * r;
-		});
+		return Towards(gameObject, to, time, () => t.localEulerAngles, v => t.localEulerAngles = v);
 	}
 
 	/// <summary>
@@ -227,21 +229,13 @@ public static class LeanTween
 	public static LTDescr move(GameObject gameObject, Vector3 to, float time)
 	{
 		Transform t = gameObject.transform;
-		return Add(gameObject, time, () =>
-		{
-			Vector3 from = t.position;
-			return r => t.position = from + (to - from) * r;
-		});
+		return Towards(gameObject, to, time, () => t.position, v => t.position = v);
 	}
 
 	public static LTDescr scale(GameObject gameObject, Vector3 to, float time)
 	{
 		Transform t = gameObject.transform;
-		return Add(gameObject, time, () =>
-		{
-			Vector3 from = t.localScale;
-			return r => t.localScale = from + (to - from) * r;
-		});
+		return Towards(gameObject, to, time, () => t.localScale, v => t.localScale = v);
 	}
 
 	public static LTDescr delayedCall(GameObject gameObject, float delayTime, Action callback)
