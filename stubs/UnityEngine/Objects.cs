@@ -315,7 +315,8 @@ namespace UnityEngine
 		{
 			Vector3 inParent = parentTransform == null ? p : parentTransform.InverseTransformPoint(p);
 			Vector3 v = Quaternion.Inverse(localRotation) * (inParent - localPosition);
-			return new Vector3(v.x / localScale.x, v.y / localScale.y, v.z / localScale.z);
+			// A depth scaled to nothing (a 2D object tweened by a Vector2 has z 0) maps to 0, not NaN.
+			return new Vector3(v.x / localScale.x, v.y / localScale.y, localScale.z == 0f ? 0f : v.z / localScale.z);
 		}
 
 		public Vector3 position

@@ -83,7 +83,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheKeyIsPushedByDragsFlipsBackAgainstAWallAndResetsAndQuitFails()
+		public void TheKeyIsPushedByDragsFlipsBackAgainstAWallAndResetsQuitFailsAndSkipSucceeds()
 		{
 			OpenKeyPuzzle();
 			EngineHost.Tap(Key.flip.transform.position);
@@ -101,16 +101,131 @@ namespace Game.Tests
 			EngineHost.Tap(Key.quit.transform.position);
 			EngineHost.RunSeconds(1f);
 			Assert.Equal("Main Camera", Camera.main.name);
+			Assert.Equal(0, PlayerPrefs.GetInt("Chapter5_Ending1"));
+
+			// Skipped after a failure: the puzzle's ending, without the first-try achievement.
+			OpenKeyPuzzle();
+			EngineHost.Tap(Key.skip.transform.position);
+			EngineHost.RunSeconds(1f);
+			Assert.Equal(1, PlayerPrefs.GetInt("Chapter5_Ending1"));
+			Assert.Equal(0, PlayerPrefs.GetInt("ACH5_04"));
+		}
+
+		GameObject Button(int i) { return (GameObject)typeof(Scene8).GetField("_button" + i).GetValue(stage.scene); }
+
+		/// <summary>Taps a scene button once it has grown in.</summary>
+		void Use(int i)
+		{
+			HitButton button = Button(i).GetComponent<HitButton>();
+			Assert.True(EngineHost.RunUntil(() => StageScene.Shown(button), 30f), "button " + i);
+			EngineHost.RunSeconds(0.3f);
+			EngineHost.Tap(button.transform.position);
+		}
+
+		/// <summary>Opens the toolbox, picks the tool and closes it with OK.</summary>
+		void PickTool(string tool)
+		{
+			Use(7);
+			Collider2D picked = stage.scene.toolbox.transform.Find(tool).GetComponent<Collider2D>();
+			Assert.True(EngineHost.RunUntil(() => picked.enabled, 2f));
+			EngineHost.Tap(picked.transform.position);
+			EngineHost.Tap(stage.scene.toolbox.transform.Find("OK").position);
+			EngineHost.RunSeconds(0.6f);
+		}
+
+		static void Switch(GameObject button)
+		{
+			EngineHost.Tap(button.transform.position);
+			EngineHost.RunSeconds(1.2f);
+		}
+
+		static void WalkTo(float x)
+		{
+			EngineHost.Tap(new Vector2(x, -150));
+			EngineHost.RunFrames(2);
+			Assert.True(EngineHost.RunUntil(() => !GameObject.FindGameObjectWithTag("Player").GetComponent<Movement>().IsWalking(), 15f));
+		}
+
+		/// <summary>Both walk to the truck and Chicky climbs on Cream.</summary>
+		void ClimbOnCream()
+		{
+			Use(4);
+			Assert.True(EngineHost.RunUntil(() => StageScene.Shown(Button(5).GetComponent<HitButton>()), 30f));
+			Assert.Equal(735f, stage.cream.transform.position.x, 0);
+		}
+
+		/// <summary>Chicky, on Cream, works the latch with the tool.</summary>
+		string UseTool(string tool)
+		{
+			PickTool(tool);
+			Use(3);
+			EngineHost.RunSeconds(1f);
+			return stage.scene.chickyStorySub.currentSequence.name;
 		}
 
 		[Fact]
-		public void PushingTheKeyIntoPlaceOnTheFirstTrySolvesItAndPlaysTheEnding()
+		public void ByThePuzzleTheLatchesOpenWithTheRightToolsAndTheKeyPushedHomeEndsTheChapter()
 		{
-			OpenKeyPuzzle();
+			ClimbOnCream();
+			Assert.Equal("Fail_Hammer1", UseTool("Hammer"));
+			Assert.Contains("S8_IncorrectTool", AudioController.Played);
+			Assert.Equal("Unlock2", UseTool("Top"));
+			Assert.Equal("Fail_Wrench2", UseTool("Wrench"));
+			Assert.False(StageScene.Shown(Button(6).GetComponent<HitButton>()));
+			Assert.Equal("Unlock1_2", UseTool("Btm"));
+			Use(6);
+			Use(8);
+			EngineHost.RunSeconds(3f);
+			Assert.Equal("PuzzleCamera", Camera.main.name);
 			PushKey(60);
 			EngineHost.RunSeconds(2f);
 			Assert.Equal(1, PlayerPrefs.GetInt("ACH5_04"));
 			Assert.Equal(1, PlayerPrefs.GetInt("Chapter5_Ending1"));
+
+			Assert.True(EngineHost.RunUntil(() => stage.scene.cutsceneCollider.enabled, 30f));
+			Assert.Equal(1, PlayerPrefs.GetInt("ACH0_03"));
+			EngineHost.Tap(stage.scene.cutsceneCollider.transform.position);
+			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "MainMenu", 10f));
+		}
+
+		[Fact]
+		public void ByTheKeyCreamStealsItWhileTheFarmerFeedsTheCowAndChickyUnlocksTheCage()
+		{
+			PlayerPrefs.SetInt("Chapter5_Ending1", 1);
+			ClimbOnCream();
+			UseTool("Top");
+			UseTool("Btm");
+			Use(6);
+			Use(8);
+			EngineHost.RunSeconds(3f);
+			EngineHost.Tap(Key.quit.transform.position);
+
+			// The farmer walks behind the truck to feed the cow; Cream sends the bluebird for his key.
+			Assert.True(EngineHost.RunUntil(() => StageScene.Shown(Button(11).GetComponent<HitButton>()), 30f));
+			Switch(stage.creamButton);
+			Assert.Equal("Player", stage.cream.tag);
+			Use(11);
+			Assert.True(EngineHost.RunUntil(() => !stage.scene._farmerHasKey, 30f));
+			Assert.Equal("FeedCowLoop_noKey", stage.scene.farmerSub.GetComponent<GAFMovieClip>().currentSequence.name);
+			Assert.Contains("S8_StealKey", AudioController.Played);
+			// Chicky, under the truck, unplugs the tube: the farmer walks back and Chicky may go.
+			Switch(stage.chickyButton);
+			Use(2);
+			EngineHost.RunSeconds(8f);
+			PickTool("Bar");
+			WalkTo(stage.cream.transform.position.x + 10);
+			Use(1);
+			Use(9);
+			Assert.True(EngineHost.RunUntil(() => stage.scene._chickyHasKey, 30f));
+			Assert.True(EngineHost.RunUntil(() => stage.chicky.renderer.enabled, 30f));
+			Assert.Equal("ToolIcon_Key", stage.scene.toolIcon.GetComponent<tk2dSprite>().CurrentSprite.name);
+
+			WalkTo(stage.cream.transform.position.x + 10);
+			Use(4);
+			Use(6);
+			Use(12);
+			Assert.Equal(1, PlayerPrefs.GetInt("Chapter5_Ending2"));
+			Assert.Equal(1, PlayerPrefs.GetInt("ACH5_03"));
 		}
 
 		[Fact]
