@@ -1,9 +1,9 @@
 // Stand-in for the GAF converter runtime (Flash animations). Not the plugin's code: written from the
 // game's calls. A movie clip holds sequences (name, first and last frame; art data the host supplies
-// with the scene) and plays them at its fps in the engine stand-in's plugin step: frame triggers fire
-// as the playhead reaches their frame, a sequence ending plays again (Loop) or stops (Once), and the
-// start, stop and sequence-change events are raised. The game names the namespaces GAF and GAF.Core
-// in using directives.
+// with the scene) and plays them at its fps in the engine stand-in's plugin step: a frame asked for
+// is kept within the current sequence, frame triggers fire as the playhead reaches their frame, a
+// sequence ending plays again (Loop) or stops (Once), and the start, stop and sequence-change events
+// are raised. The game names the namespaces GAF and GAF.Core in using directives.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -70,8 +70,10 @@ public class GAFMovieClip : MonoBehaviour
 		if (on_stop_play != null) on_stop_play(this);
 	}
 
-	public void gotoAndPlay(uint frameNumber) { frame = frameNumber; time = 0f; play(); }
-	public void gotoAndStop(uint frameNumber) { frame = frameNumber; stop(); }
+	/// <summary>Frame numbers are kept within the current sequence: 0 is its first frame.</summary>
+	public void gotoAndPlay(uint frameNumber) { frame = Within(frameNumber); time = 0f; play(); }
+	public void gotoAndStop(uint frameNumber) { frame = Within(frameNumber); stop(); }
+	uint Within(uint frameNumber) { return Math.Min(Math.Max(frameNumber, currentSequence.startFrame), currentSequence.endFrame); }
 
 	/// <summary>Moves to the sequence's first frame; an unknown name is an error and nothing changes.</summary>
 	public void setSequence(string sequenceName, bool playImmediately)
