@@ -139,6 +139,7 @@ namespace Game.Tests
 			EngineHost.RunSeconds(1.2f);
 		}
 
+		/// <summary>Walks the player to x by a tap on the walk area and waits for it to stop.</summary>
 		static void WalkTo(float x)
 		{
 			EngineHost.Tap(new Vector2(x, -150));
@@ -212,6 +213,7 @@ namespace Game.Tests
 			Switch(stage.chickyButton);
 			Use(2);
 			EngineHost.RunSeconds(8f);
+			// With the rod, together at the birdhouse, Chicky fights the bluebird; Cream shakes it and he gets the key.
 			PickTool("Bar");
 			WalkTo(stage.cream.transform.position.x + 10);
 			Use(1);
