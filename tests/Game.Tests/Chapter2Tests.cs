@@ -105,17 +105,6 @@ namespace Game.Tests
 		static float X(GameObject go) { return go.transform.position.x; }
 		bool Visible(int worm) { return stage.worms[worm - 1].renderer.enabled && stage.worms[worm - 1].GetComponent<WormIndividual>()._hasAppeared; }
 
-		/// <summary>Walks the active character to x, as a press on the walk area does, and waits for it to stop.</summary>
-		static void WalkTo(float x)
-		{
-			EngineHost.Press(new Vector2(x, -150));
-			EngineHost.Frame();
-			EngineHost.Release();
-			EngineHost.RunFrames(2);
-			GameObject player = GameObject.FindGameObjectWithTag("Player");
-			Assert.True(EngineHost.RunUntil(() => !player.GetComponent<Movement>().IsWalking(), 12f));
-			EngineHost.RunSeconds(0.2f);
-		}
 
 		/// <summary>The opening: Chicky out of the house, Cream squeezed out with four taps and the kick.</summary>
 		void FreeCream()

@@ -47,12 +47,11 @@ namespace Game.Tests
 		{
 			for (int unplug = 1; unplug <= 8; unplug++)
 			{
-				HitButton tube = stage.scene._button2.GetComponent<HitButton>();
-				Assert.True(EngineHost.RunUntil(() => StageScene.Shown(tube), 30f));
+				Assert.True(EngineHost.RunUntil(() => Shown(2), 30f));
 				int pumpedBefore = Heard("S8_PumpAirDown");
 				EngineHost.RunSeconds(1f);
 				Assert.Equal(1, Heard("S8_PumpAirDown") - pumpedBefore);
-				EngineHost.Tap(tube.transform.position);
+				EngineHost.Tap(stage.scene._button2.transform.position);
 				EngineHost.RunSeconds(8f);
 				Assert.Equal(unplug < 8 ? 0 : 1, PlayerPrefs.GetInt("ACH5_02"));
 			}
@@ -112,14 +111,14 @@ namespace Game.Tests
 		}
 
 		GameObject Button(int i) { return (GameObject)typeof(Scene8).GetField("_button" + i).GetValue(stage.scene); }
+		bool Shown(int i) { return StageScene.Shown(Button(i).GetComponent<HitButton>()); }
 
 		/// <summary>Taps a scene button once it has grown in.</summary>
 		void Use(int i)
 		{
-			HitButton button = Button(i).GetComponent<HitButton>();
-			Assert.True(EngineHost.RunUntil(() => StageScene.Shown(button), 30f), "button " + i);
+			Assert.True(EngineHost.RunUntil(() => Shown(i), 30f), "button " + i);
 			EngineHost.RunSeconds(0.3f);
-			EngineHost.Tap(button.transform.position);
+			EngineHost.Tap(Button(i).transform.position);
 		}
 
 		/// <summary>Opens the toolbox, picks the tool and closes it with OK.</summary>
@@ -139,19 +138,11 @@ namespace Game.Tests
 			EngineHost.RunSeconds(1.2f);
 		}
 
-		/// <summary>Walks the player to x by a tap on the walk area and waits for it to stop.</summary>
-		static void WalkTo(float x)
-		{
-			EngineHost.Tap(new Vector2(x, -150));
-			EngineHost.RunFrames(2);
-			Assert.True(EngineHost.RunUntil(() => !GameObject.FindGameObjectWithTag("Player").GetComponent<Movement>().IsWalking(), 15f));
-		}
-
 		/// <summary>Both walk to the truck and Chicky climbs on Cream.</summary>
 		void ClimbOnCream()
 		{
 			Use(4);
-			Assert.True(EngineHost.RunUntil(() => StageScene.Shown(Button(5).GetComponent<HitButton>()), 30f));
+			Assert.True(EngineHost.RunUntil(() => Shown(5), 30f));
 			Assert.Equal(735f, stage.cream.transform.position.x, 0);
 		}
 
@@ -172,7 +163,7 @@ namespace Game.Tests
 			Assert.Contains("S8_IncorrectTool", AudioController.Played);
 			Assert.Equal("Unlock2", UseTool("Top"));
 			Assert.Equal("Fail_Wrench2", UseTool("Wrench"));
-			Assert.False(StageScene.Shown(Button(6).GetComponent<HitButton>()));
+			Assert.False(Shown(6));
 			Assert.Equal("Unlock1_2", UseTool("Btm"));
 			Use(6);
 			Use(8);
@@ -202,7 +193,7 @@ namespace Game.Tests
 			EngineHost.Tap(Key.quit.transform.position);
 
 			// The farmer walks behind the truck to feed the cow; Cream sends the bluebird for his key.
-			Assert.True(EngineHost.RunUntil(() => StageScene.Shown(Button(11).GetComponent<HitButton>()), 30f));
+			Assert.True(EngineHost.RunUntil(() => Shown(11), 30f));
 			Switch(stage.creamButton);
 			Assert.Equal("Player", stage.cream.tag);
 			Use(11);

@@ -41,6 +41,18 @@ namespace Game.Tests
 			return c;
 		}
 
+		/// <summary>Walks the active character to x on the ground, as a press on the walk area does, and waits for it to stop.</summary>
+		protected static void WalkTo(float x)
+		{
+			EngineHost.Press(new Vector2(x, -150));
+			EngineHost.Frame();
+			EngineHost.Release();
+			EngineHost.RunFrames(2);
+			GameObject player = GameObject.FindGameObjectWithTag("Player");
+			Assert.True(EngineHost.RunUntil(() => !player.GetComponent<Movement>().IsWalking(), 12f));
+			EngineHost.RunSeconds(0.2f);
+		}
+
 		/// <summary>A level the test only goes to: its camera, and nothing else.</summary>
 		protected static void EmptyScene(string levelName)
 		{
