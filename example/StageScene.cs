@@ -40,6 +40,8 @@ namespace Scenes
 		/// <summary>
 		/// The pause button in the camera's corner (Camera/OptionMenu/OptionButton) and its panel, which
 		/// rests above the view, with Resume, Quit and the music and sound buttons; the shade in front.
+		/// The panel goes with the camera at the depth a puzzle lifts the pause button to, in front of the
+		/// input blocker and any puzzle; its collider, on while paused, covers the view as the menu's shader does.
 		/// </summary>
 		public void PauseMenu()
 		{
@@ -50,9 +52,8 @@ namespace Scenes
 			pauseButton = button.AddComponent<OptionMenu>();
 			shade = Art.Child(camera.gameObject, "PauseShade", new Vector3(0, 0, 5));
 			shade.AddComponent<tk2dSprite>().color = Color.clear;
-			optionsPanel = new GameObject("OptionsPanel");
-			optionsPanel.transform.position = new Vector3(camera.transform.position.x, 800, -8);
-			optionsPanel.AddComponent<BoxCollider2D>().size = new Vector2(600, 400);
+			optionsPanel = Art.Child(camera.gameObject, "OptionsPanel", new Vector3(0, 800 - camera.transform.position.y, -8));
+			optionsPanel.AddComponent<BoxCollider2D>().size = new Vector2(2048, 1536);
 			optionsPanel.GetComponent<BoxCollider2D>().enabled = false;
 			resume = PanelButton("Resume", -150, 50, "ResumeBtn_Up");
 			quit = PanelButton("Quit", 150, 50, "QuitBtn_Up");

@@ -22,23 +22,27 @@ public class Clickable : MonoBehaviour {
 		}
 
 		_clickedTimes++;
-		PersistentScript persistent = GameObject.FindGameObjectWithTag("Persistent").GetComponent<PersistentScript>();
 
 		if (_clickedTimes == CLICKS_TO_FUSE) {
 			_isOn = false;
 			GetComponent<tk2dSprite>().SetSprite(SWITCH_OFF);
-			persistent.SwitchIsOn = false;
-			persistent._lightbulbIsFused = true;
 			FindObjectOfType<Settings>().RewardAchievement("ACH_01");
 		}
 		else if (_isOn) {
 			_isOn = false;
 			GetComponent<tk2dSprite>().SetSprite(SWITCH_OFF);
-			persistent.SwitchIsOn = false;
 		}
 		else {
 			ClickableSwitch();
-			persistent.SwitchIsOn = true;
+		}
+
+		// Scene3 resumed from the menu has no Persistent object (Scene1 makes it): the switch works
+		// on and keeps its state only where that object exists.
+		GameObject keeper = GameObject.FindGameObjectWithTag("Persistent");
+		if (keeper != null) {
+			PersistentScript persistent = keeper.GetComponent<PersistentScript>();
+			persistent.SwitchIsOn = _isOn;
+			persistent._lightbulbIsFused = _clickedTimes == CLICKS_TO_FUSE;
 		}
 	}
 

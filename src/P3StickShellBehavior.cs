@@ -26,6 +26,8 @@ public class P3StickShellBehavior : MonoBehaviour {
 
 	public void SetTo(bool stuck) {
 		_isStuck = stuck;
+		// A stuck shell lets taps through to the picked colour's hint at its slot, which replaces it.
+		GetComponent<Collider2D>().enabled = !stuck;
 	}
 
 	public bool IsStuckOnEgg() {

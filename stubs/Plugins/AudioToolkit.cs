@@ -39,8 +39,8 @@ public class AudioObject
 	float Now { get { return pausedAt >= 0f ? pausedAt : Time.realtimeSinceStartup; } }
 	public float timeUntilEnd { get { return Mathf.Clamp(startedAt + clipLength - Now, 0f, clipLength); } }
 	public bool IsPaused() { return pausedAt >= 0f && !stopped; }
-	/// <summary>Playing until stopped, or until its length has passed unless it loops; a paused object still plays.</summary>
-	public bool IsPlaying() { return !stopped && (audioItem.Loop != AudioItem.LoopMode.DoNotLoop || Now < startedAt + clipLength); }
+	/// <summary>Playing until stopped, or until its length has passed unless it loops; a paused object does not play, as in the engine.</summary>
+	public bool IsPlaying() { return !stopped && pausedAt < 0f && (audioItem.Loop != AudioItem.LoopMode.DoNotLoop || Now < startedAt + clipLength); }
 
 	public void Pause() { if (pausedAt < 0f) pausedAt = Time.realtimeSinceStartup; }
 	public void Unpause()
@@ -143,14 +143,14 @@ public class AudioController : SingletonMonoBehaviour<AudioController>
 
 	public static List<AudioObject> GetPlayingAudioObjectsInCategory(string categoryName, bool includePausedAudio)
 	{
-		return playing.Where(o => o.IsPlaying() && o.category.BelongsTo(categoryName) && (includePausedAudio || !o.IsPaused())).ToList();
+		return playing.Where(o => (o.IsPlaying() || includePausedAudio && o.IsPaused()) && o.category.BelongsTo(categoryName)).ToList();
 	}
 
 	public static bool IsPlaying(string audioID) { return playing.Any(o => o.audioID == audioID && o.IsPlaying()); }
 	public static bool Stop(string audioID) { return Stop(audioID, 0f); }
 	public static bool Stop(string audioID, float fadeOut)
 	{
-		var stopping = playing.Where(o => o.audioID == audioID && o.IsPlaying()).ToList();
+		var stopping = playing.Where(o => o.audioID == audioID && (o.IsPlaying() || o.IsPaused())).ToList();
 		foreach (AudioObject o in stopping) o.Stop();
 		return stopping.Count > 0;
 	}

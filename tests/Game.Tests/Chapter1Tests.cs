@@ -25,7 +25,7 @@ namespace Game.Tests
 		[Fact]
 		public void Scene2ChickyHatchesThenThePuddleLeadsOnToScene3()
 		{
-			EmptyScene("Scene3");
+			Scene3Scene.Register();
 			Scene2Scene scene = Scene2Scene.Register();
 			EngineHost.LoadLevel("Scene2");
 			EngineHost.RunSeconds(3f);
@@ -53,6 +53,9 @@ namespace Game.Tests
 			Assert.True(StageScene.Shown(scene.onward));
 			Tap(scene.onward, 0.1f);
 			Assert.Equal("Scene3", Application.loadedLevelName);
+			// Scene2 left its walk sound paused; walking in Scene3 starts its own.
+			EngineHost.RunSeconds(1.5f);
+			WalkTo(-250, -150, 6f);
 		}
 	
 		/// <summary>
@@ -260,6 +263,11 @@ namespace Game.Tests
 			Assert.False(makeup.root.transform.Find("GreyStickShells/GreyStick5").gameObject.activeSelf);
 			MakeUp(makeup, "Grey", "Grey", "Black", "Yellow", "Grey");
 			Assert.True(makeup.solve.activeSelf);
+			// A placed shell is replaced by any other colour, and goes back to the tray.
+			Tap(makeup.tray["Yellow"][1].transform, 0.1f);
+			Tap(makeup.root.transform.Find("BlackStickShells/BlackStick3"), 0.1f);
+			Assert.True(makeup.tray["Black"][0].renderer.enabled);
+			Assert.True(makeup.root.transform.Find("YellowStickShells/YellowStick3").GetComponent<P3StickShellBehavior>().IsStuckOnEgg());
 			Tap(makeup.solve.transform, 1f);
 			Assert.Equal(2, scene.scene.colorCode);
 			Assert.Equal("EggMakeUp_blue_StopPushingEgg_6", MenuScene.SpriteOf(scene.chicky.transform.Find("EggAddOn").gameObject));
@@ -298,6 +306,20 @@ namespace Game.Tests
 			Assert.Equal(1, PlayerPrefs.GetInt("ACH_01"));
 			Tap(lightSwitch.transform, 0.1f);
 			Assert.Equal("Switch_Off", MenuScene.SpriteOf(lightSwitch));
+		}
+
+		[Fact]
+		public void TheLightSwitchWorksInAScene3ResumedWithoutTheKeptState()
+		{
+			Scene3Scene.Register();
+			EngineHost.LoadLevel("Scene3");
+			EngineHost.RunSeconds(1.5f);
+			GameObject lightSwitch = GameObject.Find("Switch");
+			Tap(lightSwitch.transform, 0.1f);
+			Assert.Equal("Switch_On", MenuScene.SpriteOf(lightSwitch));
+			for (int i = 0; i < 9; i++) Tap(lightSwitch.transform, 0.1f);
+			Assert.Equal("Switch_Off", MenuScene.SpriteOf(lightSwitch));
+			Assert.Equal(1, PlayerPrefs.GetInt("ACH_01"));
 		}
 	}
 }

@@ -102,9 +102,11 @@ namespace Game.Tests
 			Assert.Equal(z - 10f, stage.pauseButton.transform.position.z);
 			Assert.Equal("PuzzleAmbience", AudioController.CurrentMusic);
 
+			new InputBlocker().BlockAllInput();
 			Tap(stage.pauseButton.gameObject, 0.6f);
 			Assert.Equal(0f, ShadeAlpha);
 			Tap(stage.resume, 0.6f);
+			Assert.Equal(1f, Time.timeScale);
 			puzzleStage.ClosePuzzle();
 			Assert.Equal(3, button.SortingOrder);
 			Assert.Equal(z, stage.pauseButton.transform.position.z);
@@ -119,6 +121,8 @@ namespace Game.Tests
 			Tap(story.pauseButton.gameObject, 0.6f);
 			Assert.Equal(0.5f, story.shade.GetComponent<tk2dSprite>().color.a, 3);
 			Assert.Equal(0.0001f, Time.timeScale);
+			Tap(story.right, 0.6f);
+			Assert.Equal(1, story.story._current);
 		}
 	}
 }

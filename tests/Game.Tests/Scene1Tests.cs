@@ -86,6 +86,12 @@ namespace Game.Tests
 			EngineHost.RunSeconds(1.5f);
 			Assert.True(Story.localScale.x < 0.01f);
 			Assert.True(EggX > -40f);
+
+			// The walk began after the story gave control back, so it ends and the next button works.
+			Assert.True(EngineHost.RunUntil(() => !stage.egg.GetComponent<Movement>().IsWalking(), 6f));
+			Tap(stage.knock, 6f);
+			Assert.Equal(1, stage.scene._topHayClicked);
+			Assert.False(Blocked(StageScene.At(stage.jump)));
 		}
 
 		[Fact]
