@@ -42,7 +42,7 @@ namespace Scenes
 				"PushRock/6/2,4", "LookUp/3", "LookUpBlink/3", "LookDown/3", "TryWater/5", "TeamworkPush1/6/3",
 				"TeamworkPush2/5", "TeamworkPush3/5", "FoundAnts/5", "JumpOnFencePost/12/2,4,6,8");
 			Art.AddClips(chicky.transform.Find("EmoticonBubble/Emoticon").gameObject, "E_Cream/4", "E_Shock/4");
-			cream = Character("Cream", "InactivePlayer", -320, -150, 100, new[] { "SS4_Story/6" },
+			cream = Character("Cream", "InactivePlayer", -320, -150, 100, new[] { "SS4_Story/6", "SS4_Teamwork/6" },
 				"Idle/4//loop", "Walk/4//loop", "SitDown/3", "StandUp/3", "LayDown/4", "CatchWorm/6/3", "GotWorm/6/3",
 				"TurnLeft/3", "TeamworkPush1/6", "TeamworkPush2/5", "TeamworkPush3/8/2,5", "TiredBreathe/4//loop",
 				"TiredSitDown/4", "TiredYawn/4", "FoundAnts/5", "RedoPuzzle2/5", "FailPuzzle2/5", "WalkOnPuddle/10/2,5,8",
@@ -58,7 +58,8 @@ namespace Scenes
 			callChicks = Button("1F_EM2", "FirstFloorButton", 250, -60, false);
 			eatWorm = Button("1F_EM4", "FirstFloorButton", -390, -60, false);
 			fence = Button("1F_EM5", "FirstFloorButton", 375, -60);
-			antsNow = Button("1F_EM6", "FirstFloorButton", 300, 60);
+			// Scene4 never offers it: the ants are found through 1F_EM7 once the post is down.
+			antsNow = Button("1F_EM6", "FirstFloorButton", 300, 60, false);
 			ants = Button("1F_EM7", "FirstFloorButton", 395, 60, false);
 			ants.gameObject.AddComponent<HitButtonManualUpdate>();
 			exit = Button("Exit", "FirstFloorButton", 440, -150);

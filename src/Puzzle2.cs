@@ -122,6 +122,7 @@ public class Puzzle2 : MonoBehaviour
 
 		foreach (P2QueenTracker ant in main.GetComponentsInChildren<P2QueenTracker>())
 		{
+			LeanTween.cancel(ant.gameObject);
 			ant.SetToFollowQueen(false);
 			ant.ReturnToOriginalPos();
 		}
@@ -138,6 +139,8 @@ public class Puzzle2 : MonoBehaviour
 
 	public void ClosePuzzle()
 	{
+		// Quit ends the puzzle as a failure whatever runs: the queen, the ants and a pending outcome stop.
+		Reset();
 		main.transform.position = new Vector3(main.transform.position.x,
 												main.transform.position.y + 2000f,
 												main.transform.position.z);

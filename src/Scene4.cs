@@ -912,8 +912,7 @@ public class Scene4 : InteractionBase {
 	//TEAMWORK: FENCE POST - PRE PUZZLE
 	private void ThinkOfSister()
 	{
-		// Only Chicky reacts. When Cream is active nothing plays, and input stays blocked from
-		// Tap.
+		// Only Chicky reacts. When Cream is active nothing plays, and control comes straight back.
 		if(player == chicky)
 		{
 			chickyAnim.Play("LookUp");
@@ -932,6 +931,10 @@ public class Scene4 : InteractionBase {
 				HideEmoticonBubble(0f, true);
 				chickyAnim.Play("LookDown");
 			};
+		}
+		else
+		{
+			Reinstate();
 		}
 	}
 	
@@ -1276,6 +1279,9 @@ public class Scene4 : InteractionBase {
 						
 						chickyMove.SetCanMove(true);
 						creamMove.SetCanMove(true);
+						// The push turned the inactive sister's Movement off, whoever led: both walk again.
+						chickyMove.enabled = true;
+						creamMove.enabled = true;
 						chickyMove.StopInPlace();
 						creamMove.EnableSpecialTrigger();
 						// Special trigger 2 marks Cream as tired after the post falls.

@@ -180,10 +180,11 @@ public static class LeanTween
 	static LTDescr Spline(GameObject gameObject, Vector3[] path, float time, bool local)
 	{
 		Transform t = gameObject.transform;
+		// The points are copied when the tween is made, as the library does.
+		Vector3[] pts = (Vector3[])path.Clone();
 		LTDescr d = null;
 		d = Add(gameObject, time, () =>
 		{
-			Vector3[] pts = (Vector3[])path.Clone();
 			return r =>
 			{
 				int segments = pts.Length - 3;

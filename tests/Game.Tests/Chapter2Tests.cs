@@ -90,10 +90,22 @@ namespace Game.Tests
 			Assert.Equal("Cream_NotEnough", Ants.cream.currentSequence.name);
 			Assert.Equal(0, PlayerPrefs.GetInt("ACH2_04"));
 
+			// Reset while the queen runs sends every ant home, and the next run starts from the hill.
+			EngineHost.RunSeconds(2f);
+			PointArrows(Straight());
+			Tap(Ants.solve.transform, 5.2f);
+			Tap(Ants.reset.transform, 3f);
+			Assert.Equal(Ants.play.arrow1.transform.localPosition, Ants.play.ant1.transform.localPosition);
+			Assert.Equal(Ants.play.arrow2.transform.localPosition, Ants.play.ant2.transform.localPosition);
+			Tap(Ants.solve.transform, 0.7f);
+			Assert.True(Vector3.Distance(Ants.play.arrow0.transform.localPosition, Ants.queen.transform.localPosition) < 30f);
+
+			// Quit while the queen runs is a failure: she does not go on to win.
 			Tap(Ants.quit.transform, 1f);
 			Assert.Equal("Main Camera", Camera.main.name);
 			Assert.Equal("FailPuzzle2", stage.cream.GetComponent<tk2dSpriteAnimator>().CurrentClip.name);
-			EngineHost.RunSeconds(1f);
+			EngineHost.RunSeconds(25f);
+			Assert.Equal(0, PlayerPrefs.GetInt("ACH2_04"));
 
 			OpenAntsPuzzle();
 			Tap(Ants.skip.transform, 1f);
@@ -183,6 +195,10 @@ namespace Game.Tests
 			Assert.Equal(0f, stage.worms[3].GetComponent<tk2dSprite>().color.a, 2);
 			Assert.False(stage.cream.GetComponent<Movement>()._specialTrigger);
 			Assert.True(stage.cream.GetComponent<LookAtActiveChar>().enabled);
+			// Cream alone at the fence gets control straight back.
+			WalkTo(470);
+			Tap(stage.fence, 1f);
+			Assert.Equal("WalkArea", StageScene.Hit(new Vector2(0, -150)).name);
 
 			Switch(stage.chickyButton);
 			WalkTo(330);
@@ -199,6 +215,7 @@ namespace Game.Tests
 			for (int push = 0; push < 3; push++) Tap(stage.fence, 1.5f);
 			EngineHost.RunSeconds(5f);
 			Assert.False(stage.fencePost.renderer.enabled);
+			Assert.True(stage.cream.transform.Find("StoryBubble").localScale.x < 0.01f);
 			Assert.True(GameObject.Find("AntsNest").renderer.enabled);
 			Assert.True(stage.exit.condition && stage.ants.condition && !stage.fence.condition);
 			Assert.Equal(2, stage.cream.GetComponent<Movement>()._specialTriggerCode);
@@ -212,6 +229,11 @@ namespace Game.Tests
 			EngineHost.RunSeconds(6f);
 			Assert.Equal("Main Camera", Camera.main.name);
 			Assert.Equal("Player", stage.cream.tag);
+			// Cream led the push; Chicky walks when chosen afterwards.
+			Switch(stage.chickyButton);
+			WalkTo(285);
+			Assert.Equal(285f, X(stage.chicky), 1);
+			Switch(stage.creamButton);
 
 			Tap(stage.exit, 2f);
 			Assert.Contains("S4_CreamWalkOnWater", AudioController.Played);
