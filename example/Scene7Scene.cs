@@ -105,6 +105,8 @@ namespace Scenes
 			walkIn.hangingChicky = hangingChicky;
 
 			scene = Master<Scene7>();
+			// The barn starts with the character icons hidden: the prologue shows Cream's alone.
+			stageMaster.GetComponent<UIHandler>().visibility = false;
 			stageMaster.AddComponent<PuzzleCameraChanger>();
 			for (int i = 0; i < Buttons.Length; i++) typeof(Scene7).GetField(Buttons[i]).SetValue(scene, buttons[i]);
 			walkIn.enableThisWhenDone1 = scene._plateButton4;

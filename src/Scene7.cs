@@ -240,15 +240,14 @@ public class Scene7 : InteractionBase
 
     public override void Tap(GameObject source)
     {
-        // _button9 (cow looks at hay) does not block input or hide the UI, because CowLooksAtHay
-        // never calls ReinstateWithCheck to undo it.
+        // _button9 (cow looks at hay) does not block input or hide the UI and the floor buttons,
+        // because CowLooksAtHay never calls ReinstateWithCheck to undo it.
         if (source != _button9)
         {
             blocker.BlockAllInput();
             UI_Handler.SetVisible(false);
+            HideFloorButtonsOnLevel(movement.GetFloorLevel());
         }
-
-        HideFloorButtonsOnLevel(movement.GetFloorLevel());
 
         if (source == _button1)
         {

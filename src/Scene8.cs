@@ -2460,6 +2460,8 @@ public class Scene8 : InteractionBase
 	{
 		_Clip.on_stop_play -= TheEnd;
 		cutsceneCollider.enabled = true;
+		// The key's ending comes from a tap that blocked input; the last screen's tap must get through.
+		blocker.Unblock();
 
 		if (settings.GetBGMToggle())
 		{

@@ -128,6 +128,9 @@ namespace Game.Tests
 			System.Func<string, Transform> button = field => barn.Button(field).transform;
 			Press(160, 8f);
 			Assert.True(StageScene.Shown(barn.Button("_p2Left").GetComponent<HitButton>()));
+			// The cow looks at the hay without hiding the floor's buttons.
+			Tap(button("_button9"), 3f);
+			Assert.True(StageScene.Shown(barn.Button("_p2Left").GetComponent<HitButton>()));
 
 			Tap(button("_p2Left"), 10f);
 			Assert.Equal(-450f, barn.bench.transform.position.x, 1);
@@ -164,6 +167,11 @@ namespace Game.Tests
 			Tap(button("_button7"), 3f);
 			Tap(button("_button8"), 4f);
 			Assert.True(barn.chicky.renderer.enabled);
+			// Chosen, Chicky cannot open the manhole; Cream can be chosen again.
+			Tap(barn.chickyButton.transform, 1.2f);
+			Tap(button("_button6"), 12f);
+			Tap(barn.creamButton.transform, 1.2f);
+			Assert.Equal("Player", barn.cream.tag);
 			Tap(button("_button5"), 6f);
 			Tap(button("_button6"), 12f);
 			Assert.Equal("Unlocked", PlayerPrefs.GetString("Chapter5"));

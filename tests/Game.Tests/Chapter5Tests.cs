@@ -194,6 +194,8 @@ namespace Game.Tests
 
 			// The farmer walks behind the truck to feed the cow; Cream sends the bluebird for his key.
 			Assert.True(EngineHost.RunUntil(() => Shown(11), 30f));
+			// Chicky, held under the truck, is not offered the climb on Cream, who walks away.
+			Assert.False(Shown(4));
 			Switch(stage.creamButton);
 			Assert.Equal("Player", stage.cream.tag);
 			Use(11);
@@ -219,6 +221,9 @@ namespace Game.Tests
 			Use(12);
 			Assert.Equal(1, PlayerPrefs.GetInt("Chapter5_Ending2"));
 			Assert.Equal(1, PlayerPrefs.GetInt("ACH5_03"));
+			Assert.True(EngineHost.RunUntil(() => stage.scene.cutsceneCollider.enabled, 30f));
+			EngineHost.Tap(stage.scene.cutsceneCollider.transform.position);
+			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "MainMenu", 10f));
 		}
 
 		[Fact]
