@@ -41,12 +41,18 @@ static class Program
 		EngineHost.LoadLevel("launch");
 		float shownAlpha = -1f;
 		int fetches = 0;
+		bool fetched = false;
 		bool ok = Until(() =>
 		{
 			if (GooglePlayDownloader.FetchCount > fetches)
 			{
 				fetches++;
-				Say("expansion file download started");
+				Say("expansion file download started; the downloader's screen pauses the player");
+			}
+			if (!fetched && File.Exists(Path.Combine(expansion, GooglePlayDownloader.MainObbName)))
+			{
+				fetched = true;
+				Say(string.Format("expansion file fetched after {0:F2}s of real time; the player resumes", Time.realtimeSinceStartup));
 			}
 			if (launch.blackscreen && launch.blackscreen.color.a - shownAlpha >= 0.25f)
 			{
@@ -55,6 +61,7 @@ static class Program
 			}
 			return Application.loadedLevelName == "MainMenu";
 		});
+		ok = ok && fetched;
 		if (Directory.Exists(expansion)) Directory.Delete(expansion, true);
 
 		ok = ok && Until(() => !menu.shader.GetComponent<BoxCollider2D>().enabled);

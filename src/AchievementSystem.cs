@@ -22,6 +22,17 @@ public class AchievementSystem : MonoBehaviour {
         achievementQueue = new List<string>();
     }
 
+    // The pop-up is parented to the scene's camera, so a level load destroys it with its shrink
+    // tween: the new level takes the next queued code.
+    void OnLevelWasLoaded(int level)
+    {
+        if (isShowingOther)
+        {
+            isShowingOther = false;
+            TakeFromQueue();
+        }
+    }
+
     private void OnAchieve(AchievementModel achModel)
     {
         CustomLogger.Log("Achievement earned: " + achModel.achievementDisplayName);

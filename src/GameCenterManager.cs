@@ -15,8 +15,23 @@ public class GameCenterManager : Singleton<GameCenterManager>
 		}
 	}
 
+	/// <summary>
+	/// Reports at 100 each achievement earned here that Game Center does not hold yet, as Google Play
+	/// hears of them on connect; signed out, or before Game Center's list is loaded, it does nothing.
+	/// </summary>
 	public void UpdateGameCenterAchievementData()
 	{
+		if (!Social.localUser.authenticated || achs == null)
+		{
+			return;
+		}
+		foreach (var kv in SelfCreatedSingleton<AchievementManager>.Instance.GetAchievements())
+		{
+			if (kv.Value.isAchieved && !IsAchsExists(kv.Value.achievementName))
+			{
+				Social.ReportProgress(kv.Value.achievementName, 100f, (result) => {});
+			}
+		}
 	}
 	
 	private bool IsAchsExists(string achName)

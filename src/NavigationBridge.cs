@@ -369,12 +369,12 @@ public class NavigationBridge : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Jumps straight to a chapter without animation; chapter 5 or above leaves position and
+	/// Jumps straight to a chapter without animation; a chapter above 5 leaves position and
 	/// _current unchanged. Example: chapter 3 shifts x by -2000 and adds 2 to _current.
 	/// </summary>
 	public void ViewChapter(int chapter) {
 		
-		if (chapter < TOTAL_CHAPTERS) {
+		if (chapter <= TOTAL_CHAPTERS) {
 			float x_shift = (chapter - 1) * 1000;
 			chapterParent.transform.position = new Vector3(chapterParent.transform.position.x - x_shift, chapterParent.transform.position.y, chapterParent.transform.position.z);
 			

@@ -1,6 +1,7 @@
 // Stand-in for the Google Play OBB downloader. Not the plugin's code: written from the game's calls.
-// No store here: the host sets the expansion folder, and a fetch writes the main OBB file into it
-// after FetchSeconds of game time, as a finished download would.
+// No store here: the host sets the expansion folder. A fetch brings the downloader's screen in front of
+// the player, which waits paused, as on a device; FetchSeconds later the main OBB file is written into
+// the folder, as a finished download would, and the screen closes.
 using System.IO;
 using UnityEngine;
 
@@ -15,7 +16,7 @@ public static class GooglePlayDownloader
 
 	static GooglePlayDownloader()
 	{
-		EngineHost.PluginUpdate += Update;
+		EngineHost.OutsideUpdate += Update;
 		EngineHost.WorldReset += () => { ExpansionFolder = null; FetchSeconds = 1f; FetchCount = 0; fetchedAt = -1f; };
 	}
 
@@ -31,6 +32,7 @@ public static class GooglePlayDownloader
 	{
 		FetchCount++;
 		fetchedAt = Time.realtimeSinceStartup;
+		EngineHost.OutsideScreenInFront = true;
 	}
 
 	static void Update()
@@ -39,5 +41,6 @@ public static class GooglePlayDownloader
 		fetchedAt = -1f;
 		Directory.CreateDirectory(ExpansionFolder);
 		File.WriteAllBytes(Path.Combine(ExpansionFolder, MainObbName), new byte[] { 1, 2, 3, 4 });
+		EngineHost.OutsideScreenInFront = false;
 	}
 }

@@ -19,6 +19,12 @@ namespace UnityEngine
 		public static event Action<string> LevelLoaded;
 		/// <summary>Plugin stand-ins run here each frame, after coroutines and Invoke, before LateUpdate.</summary>
 		public static event Action PluginUpdate;
+		/// <summary>
+		/// A plugin's own screen stands in front of the player (an Android activity): frames pass in real
+		/// time only, the game and its plugins wait, and only <see cref="OutsideUpdate"/> runs.
+		/// </summary>
+		public static bool OutsideScreenInFront;
+		public static event Action OutsideUpdate;
 		/// <summary>Plugin stand-ins drop their state here when the world is reset.</summary>
 		public static event Action WorldReset;
 		/// <summary>The pointer going down (true) or up (false) at a screen point, for the gesture stand-in.</summary>
@@ -39,6 +45,7 @@ namespace UnityEngine
 			Engine.destroyQueue.Clear(); Engine.scenes.Clear(); Engine.resources.Clear(); Errors.Clear();
 			Engine.pendingLevel = null; Engine.building = Engine.templating = false;
 			OpenedUrls.Clear();
+			OutsideScreenInFront = false;
 			GUILayout.drawn.Clear();
 			PointerEvent = null;
 			Pointer.Reset();
@@ -100,6 +107,12 @@ namespace UnityEngine
 
 		public static void Frame(float step = DefaultStep)
 		{
+			if (OutsideScreenInFront)
+			{
+				Time.AdvanceRealtime(step);
+				if (OutsideUpdate != null) OutsideUpdate();
+				return;
+			}
 			Time.Advance(step);
 			Pointer.Apply();
 			Engine.StartNew();
@@ -471,6 +484,8 @@ namespace UnityEngine
 			deltaTime = step * timeScale;
 			time += deltaTime;
 		}
+		/// <summary>The player paused behind another screen: only real time passes.</summary>
+		internal static void AdvanceRealtime(float step) { realtimeSinceStartup += step; }
 		internal static void Reset() { time = deltaTime = realtimeSinceStartup = 0f; frameCount = 0; timeScale = 1f; }
 	}
 

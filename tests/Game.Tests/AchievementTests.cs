@@ -52,6 +52,14 @@ namespace Game.Tests
 			EngineHost.RunSeconds(3.5f);
 			Assert.Null(Popup);
 			Assert.Equal(1, PlayerPrefs.GetInt("ACH2_03"));
+
+			// A level loaded under a pop-up takes it away; the queued code shows in the new level.
+			Settings.RewardAchievement("ACH2_01");
+			Settings.RewardAchievement("ACH2_02");
+			EngineHost.RunSeconds(0.3f);
+			menu.Open();
+			Assert.Equal(1, PlayerPrefs.GetInt("ACH2_02"));
+			Assert.NotNull(Popup);
 		}
 
 		[Fact]

@@ -69,7 +69,9 @@ namespace Game.Tests
 			EngineHost.IsDebugBuild = false;
 			GooglePlayDownloader.ExpansionFolder = folder;
 			GooglePlayDownloader.FetchSeconds = 2f;
-			RegisterLaunch(true);
+			// The launch scene with the splash too: the downloader's screen pauses the player, splash and all.
+			LaunchScene.Register(true, true);
+			EmptyScene("MainMenu");
 			try
 			{
 				EngineHost.LoadLevel("launch");
@@ -80,7 +82,8 @@ namespace Game.Tests
 
 				Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "MainMenu", 2f));
 				Assert.True(File.Exists(Path.Combine(folder, GooglePlayDownloader.MainObbName)));
-				Assert.InRange(Time.time, 2f, 2.6f);
+				Assert.InRange(Time.realtimeSinceStartup, 2f, 2.6f);
+				Assert.True(Time.time < 1f);
 				Assert.Empty(AndroidMessage.Shown);
 			}
 			finally { Directory.Delete(folder, true); }

@@ -21,9 +21,12 @@ namespace Game.Tests
 		[Fact]
 		public void GameCenterSignsInReportsUnlocksAndShowsTheAchievements()
 		{
+			PlayerPrefs.SetInt("ACH2_03", 1);
 			Social.SignInSucceeds = true;
 			menu.Open();
 			Assert.True(Social.localUser.authenticated);
+			// Earned while signed out, it reaches Game Center once signed in.
+			Assert.Equal(100.0, Social.Reported["ACH2_03"]);
 			MenuScene.Settings.RewardAchievement("ACH_01");
 			EngineHost.Frame();
 			Assert.Equal(100.0, Social.Reported["ACH_01"]);

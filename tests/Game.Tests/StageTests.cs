@@ -79,22 +79,31 @@ namespace Game.Tests
 			Assert.InRange(stage.camera.transform.position.x - X(cream), -2f, 2f);
 		}
 
-		[Fact]
-		public void BackToTheMenuFromAStageOpensChapterSelectionAtTheNextChapter()
+		/// <summary>Back from chapter 2 the menu moves on to chapter 3; back from the last chapter it stays there.</summary>
+		[Theory]
+		[InlineData("Scene4", -1000f, -2000f)]
+		[InlineData("Scene8", -4000f, -4000f)]
+		public void BackToTheMenuFromAStageOpensChapterSelectionAtTheNextChapter(string level, float atChapter, float atNext)
 		{
-			interaction.LoadLevel("MainMenu");
+			if (level != "Scene4")
+			{
+				TeamStage.Register<InteractionBase>(level);
+				EngineHost.LoadLevel(level);
+				EngineHost.Frame();
+			}
+			Object.FindObjectOfType<InteractionBase>().LoadLevel("MainMenu");
 			EngineHost.Frame();
 			EngineHost.Frame();
 			var bridge = Object.FindObjectOfType<NavigationBridge>();
 			Assert.True(bridge.IsAtChapterSelection);
-			Assert.Equal(-1000f, bridge.chapterParent.transform.position.x);
+			Assert.Equal(atChapter, bridge.chapterParent.transform.position.x);
 			EngineHost.RunSeconds(0.2f);
 			Assert.Equal(2000f, Camera.main.transform.position.y);
 
 			EngineHost.RunSeconds(1.8f);
-			Assert.Equal(-2000f, bridge.chapterParent.transform.position.x);
+			Assert.Equal(atNext, bridge.chapterParent.transform.position.x);
 			Assert.Equal(1f, bridge.chapterLeft.transform.localScale.x);
-			Assert.Equal(1f, bridge.chapterRight.transform.localScale.x);
+			Assert.Equal(atNext > -4000f ? 1f : 0f, bridge.chapterRight.transform.localScale.x);
 			Assert.Empty(Object.FindObjectsOfType<ChapterTransitionAtMenu>());
 		}
 
