@@ -20,16 +20,20 @@ public class SkipBubbleAnimation : SelfCreatedSingleton<SkipBubbleAnimation> {
 		story.PlayFromFrame(story.CurrentClip.name, story.CurrentClip.frames.Length - 1);
 
 		// MovementCoordinates turned the walk off while the story played; the walk tapped for comes
-		// once the bubble is hidden, after the scene's reinstate has cleared the player's clip handlers.
-		StartCoroutine(EnableWalkWhenHidden(player.GetComponent<Movement>(), bubble));
+		// once the bubble is hidden and the scene has given control back: its reinstate clears the
+		// player's clip handler, which a walk would otherwise drop.
+		StartCoroutine(EnableWalkWhenHidden(player.GetComponent<Movement>(), player.GetComponent<tk2dSpriteAnimator>(), bubble));
 
 		if (OnAnimationSkip != null) {
 			OnAnimationSkip();
 		}
 	}
 
-	IEnumerator EnableWalkWhenHidden(Movement movement, Transform bubble) {
+	IEnumerator EnableWalkWhenHidden(Movement movement, tk2dSpriteAnimator anim, Transform bubble) {
 		while (bubble != null && (LeanTween.isTweening(bubble.gameObject) || bubble.localScale.x > HIDDEN_SCALE)) {
+			yield return null;
+		}
+		while (anim != null && anim.AnimationCompleted != null) {
 			yield return null;
 		}
 		if (movement != null) {

@@ -57,6 +57,33 @@ namespace Game.Tests
 			EngineHost.RunSeconds(1.5f);
 			WalkTo(-250, -150, 6f);
 		}
+
+		/// <summary>
+		/// The second fence story plays with input free; a walk-area tap skips it, and Chicky walks only once
+		/// the scene has given control back, so the fence and the puddle are offered where she stops.
+		/// </summary>
+		[Fact]
+		public void Scene2SkippingTheSecondFenceStoryByAWalkTapGivesTheButtonsBack()
+		{
+			Scene3Scene.Register();
+			Scene2Scene scene = Scene2Scene.Register();
+			EngineHost.LoadLevel("Scene2");
+			EngineHost.RunSeconds(9f);
+			tk2dSpriteAnimator story = scene.chicky.transform.Find("StoryBubble/Story").GetComponent<tk2dSpriteAnimator>();
+			WalkTo(330, -150, 5f);
+			Tap(scene.fence, 1f);
+			Assert.True(EngineHost.RunUntil(() => !Blocked(new Vector2(100, -150)), 20f));
+			Tap(scene.fence, 0f);
+			Assert.True(EngineHost.RunUntil(() => story.IsPlaying("SS2_ThinkOfSister") && !Blocked(new Vector2(385, -150)), 10f));
+			WalkTo(385, -150, 8f);
+			Assert.Equal(385f, scene.chicky.transform.position.x);
+			Assert.True(StageScene.Shown(scene.fence) && StageScene.Shown(scene.puddle));
+
+			Tap(scene.puddle, 2f);
+			Assert.Contains("S1_ChickyIsAfraidOfWater", AudioController.Played);
+			Tap(scene.onward, 0.1f);
+			Assert.Equal("Scene3", Application.loadedLevelName);
+		}
 	
 		/// <summary>
 		/// Scene3 loaded as Scene1 and Scene2 leave it: the hay knocked twice and the right hay
