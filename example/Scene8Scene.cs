@@ -56,8 +56,11 @@ namespace Scenes
 				new Vector2(470, 20), new Vector2(600, 20), new Vector2(900, 20) };
 			var buttons = new GameObject[13];
 			for (int i = 1; i <= 12; i++) buttons[i] = Button("1F_S8B" + i, "FirstFloorButton", at[i].x, at[i].y, i == 1 || i == 3 || i == 4 || i == 7).gameObject;
-			// Climbing on Cream is offered left of the truck's underside, not to Chicky held under it.
+			// Climbing on Cream is Chicky's: bound to Chicky, and offered left of the truck's underside, not
+			// to Chicky held under it.
 			buttons[4].GetComponent<HitButton>().rightRange = 60;
+			buttons[4].GetComponent<HitButton>().manualUpdate = true;
+			buttons[4].AddComponent<HitButtonManualUpdate>()._allowedTarget = chicky;
 
 			scene = Master<Scene8>();
 			stageMaster.AddComponent<PuzzleCameraChanger>();

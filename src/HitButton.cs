@@ -10,8 +10,10 @@ using UnityEngine;
 /// - its floor (EnableButton/DisableButton): the player stands on its floor, and it is not used up;
 /// - the scene (ForceDisappear/ForceAppear): hidden while an action runs, shown again after it;
 /// - the range: the active character stands within leftRange to the left and rightRange to the right
-///   of it (with manualUpdate, HitButtonManualUpdate's allowed target instead). A button hidden by
-///   ForceDisappear comes back by itself once the character has left its range and walks in again.
+///   of it. With manualUpdate the button is bound to HitButtonManualUpdate's allowed target: the range
+///   is measured on that character, and the button is offered only while it is the one played. A
+///   button hidden by ForceDisappear comes back by itself once the character has left its range and
+///   walks in again.
 /// </summary>
 public class HitButton : MonoBehaviour {
 
@@ -86,7 +88,11 @@ public class HitButton : MonoBehaviour {
 		if (!inRange) {
 			_forcedHidden = false;
 		}
-		return condition && _floorEnabled && !_forcedHidden && inRange;
+		return condition && _floorEnabled && !_forcedHidden && inRange && IsForPlayer();
+	}
+
+	private bool IsForPlayer() {
+		return !manualUpdate || GetComponent<HitButtonManualUpdate>()._allowedTarget == GameObject.FindGameObjectWithTag("Player");
 	}
 
 	internal void Refresh() {

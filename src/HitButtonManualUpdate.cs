@@ -1,8 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// Sits beside a HitButton whose manualUpdate is on: the button's range is then measured against
-/// one character, the allowed target, whichever character the player controls.
+/// Sits beside a HitButton whose manualUpdate is on: the button is then bound to one character, the
+/// allowed target; its range is measured on that character, and it is offered only while that
+/// character is the one the player controls.
 /// </summary>
 public class HitButtonManualUpdate : MonoBehaviour {
 

@@ -223,6 +223,14 @@ namespace Game.Tests
 			Assert.Equal("Player", stage.chicky.tag);
 			Tap(stage.ants, 8f);
 			Assert.Equal("PuzzleCamera", Camera.main.name);
+			// After a failed run the nest is Cream's: Chicky, played beside her, is not offered it.
+			Tap(Ants.quit.transform, 6f);
+			Assert.Equal("Main Camera", Camera.main.name);
+			Assert.InRange(X(stage.cream), 195f, 545f);
+			Assert.False(StageScene.Shown(stage.ants));
+			Switch(stage.creamButton);
+			Tap(stage.ants, 6f);
+			Assert.Equal("PuzzleCamera", Camera.main.name);
 			PointArrows(Straight());
 			Tap(Ants.solve.transform, 30f);
 			Assert.Equal(1, PlayerPrefs.GetInt("ACH2_04"));

@@ -198,6 +198,7 @@ namespace Game.Tests
 			Assert.False(Shown(4));
 			Switch(stage.creamButton);
 			Assert.Equal("Player", stage.cream.tag);
+			Assert.False(Shown(4));
 			Use(11);
 			Assert.True(EngineHost.RunUntil(() => !stage.scene._farmerHasKey, 30f));
 			Assert.Equal("FeedCowLoop_noKey", stage.scene.farmerSub.GetComponent<GAFMovieClip>().currentSequence.name);
@@ -224,6 +225,18 @@ namespace Game.Tests
 			Assert.True(EngineHost.RunUntil(() => stage.scene.cutsceneCollider.enabled, 30f));
 			EngineHost.Tap(stage.scene.cutsceneCollider.transform.position);
 			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "MainMenu", 10f));
+		}
+
+		/// <summary>The climb on Cream is Chicky's: with Cream played it is not offered, so she cannot start it apart from him.</summary>
+		[Fact]
+		public void TheClimbOnCreamIsOfferedOnlyWithChickyPlayed()
+		{
+			Assert.True(Shown(4));
+			Switch(stage.creamButton);
+			WalkTo(-120);
+			Assert.False(Shown(4));
+			Switch(stage.chickyButton);
+			Assert.True(Shown(4));
 		}
 
 		[Fact]
