@@ -45,6 +45,7 @@ public class AndroidOBBDownloader : MonoBehaviour {
                     // the menu load until it finishes.
                     WWW www = WWW.LoadFromCacheOrDownload(uri, 0);
                     yield return www;
+                    www.Dispose();
                 }
             }
         }

@@ -69,6 +69,10 @@ public class GameCenterManager : Singleton<GameCenterManager>
 	protected override void OnDestroy()
 	{
 		base.OnDestroy();
+		if(SelfCreatedSingleton<AchievementManager>.Instance != null)
+		{
+			SelfCreatedSingleton<AchievementManager>.Instance.OnAchievementAchieved -= OnAchievementAchieved;
+		}
 	}
 
 

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.SocialPlatforms;
 using System.Collections;
 
-public class GooglePlayServicesManager : Singleton<GooglePlayManager>
+public class GooglePlayServicesManager : Singleton<GooglePlayServicesManager>
 {
 	private void OnAchievementAchieved(AchievementModel achModel)
 	{
@@ -37,6 +37,7 @@ public class GooglePlayServicesManager : Singleton<GooglePlayManager>
 	
 	void OnDestroy ()
 	{
+		GooglePlayConnection.ActionConnectionResultReceived -= ActionConnectionResultReceived;
 		if(SelfCreatedSingleton<AchievementManager>.Instance != null)
 		{
 			SelfCreatedSingleton<AchievementManager>.Instance.OnAchievementAchieved -= OnAchievementAchieved;

@@ -24,11 +24,12 @@ public class MainMenuAchievementScroller : MonoBehaviour {
 	}
 
 	private void OnScroll(){
-		// Page 0 is signalled once at scroll start; later calls restart the 0.5 second timer
+		// Page 0 is signalled once at scroll start; every call (re)starts the 0.5 second timer
 		// before scrolling counts as stopped.
 		if(!_isScrolling){
 			OnPageChange(0);
 			_isScrolling = true;
+			StartCoroutine(WaitForNextCall());
 		}
 		else{
 			StopAllCoroutines();

@@ -25,10 +25,10 @@ public class MainMenuTouchController : MonoBehaviour {
 	}
 
 	void OnTap(TapGesture gesture) {
-		if (VerifyTarget(gesture.Selection) == null)
+		if (VerifyTarget(gesture.Selection) == null || VerifyTarget(gesture.StartSelection) == null)
 			return;
 		
-		// Selection was checked above but StartSelection is used here, so the tap must start and
+		// Both ends were checked above and StartSelection is used here, so the tap must start and
 		// end on a chapter carrying ChapterSelection.
 		GameObject target = gesture.StartSelection;
 		int sceneNumber = target.GetComponent<ChapterSelection>().GetSceneNumber();

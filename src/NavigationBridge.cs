@@ -339,7 +339,7 @@ public class NavigationBridge : MonoBehaviour {
 	
 	public void ViewChapterLeft() {
 		// A page turn while one is running is dropped, keeping _current matched to the 1000-unit
-		// offset of chapterParent.
+		// offset of chapterParent; the running turn releases the input when it ends.
 		if (LeanTween.isTweening(chapterParent))
 			return;
 		
@@ -351,6 +351,8 @@ public class NavigationBridge : MonoBehaviour {
 			
 			// Shows the new chapter's icons and hides the old ones; here old = _current+1.
 			DisplayChapterAchievement(_current, _current+1);
+		} else {
+			UnblockInput();
 		}
 	}
 	
@@ -365,6 +367,8 @@ public class NavigationBridge : MonoBehaviour {
 			_current++;
 			
 			DisplayChapterAchievement(_current, _current-1);
+		} else {
+			UnblockInput();
 		}
 	}
 	
@@ -490,9 +494,8 @@ public class NavigationBridge : MonoBehaviour {
 	}
 	
 	public void RequestDisplayChapterAchievement() {
-		// A previous chapter of 1 also hides chapter 1's icons, so called while on chapter 1 it
-		// starts an appear and a hide on the same icons.
-		DisplayChapterAchievement(_current, 1);
+		// Chapter 1's icons are hidden, unless chapter 1 is the one shown.
+		DisplayChapterAchievement(_current, _current == 1 ? 0 : 1);
 	}
 	
 	/// <summary>

@@ -131,7 +131,7 @@ public class OptionMenu : MonoBehaviour {
 				sfxButton.GetComponent<tk2dSprite>().SetSprite("SndBtn_Off");
 			}
 		}
-		else if (quitButton) {
+		else if (source == quitButton) {
 			closeButton.GetComponent<BoxCollider2D>().enabled = false;
 			quitButton.GetComponent<BoxCollider2D>().enabled = false;
 			

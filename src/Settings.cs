@@ -320,7 +320,7 @@ public class Settings : MonoBehaviour
 			// Sums every mip level, halving each side with integer division. A 1024x1024 RGBA32
 			// texture with 11 mips comes to 5,592,404 bytes.
 			while (mipLevel <= mipMapCount) {
-				mem += sizeW * sizeH * bitsPerPixel / 8;
+				mem += (int)((long)sizeW * sizeH * bitsPerPixel / 8);
 				sizeW /= 2;
 				sizeH /= 2;
 				mipLevel++;

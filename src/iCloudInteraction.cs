@@ -20,6 +20,11 @@ public class iCloudInteraction : MonoBehaviour {
 		iCloudPrefs.AccountChanged += OnAccountChanged;
     }
 
+	void OnDestroy()
+	{
+		iCloudPrefs.AccountChanged -= OnAccountChanged;
+	}
+
 	void OnAccountChanged(object sender, System.EventArgs e)
 	{
 		UpdateSpriteAlpha();

@@ -32,6 +32,15 @@ namespace Game.Tests
 			Assert.Same(menu.chapterRight, MenuScene.Hit(menu.chapterRight));
 			Assert.Equal(0f, menu.chapterLeft.transform.localScale.x);
 			Assert.False(menu.chapterLeft.GetComponent<BoxCollider2D>().enabled);
+			// The hidden left arrow at chapter 1 turns nothing and leaves the menu free; the
+			// icons asked for at chapter 1 show.
+			menu.bridge.Execute(menu.chapterLeft);
+			Assert.Same(menu.chapterRight, MenuScene.Hit(menu.chapterRight));
+			menu.bridge.RequestDisplayChapterAchievement();
+			EngineHost.RunSeconds(2.5f);
+			Transform icon = menu.chapterParent.transform.Find("Achievements1").GetChild(0);
+			Assert.Equal(1f, icon.localScale.x);
+			Assert.True(icon.GetComponent<BoxCollider2D>().enabled);
 
 			menu.TapAndWait(menu.chapterRight, 0.5f);
 			Assert.Equal(-1000f, ChaptersX);

@@ -82,6 +82,9 @@ namespace Game.Tests
 			Assert.Equal("SndBtn_Off", MenuScene.SpriteOf(stage.sound));
 			Assert.Equal(0f, AudioController.GetCategoryVolume("AllSFX"));
 			Assert.Equal("Scene4", Application.loadedLevelName);
+			stage.pauseButton.Execute(stage.optionsPanel);
+			EngineHost.Frame();
+			Assert.Equal("Scene4", Application.loadedLevelName);
 
 			EngineHost.Press(stage.quit.transform.position);
 			EngineHost.Frame();
