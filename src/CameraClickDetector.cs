@@ -9,7 +9,7 @@ public class CameraClickDetector : MonoBehaviour {
 	}
 	
 	void Update(){
-		if(Input.GetMouseButton(0)){
+		if(Input.GetMouseButtonDown(0)){
 			// Taps outside this camera's viewport are ignored.
 			if(camera.pixelRect.Contains(Input.mousePosition)){
 				// A zero direction raycast only picks the collider lying under the tapped point.

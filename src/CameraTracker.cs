@@ -56,7 +56,7 @@ public class CameraTracker : CachedObject {
 			// A one-second pan to the new player's clamped x. While it runs, CharacterSwitcher
 			// refuses further switches.
 			LeanTween.move(Camera.main.gameObject, new Vector3(
-				Mathf.Clamp(newPlayer.transform.position.x,leftBorder,rightBorder), 
+				clampCamera ? Mathf.Clamp(newPlayer.transform.position.x,leftBorder,rightBorder) : newPlayer.transform.position.x, 
 				CachedTransform.position.y, CachedTransform.position.z), 1f).setEase(LeanTweenType.easeOutQuad);
 		}
 	}

@@ -21,6 +21,10 @@ public class FeatherCollection : MonoBehaviour {
 		CollectFeather += UpdateFeatherCount;
 	}
 	
+	private void OnDestroy () {
+		CollectFeather -= UpdateFeatherCount;
+	}
+	
 	private void UpdateFeatherCount () {
 		collection = PlayerPrefs.GetInt(FEATHER, 0);
 	}
@@ -58,9 +62,9 @@ public class FeatherCollection : MonoBehaviour {
 		PlayerPrefs.SetInt(FEATHER, currentFeatherCount + 1);
 		CollectFeather();
 		
-		// The count before this feather is compared, so the award comes from the 42nd feather
-		// onward, e.g. 41 before gives 42 now.
-		if (currentFeatherCount > FEATHER_ACHIEVEMENT_REQUIRED_COUNT) {
+		// The count with this feather is compared, so the award comes from the 40th feather
+		// onward, e.g. 39 before gives 40 now.
+		if (currentFeatherCount + 1 >= FEATHER_ACHIEVEMENT_REQUIRED_COUNT) {
 			FindObjectOfType<Settings>().RewardAchievement("ACH0_04");
 		}
 	}

@@ -38,10 +38,10 @@ public static int CAMERA_ORTHOSIZE = 5;
 		interaction = gameObject.GetComponent<InteractionBase>();
 		if(interaction == null){
 			CustomLogger.Log("[MasterScript.cs] Error: InteractionBase.cs / Scene script not found.");
+		} else {
+			// Automatic initialization of the current floor number, since they all at level 1.
+			interaction.UpdateCurrentFloorLevel(1);
 		}
-		
-		// Automatic initialization of the current floor number, since they all at level 1.
-		interaction.UpdateCurrentFloorLevel(1);
 		
 		// Initializes the Settings object for background music and sound effect settings.
 		GameObject settings = GameObject.FindGameObjectWithTag("Settings");

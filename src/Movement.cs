@@ -365,14 +365,14 @@ public class Movement : CachedObject
 		   	case NORMAL_LIBRARY:
 		   		anim.Play("Walk");
 
-		   		// The walk sound is created once and afterwards only paused and unpaused; if the
-		   		// sound is already playing from elsewhere, walkSubItem must have been set through
+		   		// The walk sound is created once and afterwards only paused and unpaused; a sound
+		   		// playing from elsewhere is left alone unless walkSubItem was set through
 		   		// ReplaceAudioObject.
 		   		if(walkSubItem == null && !AudioController.IsPlaying(walkSFX.name))
 		   		{
 		   			walkSubItem = AudioController.Play(walkSFX.name, 1f, 0f, 0f);
 		   		}
-		   		else
+		   		else if(walkSubItem != null)
 		   		{
 		   			walkSubItem.Unpause();
 		   		}
@@ -406,7 +406,7 @@ public class Movement : CachedObject
 				{
 					walkSubItem = AudioController.Play(walkSFX.name);
 				}
-				else
+				else if(walkSubItem != null)
 				{
 					walkSubItem.Unpause();
 				}
@@ -419,7 +419,7 @@ public class Movement : CachedObject
 				{
 					walkSubItem = AudioController.Play(walkSFX.name);
 				}
-				else
+				else if(walkSubItem != null)
 				{
 					walkSubItem.Unpause();
 				}
@@ -432,7 +432,7 @@ public class Movement : CachedObject
 				{
 					walkSubItem = AudioController.Play(walkSFX.name);
 				}
-				else
+				else if(walkSubItem != null)
 				{
 					walkSubItem.Unpause();
 				}
@@ -447,8 +447,8 @@ public class Movement : CachedObject
 		// Else, if the character has just been asked to stop
 		else if(hasStopped == true && 
 			   (anim.IsPlaying("Walk") ||
-		       anim.IsPlaying("PushEgg")) ||
-		       anim.IsPlaying("BucketWalk"))
+		       anim.IsPlaying("PushEgg") ||
+		       anim.IsPlaying("BucketWalk")))
 		{
 			switch(walkLibrary)
 		   	{

@@ -20,7 +20,7 @@ public class MovementCoordinates : MonoBehaviour
 		//Set references
 		player = GameObject.FindGameObjectWithTag("Player").gameObject.GetComponent<Movement>();
 
-		if(storyBubble == null)
+		if(storyBubble == null && player.transform.FindChild("StoryBubble") != null)
 		{
 			storyBubble = player.transform.FindChild("StoryBubble").gameObject;
 			storyAnimator = storyBubble.GetComponentInChildren<tk2dSpriteAnimator>();

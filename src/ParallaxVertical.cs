@@ -61,15 +61,15 @@ public class ParallaxVertical : CachedObject {
 		Vector3 shift = new Vector3(target.transform.position.x, 
 									target.transform.position.y - shiftValue*targetSpeed, 
 									target.transform.position.z);
-		// MoveTowards needs a non-negative step, so the magnitude is used; multiplying by
-		// deltaTime means a layer usually covers only part of its goal each frame.
+		// MoveTowards needs a non-negative step, so the magnitude is used; a layer reaches its goal
+		// each frame.
 		if (shiftValue < 0) {
 			shiftValue *= -1;
 		}
 		
 		target.transform.position = Vector3.MoveTowards(target.transform.position, 
 														shift, 
-														shiftValue*targetSpeed*Time.deltaTime);
+														shiftValue*targetSpeed);
 		
 	}
 }

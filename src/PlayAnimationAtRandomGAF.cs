@@ -20,9 +20,9 @@ public class PlayAnimationAtRandomGAF : MonoBehaviour {
     void Start()
     {
         animator = GetComponent<GAFMovieClip>();
-        originalClip = animator.currentSequence;
         if (animator != null)
         {
+            originalClip = animator.currentSequence;
             // Polls every 5 seconds after a 1 second delay; each poll only starts a random wait
             // when nothing is playing.
             InvokeRepeating("AnimationCaller", 1, 5);

@@ -78,7 +78,7 @@ public class PuzzleGuideBehavior : MonoBehaviour {
 	/// GAF animation class that is currently being played.
 	/// </param>
 	void AutoHideGuide(GAFMovieClip _Clip) {
-		LeanTween.delayedCall(0.5f, () => {
+		LeanTween.delayedCall(gameObject, 0.5f, () => {
 			DeactivateGuide();
 		});
 	}

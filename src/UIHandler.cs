@@ -320,10 +320,10 @@ public class UIHandler : MonoBehaviour {
 	
 	private void ZoomInThenNormal(GameObject target)
 	{
-		// Any running tween on the target skips the zoom, including a hide that has not finished.
+		// Any running tween on the target, such as a hide that has not finished, gives way to the zoom.
 		if(LeanTween.isTweening(target))
 		{
-			return;
+			LeanTween.cancel(target);
 		}
 
 		// Grows to 1.5x over 0.2 s, then settles back to 1x over 0.1 s.
@@ -356,6 +356,10 @@ public class UIHandler : MonoBehaviour {
 
 	private void OnDestroy()
 	{
+		if(CharacterSwitcher.Instance != null)
+		{
+			CharacterSwitcher.Instance.OnSwitchPlayer -= OnSwitchPlayer;
+		}
 		stageMaster = null;
 		UI_Buttons = null;
 	}

@@ -141,15 +141,15 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TappedFeathersAddUpAndThe42ndRewardsACH0_04()
+		public void TappedFeathersAddUpAndThe40thRewardsACH0_04()
 		{
-			PlayerPrefs.SetInt(FeatherCollection.FEATHER, 40);
+			PlayerPrefs.SetInt(FeatherCollection.FEATHER, 38);
 			GAFMovieClip[] posters;
 			FeatherCollection[] feathers = FeatherScene(out posters);
 			GameObject first = feathers[0].gameObject;
 			EngineHost.Tap(first.transform.position);
-			Assert.Equal(41, PlayerPrefs.GetInt(FeatherCollection.FEATHER));
-			Assert.Equal(41, feathers[1].collection);
+			Assert.Equal(39, PlayerPrefs.GetInt(FeatherCollection.FEATHER));
+			Assert.Equal(39, feathers[1].collection);
 			Assert.False(first.GetComponent<BoxCollider2D>().enabled);
 			Assert.True(first.GetComponent<tk2dSpriteAnimator>().IsPlaying("FeatherFly"));
 			Assert.Contains("S_Feather", AudioController.Played);
@@ -159,7 +159,7 @@ namespace Game.Tests
 
 			EngineHost.Tap(feathers[1].transform.position);
 			EngineHost.Frame();
-			Assert.Equal(42, PlayerPrefs.GetInt(FeatherCollection.FEATHER));
+			Assert.Equal(40, PlayerPrefs.GetInt(FeatherCollection.FEATHER));
 			Assert.Equal(1, PlayerPrefs.GetInt("ACH0_04"));
 		}
 

@@ -68,6 +68,15 @@ namespace Game.Tests
 			EngineHost.RunSeconds(1.1f);
 			Assert.Equal(150f, CameraY);
 			Assert.Contains("MenuSlide", AudioController.Played);
+
+			// A finger held on a button seen through a camera's click detector acts on it once.
+			menu.camera.gameObject.AddComponent<CameraClickDetector>();
+			EngineHost.Frame();
+			int taps = AudioController.Played.Count(n => n == "OnTap");
+			EngineHost.Press(MenuScene.At(menu.music));
+			EngineHost.RunFrames(5);
+			Assert.Equal(taps + 1, AudioController.Played.Count(n => n == "OnTap"));
+			EngineHost.Release();
 		}
 
 		[Fact]

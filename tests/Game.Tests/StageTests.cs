@@ -77,6 +77,30 @@ namespace Game.Tests
 			Assert.InRange(X(cream), 45f, 55f);
 			Assert.Equal(-100f, X(chicky));
 			Assert.InRange(stage.camera.transform.position.x - X(cream), -2f, 2f);
+
+			// The stage's UI gone, a switch still goes through.
+			Object.Destroy(Object.FindObjectOfType<UIHandler>());
+			EngineHost.Frame();
+			CharacterSwitcher.Instance.InitiateSwitch();
+			EngineHost.Frame();
+			Assert.Equal("Player", chicky.tag);
+		}
+
+		/// <summary>A stage whose player has no story bubble and whose master has no scene script still sets up and walks.</summary>
+		[Fact]
+		public void AStageWithoutStoryBubbleOrSceneScriptStillSetsUpAndWalks()
+		{
+			EngineHost.RegisterScene("Scene2", () => {
+				var s = new TeamStage();
+				s.Camera(0, 0);
+				Object.DestroyImmediate(TeamStage.Character("Chicky", "Player", 0, -150, 75, new string[0], "Idle/4//loop", "Walk/4//loop").transform.Find("StoryBubble").gameObject);
+				s.WalkArea(-150);
+				new GameObject("StageMaster") { tag = "StageMaster" }.AddComponent<MasterScript>();
+			});
+			EngineHost.LoadLevel("Scene2");
+			EngineHost.Frame();
+			WalkTo(60);
+			Assert.Equal(60f, GameObject.FindGameObjectWithTag("Player").transform.position.x);
 		}
 
 		/// <summary>Back from chapter 2 the menu moves on to chapter 3; back from the last chapter it stays there.</summary>

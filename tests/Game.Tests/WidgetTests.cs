@@ -160,7 +160,7 @@ namespace Game.Tests
 			// A layer moves against its parallax object by the object's move times its speed, per second.
 			GameObject.Find("Parallax").transform.position = new Vector3(0, 100, 0);
 			EngineHost.RunSeconds(1f);
-			Assert.Equal(-100f * 0.5f * EngineHost.DefaultStep, GameObject.Find("Layer").transform.position.y, 3);
+			Assert.Equal(-100f * 0.5f, GameObject.Find("Layer").transform.position.y, 3);
 		}
 
 		[Fact]
