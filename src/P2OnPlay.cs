@@ -100,9 +100,12 @@ public class P2OnPlay : MonoBehaviour {
 	**/
 	private int GetRoute(int current, int destination) {
 		switch (current) {
-		// From the hill every destination returns route 0.
+		// From the hill only junction 1 is reached, by route 0.
 		case 0:
-			return 0;
+			if (destination == 1) {
+				return 0;
+			}
+			break;
 		case 1:
 			if (destination == 0) {
 				return 0;

@@ -64,8 +64,8 @@ public class P4PipeBehavior : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Inverse of the flips set in SetSpriteByQuadrant: no flips gives 3 here, though quadrant 1
-	/// sets no flips.
+	/// Inverse of the flips set in SetSpriteByQuadrant: no flips gives 1, as quadrant 1 sets no
+	/// flips.
 	/// </summary>
 	public int GetQuadrantBySprite()
 	{
@@ -73,22 +73,22 @@ public class P4PipeBehavior : MonoBehaviour
 		{
 			if(!sprite.FlipX)
 			{
-				return 3;
+				return 1;
 			}
 			else
 			{
-				return 1;
+				return 3;
 			}
 		}
 		else
 		{
 			if(!sprite.FlipX)
 			{
-				return 2;
+				return 4;
 			}
 			else
 			{
-				return 4;
+				return 2;
 			}
 		}
 	}

@@ -439,9 +439,9 @@ public class Puzzle1 : MonoBehaviour
             {
                 _left = false;
             }
-            // Only the top-left column is tested, so for wide pieces the right edge rests on the
-            // width fitting the grid.
-            if (index % 4 != (MAX_COLS - 1) && checkPointRight < TOTAL_SLOTS)
+            // The footprint's right column is tested, so a wide piece at the right edge can't go
+            // right.
+            if ((index + limitToConsiderRight - 1) % 4 != (MAX_COLS - 1) && checkPointRight < TOTAL_SLOTS)
             {
                 if (PuzzleBox[checkPointRight] == OCCUPIED) // Check right
                 {
@@ -856,6 +856,8 @@ public class Puzzle1 : MonoBehaviour
                     selected.GetComponent<GAFMovieClip>().setSequence(GetTypeVariationString() + "_Fade", true);
                     selected.GetComponent<GAFMovieClip>().on_stop_play += DiscardPuzzleItem;
                     ResumePuzzle();
+                    // The discarded piece is no longer chosen, so a swipe moves nothing until another is.
+                    selected = null;
 
                     chickyAnim.AnimationCompleted = null;
                 };

@@ -46,11 +46,10 @@ public class Scene1 : InteractionBase {
 
 		//Get Target Animations
 		changeList = GameObject.FindGameObjectsWithTag("ToBeChanged");
-		// DontDestroyOnLoad runs before the null check, and the next GetComponent call runs even
-		// when the warning has been logged.
-		GameObject persist = GameObject.FindGameObjectWithTag("Persistent"); DontDestroyOnLoad(persist);
+		// Without the persistent object only the warning is logged; the hay counts are then not kept.
+		GameObject persist = GameObject.FindGameObjectWithTag("Persistent");
 		if(persist == null) CustomLogger.Log("Warning: There is no GameObject tagged with 'Persistent'!");
-		persistent = persist.GetComponent<PersistentScript>();
+		else { DontDestroyOnLoad(persist); persistent = persist.GetComponent<PersistentScript>(); }
 		if(persistent == null) CustomLogger.Log("Warning: PersistentScript.cs is not found!");
 
 		//Setting for Achievements

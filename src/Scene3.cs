@@ -424,14 +424,16 @@ public class Scene3 : InteractionBase {
 			if (item.name.Equals(gameObjectName)) {
 				for (int i = 0; i < item.transform.childCount; i++) {
 					LeanTween.scale(item.transform.GetChild(i).gameObject, Vector3.one, 0.2f);
-					if ((emoticonAnimator = item.transform.GetChild(i).GetComponent<tk2dSpriteAnimator>()) != null) {
+					tk2dSpriteAnimator childAnimator = item.transform.GetChild(i).GetComponent<tk2dSpriteAnimator>();
+					if (childAnimator != null) {
+						emoticonAnimator = childAnimator;
 						emoticonAnimator.Play(clipName);
 					}
 				}
 			}
 		}
-		// emoticonAnimator holds the last animator found, and is null if no child of a matching
-		// object has one; the hide tween waits 0.5 s after the clip ends.
+		// emoticonAnimator holds the last child animator found, and is null if no child of a
+		// matching object has one; the hide tween waits 0.5 s after the clip ends.
 		emoticonAnimator.AnimationCompleted = delegate(tk2dSpriteAnimator a, tk2dSpriteAnimationClip b) {
 			foreach (GameObject item in items) {
 				if (item.name.Equals(gameObjectName)) {

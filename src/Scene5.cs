@@ -1853,7 +1853,7 @@ public class Scene5 : InteractionBase {
 		
 		if(isPlaying) {
 			
-			yield return null;
+			yield break;
 		}
 		
 		// The Unity int overload excludes the upper bound, so decider falls in 1..9. Values 1-5

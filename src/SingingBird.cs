@@ -40,7 +40,7 @@ public class SingingBird : MonoBehaviour {
 		// if tone is wrong, restart phase
 		else
 		{
-			// A wrong tone 1 counts as the first tone, because the melody starts with 3.
+			// A wrong tone 3 counts as the first tone, because the melody starts with 3.
 			RefreshPlayedMelody(tone);
 		}
 	}
@@ -89,11 +89,11 @@ public class SingingBird : MonoBehaviour {
 	}
 	
 	/*
-	 * restart the tone counter, keeping one tone when the wrong tone was 1
+	 * restart the tone counter, keeping one tone when the wrong tone is the melody's first
 	 */
 	private void RefreshPlayedMelody(int previousTone)
 	{
-		if (previousTone == 1)
+		if (previousTone == melody[0])
 		{
 			_currentTone = 1;
 		}

@@ -44,6 +44,10 @@ public class WormIndividual : CachedObject {
 	
 	void OnDestroy()
 	{
+		if (EventWorm.Instance != null)
+		{
+			EventWorm.Instance.OnBurrow -= OnBurrow;
+		}
 		player = null;
 	}
 	

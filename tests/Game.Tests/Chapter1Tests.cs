@@ -145,8 +145,11 @@ namespace Game.Tests
 			Assert.False(scene.guide.activeSelf);
 			Assert.Contains("S1_EggMissing", AudioController.Played);
 			Assert.False(Blocked(new Vector2(0, -150)));
+			// An emoticon whose last child has no animator still plays and hides.
+			Art.Child(GameObject.Find("Emoticon2"), "Shine", Vector3.zero);
 
 			SkipToTheHensRefusal(scene);
+			Assert.Equal(0f, GameObject.Find("Emoticon2").transform.Find("Bubble").localScale.x);
 			OpenMakeup(scene);
 			Assert.Equal("MakeupPuzzle", Camera.main.transform.parent.name);
 			MakeUp(Scene3Scene.Makeup, "Black", "Black", "Black", "Grey", "Yellow");
@@ -240,6 +243,9 @@ namespace Game.Tests
 			EngineHost.RunSeconds(1f);
 			Assert.False(tutorialEgg.activeSelf);
 			Assert.Null(PieceAt(23));
+			// A second swipe down with no other piece chosen moves nothing.
+			EngineHost.Swipe(tutorialEgg.transform.position, (Vector2)tutorialEgg.transform.position + new Vector2(0, -100));
+			EngineHost.RunSeconds(1f);
 
 			Tap(puzzle.main.transform.Find("Reset"), 0.3f);
 			Assert.True(tutorialEgg.activeSelf);
@@ -259,13 +265,21 @@ namespace Game.Tests
 		public void Puzzle1SolvedWithoutLosingAnEggFreesTheSisterAndEarnsShuffleAround()
 		{
 			Scene3Scene scene = EnterScene3();
-			OpenPuzzle1(scene);
+			Puzzle1 puzzle = OpenPuzzle1(scene);
 			int[,] moves = {
 				{ 7, Left }, { 11, Up }, { 7, Up }, { 9, Right }, { 1, Down }, { 5, Down }, { 2, Left }, { 6, Left }, { 3, Left }, { 4, Left },
 				{ 12, Up }, { 8, Up }, { 10, Right }, { 2, Down }, { 1, Right }, { 5, Up }, { 9, Up }, { 17, Up }, { 19, Left }, { 18, Left },
 				{ 20, Left }, { 19, Left }, { 11, Down }, { 3, Down }, { 2, Right }, { 1, Right }, { 5, Up }, { 4, Down }, { 3, Right }, { 2, Right },
 				{ 6, Up }, { 13, Up }, { 17, Up }, { 18, Left }, { 15, Left }, { 14, Down } };
-			for (int i = 0; i < moves.GetLength(0); i++) Slide(moves[i, 0], moves[i, 1]);
+			for (int i = 0; i < moves.GetLength(0); i++)
+			{
+				Slide(moves[i, 0], moves[i, 1]);
+				if (i != 32) continue;
+				// The 2x2 piece at the right edge, the next row's first cell free, can't go right.
+				EngineHost.Tap(PieceAt(15).transform.position);
+				EngineHost.RunSeconds(0.1f);
+				Assert.False(puzzle._canMoveRight);
+			}
 			EngineHost.RunSeconds(1f);
 			Assert.Null(Object.FindObjectOfType<Puzzle1>());
 			Assert.Equal("Main Camera", Camera.main.name);

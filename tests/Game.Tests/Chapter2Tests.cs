@@ -159,6 +159,11 @@ namespace Game.Tests
 			}
 			EngineHost.RunSeconds(0.5f);
 			Assert.Equal(1, PlayerPrefs.GetInt("ACH2_01"));
+
+			// A worm gone is no longer asked to surface.
+			Object.Destroy(stage.worms[2]);
+			EngineHost.Frame();
+			EventWorm.Instance.NotifyAllWorms(2);
 		}
 	
 		void Switch(GameObject button)

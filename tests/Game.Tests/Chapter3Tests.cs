@@ -101,11 +101,11 @@ namespace Game.Tests
 			Sing(tone, 3, 2, 1, 2, 3, 3, 3, 2, 2, 2, 3, 3);
 			EngineHost.RunSeconds(5.5f);
 			Sing(tone, 3);
-			EngineHost.RunSeconds(4f);
+			EngineHost.RunSeconds(5.5f);
 			Assert.Equal(0, PlayerPrefs.GetInt("ACH3_02"));
 
-			// A wrong Do keeps one tone: the melody goes on from its second note.
-			Sing(tone, 3, 2, 1, 2, 3, 3, 3, 1);
+			// A wrong Mi, the melody's first note, keeps one tone: the melody goes on from its second note.
+			Sing(tone, 3, 2, 1, 2, 3, 3, 3, 3);
 			Sing(tone, System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Skip(melody, 1)));
 			EngineHost.RunSeconds(4f);
 			Assert.Equal(1, PlayerPrefs.GetInt("ACH3_02"));

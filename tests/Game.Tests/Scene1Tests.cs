@@ -35,6 +35,13 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void WithoutThePersistentObjectTheIntroStillPlays()
+		{
+			Object.DestroyImmediate(Object.FindObjectOfType<PersistentScript>().gameObject);
+			PlayIntro();
+		}
+
+		[Fact]
 		public void TappingAButtonWalksThereRunsTheActionAndGivesInputBackWithTheFloorsButtons()
 		{
 			PlayIntro();
