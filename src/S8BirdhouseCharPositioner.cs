@@ -92,12 +92,13 @@ public class S8BirdhouseCharPositioner : MonoBehaviour
 	}
 
 	/// <summary>
-	/// SetCharacter replaces only the Movement; playerT and the bubble keep pointing at the
-	/// previous character.
+	/// SetCharacter replaces the Movement and playerT; the bubble keeps pointing at the previous
+	/// character.
 	/// </summary>
 	public void SetCharacter(GameObject target)
 	{
 		player = target.GetComponent<Movement>();
+		playerT = target.transform;
 	}
 	
 	private void OnDestroy()

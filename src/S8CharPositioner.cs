@@ -103,12 +103,12 @@ public class S8CharPositioner : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Only the Movement is replaced; the transform used for the y and z of the target stays the
-	/// old one.
+	/// The Movement and the transform used for the target's point, y and z are both replaced.
 	/// </summary>
 	public void SetCharacter(GameObject target)
 	{
 		player = target.GetComponent<Movement>();
+		playerT = target.transform;
 	}
 	
 	private void OnDestroy()

@@ -46,7 +46,7 @@ public class S8Farmer : MonoBehaviour
 		AudioController.Stop(_audioClipName);
 	}
 
-	private void OnDestory()
+	private void OnDestroy()
 	{
 		scene = null;
 	}

@@ -28,8 +28,7 @@ public class S8Pump : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Here the passed clip is played, not _audioClipName, so off-screen stopping covers only the
-	/// configured clip.
+	/// The passed clip becomes _audioClipName, so off-screen stopping covers the clip played last.
 	/// </summary>
 	public void PlaySFX(string clipName)
 	{
@@ -37,6 +36,7 @@ public class S8Pump : MonoBehaviour
 		{
 			if (!AudioController.IsPlaying(clipName))
 			{
+				_audioClipName = clipName;
 				AudioController.Play(clipName);
 			}
 		}

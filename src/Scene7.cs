@@ -602,6 +602,7 @@ public class Scene7 : InteractionBase
             ReinstateWithCheck();
 
             stageMaster.SetSwitchWithPlayback(true);
+            creamAnim.AnimationCompleted = null;
         };
 
         if (_plateHasMilk)
@@ -1142,12 +1143,18 @@ public class Scene7 : InteractionBase
 
             // Calf walks to the bench and calls for Cream; Cream doesn't show because plate is empty
             else
+            {
                 CalfWantsMilk();
+                calf.GetComponent<PlayAnimationAtRandom>().RestartRandomAnimations();
+            }
         }
 
         // Calf feels sad and does nothing
         else
+        {
             CalfWantsMilk();
+            calf.GetComponent<PlayAnimationAtRandom>().RestartRandomAnimations();
+        }
     }
   
     void TryToReachForChicky()
@@ -1414,8 +1421,8 @@ public class Scene7 : InteractionBase
         string phrase = string.Empty;
 
         // These phrases match parts of bench button names. Buttons whose name contains the phrase
-        // get status, all others get !status. If _benchLocation holds another value, phrase stays
-        // empty and every name matches.
+        // get status, all others are turned off. If _benchLocation holds another value, phrase
+        // stays empty and every name matches.
         switch (_benchLocation)
         {
             case BENCH_LEFT:
@@ -1434,7 +1441,7 @@ public class Scene7 : InteractionBase
             if (btn.name.Contains(phrase))
                 btn.GetComponent<HitButton>().SetCondition(status);
             else
-                btn.GetComponent<HitButton>().SetCondition(!status);
+                btn.GetComponent<HitButton>().SetCondition(false);
         }
     }
 

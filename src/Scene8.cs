@@ -124,6 +124,7 @@ public class Scene8 : InteractionBase
 	private tk2dSpriteAnimator bluebirdSubAnim;
 
 	private string _clipName = string.Empty;
+	private string _pumpDownTrigger, _pumpUpTrigger;					// IDs of the pump sound triggers
 	public int currentTool;									// Track current tool character uses
 
 	private bool _tyreIsFlat;								// Confirm that tyre is flat
@@ -685,8 +686,7 @@ public class Scene8 : InteractionBase
 					chickySub2Anim.AnimationEventTriggered = delegate(tk2dSpriteAnimator c, tk2dSpriteAnimationClip d, int e)
 					{
 						// One handler serves all three events of this clip, keyed on the frame's
-						// eventInt. It is cleared after its first call, so only the first event is
-						// handled.
+						// eventInt. It is cleared after the last one.
 						tk2dSpriteAnimationFrame frame = chickySub2Anim.CurrentClip.GetFrame(chickySub2Anim.CurrentFrame);
 						switch (frame.eventInt)
 						{
@@ -698,10 +698,9 @@ public class Scene8 : InteractionBase
 								break;
 							case 2:
 								AudioController.Play("S8_ChickyBirdhouseCannotReach", 1f, 0f, 1.4f);
+								chickySub2Anim.AnimationEventTriggered = null;
 								break;
 						}
-
-						chickySub2Anim.AnimationEventTriggered = null;
 					};
 					chickySub2Anim.AnimationCompleted = delegate(tk2dSpriteAnimator p, tk2dSpriteAnimationClip q)
 					{
@@ -1400,8 +1399,8 @@ public class Scene8 : InteractionBase
 		farmerAnim.setSequence(_clipName, false);
 		farmerAnim.play();
 
-		farmerAnim.addTrigger(PumpGoesDownSFX, farmerAnim.currentSequence.startFrame + 5);		// S8_PumpAirDown
-		farmerAnim.addTrigger(PumpGoesUpSFX, farmerAnim.currentSequence.startFrame + 18);		// S8_PumpAirUp
+		_pumpDownTrigger = farmerAnim.addTrigger(PumpGoesDownSFX, farmerAnim.currentSequence.startFrame + 5);		// S8_PumpAirDown
+		_pumpUpTrigger = farmerAnim.addTrigger(PumpGoesUpSFX, farmerAnim.currentSequence.startFrame + 18);		// S8_PumpAirUp
 		// The pump sounds are removed the next time the sequence changes, so they do not play
 		// during the other farmer clips.
 		farmerAnim.on_sequence_change += ClearPumpTrigger;
@@ -1429,8 +1428,8 @@ public class Scene8 : InteractionBase
 	private void ClearPumpTrigger(GAFMovieClip _Clip)
 	{
 		_Clip.on_sequence_change -= ClearPumpTrigger;
-		farmerAnim.removeTrigger("S8_PumpAirDown");
-		farmerAnim.removeTrigger("S8_PumpAirUp");
+		farmerAnim.removeTrigger(_pumpDownTrigger);
+		farmerAnim.removeTrigger(_pumpUpTrigger);
 	}
 	
 	/// <summary>
@@ -1450,9 +1449,9 @@ public class Scene8 : InteractionBase
 			}
 			else
 			{
-				// Frame 0 is used here rather than currentSequence.startFrame.
-				farmerAnim.gotoAndPlay(0);
-				tubeAnim.gotoAndPlay(0);
+				// Each clip restarts at its own sequence's first frame.
+				farmerAnim.gotoAndPlay(farmerAnim.currentSequence.startFrame);
+				tubeAnim.gotoAndPlay(tubeAnim.currentSequence.startFrame);
 			}
 		} 
 		else

@@ -135,6 +135,8 @@ namespace Game.Tests
 			Tap(button("_p2Left"), 10f);
 			Assert.Equal(-450f, barn.bench.transform.position.x, 1);
 			Tap(button("_p1Up"), 2f);
+			// On the bench, no other spot's bench button is offered.
+			Assert.False(barn.Button("_p2Right").GetComponent<HitButton>().condition);
 			Tap(button("_p1Puzzle"), 3f);
 			Assert.Equal("PuzzleCamera", Camera.main.name);
 			Tap(Ropes.solution[0], 0.2f);
