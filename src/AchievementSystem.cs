@@ -16,8 +16,8 @@ public class AchievementSystem : MonoBehaviour {
     // Use this for initialization
     void Start () {
         // Removing the handler before adding it means this instance is never subscribed twice.
-        SelfCreatedSingleton<AchievementManager>.Instance.OnAchievementAchieved -= OnAchieve;
-        SelfCreatedSingleton<AchievementManager>.Instance.OnAchievementAchieved += OnAchieve;
+        AchievementManager.Instance.OnAchievementAchieved -= OnAchieve;
+        AchievementManager.Instance.OnAchievementAchieved += OnAchieve;
 
         achievementQueue = new List<string>();
     }
@@ -71,7 +71,7 @@ public class AchievementSystem : MonoBehaviour {
     /// </summary>
     public void Achieve(string achievementCode)
     {
-        AchievementModel achModel = SelfCreatedSingleton<AchievementManager>.Instance.GetAchievementModel(achievementCode);
+        AchievementModel achModel = AchievementManager.Instance.GetAchievementModel(achievementCode);
         Object prefab = Resources.Load("Prefabs/Achievement_SmallerFont");
 
         // An unknown or already achieved code returns before isShowingOther is set, so nothing is
@@ -113,7 +113,7 @@ public class AchievementSystem : MonoBehaviour {
 
         // The unlock is also stored in PlayerPrefs under the achievement name and written to disk
         // at once.
-        SelfCreatedSingleton<AchievementManager>.Instance.AddAchievementCount(achModel.achievementName, 1);  // 1 == count/100percent
+        AchievementManager.Instance.AddAchievementCount(achModel.achievementName, 1);  // 1 == count/100percent
 		PlayerPrefs.SetInt (achModel.achievementName, 1);
 		PlayerPrefs.Save();
 
@@ -126,7 +126,7 @@ public class AchievementSystem : MonoBehaviour {
     /// </summary>
     public bool IsUnlocked(string achievementCode)
     {
-        AchievementModel achModel = SelfCreatedSingleton<AchievementManager>.Instance.GetAchievementModel(achievementCode);
+        AchievementModel achModel = AchievementManager.Instance.GetAchievementModel(achievementCode);
         return achModel.isAchieved;
     }
 
@@ -135,7 +135,7 @@ public class AchievementSystem : MonoBehaviour {
     /// </summary>
     private void CheckTotalAchievementsUnlocked()
     {
-        SerializableDictionary<string, AchievementModel> globalAchievements = SelfCreatedSingleton<AchievementManager>.Instance.GetAchievements();
+        SerializableDictionary<string, AchievementModel> globalAchievements = AchievementManager.Instance.GetAchievements();
 
         int count = 0;
         foreach (KeyValuePair<string, AchievementModel> ach in globalAchievements)
@@ -168,7 +168,7 @@ public class AchievementSystem : MonoBehaviour {
     /// </summary>
     public int GetNumberOfUnobtainedAchievements()
     {
-        SerializableDictionary<string, AchievementModel> globalAchievements = SelfCreatedSingleton<AchievementManager>.Instance.GetAchievements();
+        SerializableDictionary<string, AchievementModel> globalAchievements = AchievementManager.Instance.GetAchievements();
 
         int count = 0;
         foreach (KeyValuePair<string, AchievementModel> ach in globalAchievements)

@@ -25,7 +25,7 @@ public class GameCenterManager : Singleton<GameCenterManager>
 		{
 			return;
 		}
-		foreach (var kv in SelfCreatedSingleton<AchievementManager>.Instance.GetAchievements())
+		foreach (var kv in AchievementManager.Instance.GetAchievements())
 		{
 			if (kv.Value.isAchieved && !IsAchsExists(kv.Value.achievementName))
 			{
@@ -54,7 +54,7 @@ public class GameCenterManager : Singleton<GameCenterManager>
 	IEnumerator TryRegisterListener()
 	{
 		while (true) {
-			if(SelfCreatedSingleton<AchievementManager>.Instance != null)
+			if(AchievementManager.Instance != null)
 			{
 				break;
 			}
@@ -62,16 +62,16 @@ public class GameCenterManager : Singleton<GameCenterManager>
 			yield return null;
 		}
 		
-		SelfCreatedSingleton<AchievementManager>.Instance.OnAchievementAchieved -= OnAchievementAchieved;
-		SelfCreatedSingleton<AchievementManager>.Instance.OnAchievementAchieved += OnAchievementAchieved;
+		AchievementManager.Instance.OnAchievementAchieved -= OnAchievementAchieved;
+		AchievementManager.Instance.OnAchievementAchieved += OnAchievementAchieved;
 	}
 	
 	protected override void OnDestroy()
 	{
 		base.OnDestroy();
-		if(SelfCreatedSingleton<AchievementManager>.Instance != null)
+		if(AchievementManager.Instance != null)
 		{
-			SelfCreatedSingleton<AchievementManager>.Instance.OnAchievementAchieved -= OnAchievementAchieved;
+			AchievementManager.Instance.OnAchievementAchieved -= OnAchievementAchieved;
 		}
 	}
 

@@ -9,7 +9,7 @@ public class GooglePlayServicesManager : Singleton<GooglePlayServicesManager>
 		// Unlocks are sent only while connected; unlocks made offline are sent again after the
 		// next successful connection.
 		if (GooglePlayConnection.state == GPConnectionState.STATE_CONNECTED) {
-			SA_Singleton<GooglePlayManager>.instance.UnlockAchievementById(achModel.androidAchId);
+			GooglePlayManager.instance.UnlockAchievementById(achModel.androidAchId);
 		}
 	}
 	
@@ -23,7 +23,7 @@ public class GooglePlayServicesManager : Singleton<GooglePlayServicesManager>
 		// Waits one frame at a time until the achievement manager exists, then subscribes once
 		// through the remove-then-add pair.
 		while (true) {
-			if(SelfCreatedSingleton<AchievementManager>.Instance != null)
+			if(AchievementManager.Instance != null)
 			{
 				break;
 			}
@@ -31,16 +31,16 @@ public class GooglePlayServicesManager : Singleton<GooglePlayServicesManager>
 			yield return null;
 		}
 		
-		SelfCreatedSingleton<AchievementManager>.Instance.OnAchievementAchieved -= OnAchievementAchieved;
-		SelfCreatedSingleton<AchievementManager>.Instance.OnAchievementAchieved += OnAchievementAchieved;
+		AchievementManager.Instance.OnAchievementAchieved -= OnAchievementAchieved;
+		AchievementManager.Instance.OnAchievementAchieved += OnAchievementAchieved;
 	}
 	
 	void OnDestroy ()
 	{
 		GooglePlayConnection.ActionConnectionResultReceived -= ActionConnectionResultReceived;
-		if(SelfCreatedSingleton<AchievementManager>.Instance != null)
+		if(AchievementManager.Instance != null)
 		{
-			SelfCreatedSingleton<AchievementManager>.Instance.OnAchievementAchieved -= OnAchievementAchieved;
+			AchievementManager.Instance.OnAchievementAchieved -= OnAchievementAchieved;
 		}
 	}
 
@@ -49,7 +49,7 @@ public class GooglePlayServicesManager : Singleton<GooglePlayServicesManager>
 		// Always try authenticating if status is not STATE_CONNECTED
 		// this is handle by Google Api
 		if (GooglePlayConnection.state != GPConnectionState.STATE_CONNECTED) {
-			SA_Singleton<GooglePlayConnection>.instance.connect();
+			GooglePlayConnection.instance.connect();
 		}
 	}
 
@@ -59,13 +59,13 @@ public class GooglePlayServicesManager : Singleton<GooglePlayServicesManager>
 		// progress reaches the service.
 		if(result.IsSuccess) {
 			// Google Play Services is connected
-			var achievements = SelfCreatedSingleton<AchievementManager>.Instance.GetAchievements();
+			var achievements = AchievementManager.Instance.GetAchievements();
 			
 			foreach (var kv in achievements)
 			{
 				var model = kv.Value;
 				if(model.isAchieved) {
-					SA_Singleton<GooglePlayManager>.instance.UnlockAchievementById(model.androidAchId);
+					GooglePlayManager.instance.UnlockAchievementById(model.androidAchId);
 				}
 			}
 		}

@@ -47,6 +47,6 @@ public class Initiator : MonoBehaviour {
 	
 	void Start () {
 		// Achievements are refreshed in Start, after all Awake calls have written the flags.
-		SelfCreatedSingleton<AchievementManager>.Instance.UpdateAchievements();
+		AchievementManager.Instance.UpdateAchievements();
 	}
 }
