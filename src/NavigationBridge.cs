@@ -85,23 +85,23 @@ public class NavigationBridge : MonoBehaviour {
 		
 		// The Settings object is created once and reused on later visits to the menu, so managers
 		// are only added the first time.
-		GameObject gameObject = GameObject.FindGameObjectWithTag("Settings");
+		GameObject settingsObject = GameObject.FindGameObjectWithTag("Settings");
 		
-		if (gameObject == null) {
+		if (settingsObject == null) {
 			// Create needed objects
-			gameObject = new GameObject("Settings");
-			settings = gameObject.AddComponent<Settings>();
-			gameObject.tag = "Settings";
+			settingsObject = new GameObject("Settings");
+			settings = settingsObject.AddComponent<Settings>();
+			settingsObject.tag = "Settings";
 			settings.UpdateAudioSettings();
 			
-			gameObject.AddComponent<AchievementManager>().Init();
-			gameObject.AddComponent<AchievementSystem>();
-			gameObject.AddComponent<GooglePlayServicesManager>();
-			gameObject.AddComponent<GameCenterManager>();
+			settingsObject.AddComponent<AchievementManager>().Init();
+			settingsObject.AddComponent<AchievementSystem>();
+			settingsObject.AddComponent<GooglePlayServicesManager>();
+			settingsObject.AddComponent<GameCenterManager>();
 			
 		} else {
 			// Retrieve Settings object
-			settings = gameObject.GetComponent<Settings>();
+			settings = settingsObject.GetComponent<Settings>();
 		}
 		
 		// Initialize BGM/SFX
@@ -221,7 +221,7 @@ public class NavigationBridge : MonoBehaviour {
 		}  else if (source == googlePlayButton) {
 			GooglePlayServicesManager gp = settings.GetComponent<GooglePlayServicesManager>();
 			if (gp.IsLoggedIn()) {
-				SA_Singleton<GooglePlayManager>.instance.ShowAchievementsUI();
+				GooglePlayManager.instance.ShowAchievementsUI();
 			} else {
 				gp.AuthUser();
 			}

@@ -32,7 +32,7 @@ public class OptionMenu : MonoBehaviour {
 	private void Start () {
 		// The Settings lookup may find nothing, but the toggle reads below use settings without a
 		// check, so a Settings object must exist in every scene that has this menu.
-		GameObject gameObject = GameObject.FindGameObjectWithTag("Settings");
+		GameObject settingsObject = GameObject.FindGameObjectWithTag("Settings");
 		// The OpeningStory scene is skipped here, so interaction stays null there and the shade
 		// fade relies on the scene-name check instead.
 		if (!Application.loadedLevelName.Equals("OpeningStory")) {
@@ -46,8 +46,8 @@ public class OptionMenu : MonoBehaviour {
 			interaction.SendSignalOnPuzzle += ChangeOptionsParentLayer;
 		}
 		
-		if (gameObject != null) {
-			settings = gameObject.GetComponent<Settings>();
+		if (settingsObject != null) {
+			settings = settingsObject.GetComponent<Settings>();
 		}
 		
 		if (settings.GetBGMToggle()) {
