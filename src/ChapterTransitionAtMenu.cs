@@ -10,10 +10,10 @@ public class ChapterTransitionAtMenu : MonoBehaviour {
         currentScene = FindObjectOfType<MasterScript>().GetCurrentScene();
         // Scene index to chapter: 0–3 gives 1, 4 gives 2, 5 gives 3, 6–7 gives 4, and 8 or more
         // gives 5.
-        if (currentScene < 4) currentChapter = 1;
-        else if (currentScene < 5) currentChapter = 2;
-        else if (currentScene < 6) currentChapter = 3;
-        else if (currentScene < 8) currentChapter = 4;
+        if (currentScene < Settings.CHAPTER_TWO) currentChapter = 1;
+        else if (currentScene < Settings.CHAPTER_THREE) currentChapter = 2;
+        else if (currentScene < Settings.CHAPTER_FOUR) currentChapter = 3;
+        else if (currentScene < Settings.CHAPTER_FIVE) currentChapter = 4;
         else currentChapter = 5;
 
         // Survives the load into the menu so PanToChapterSelection can use the chapter; it

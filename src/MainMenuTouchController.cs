@@ -41,7 +41,7 @@ public class MainMenuTouchController : MonoBehaviour {
 			
 			// Any stored crash point sends the tap through the resume path, which itself falls
 			// back to the normal load if the scene doesn't match.
-			if (PlayerPrefs.HasKey("LastCrashedAt")) {
+			if (PlayerPrefs.HasKey(Settings.CRASH_INFO)) {
 				LoadLastCrashedScene(sceneNumber);
 			} else {
 				LoadNormalProcedure(sceneNumber);
@@ -136,8 +136,8 @@ public class MainMenuTouchController : MonoBehaviour {
 		
 		LoadScreenInitializer loading = gameObject.AddComponent<LoadScreenInitializer>();
 		
-		string lastCrashedString = PlayerPrefs.GetString("LastCrashedAt");
-		PlayerPrefs.DeleteKey("LastCrashedAt");
+		string lastCrashedString = PlayerPrefs.GetString(Settings.CRASH_INFO);
+		PlayerPrefs.DeleteKey(Settings.CRASH_INFO);
 		PlayerPrefs.Save();
 		
 		FindObjectOfType<Settings>().SetRatingPrompt(true);
@@ -181,7 +181,7 @@ public class MainMenuTouchController : MonoBehaviour {
 		
 		LoadScreenInitializer loading = gameObject.AddComponent<LoadScreenInitializer>();
 		
-		PlayerPrefs.DeleteKey("LastCrashedAt");
+		PlayerPrefs.DeleteKey(Settings.CRASH_INFO);
 		PlayerPrefs.Save();
 		
 		FindObjectOfType<Settings>().SetRatingPrompt(true);

@@ -46,20 +46,20 @@ public class RateScript : MonoBehaviour {
 
 		// Any stored app version other than "1.1" resets the choice to "Later" once, so a player
 		// who picked "Never" is asked again after the version key changes.
-		if(!PlayerPrefs.GetString("ChickyDuoAppVersion", "1.0").Equals("1.1"))
+		if(!PlayerPrefs.GetString(Settings.CD_PPREFS_VER, "1.0").Equals(Settings.CD_CURRENT_VER))
 		{
-			PlayerPrefs.SetString(RateScript.RATE_CHOICE, "Later");
-			PlayerPrefs.SetString("ChickyDuoAppVersion", "1.1");
+			PlayerPrefs.SetString(RATE_CHOICE, RATE_LATER);
+			PlayerPrefs.SetString(Settings.CD_PPREFS_VER, Settings.CD_CURRENT_VER);
 		}
 	}
 
 	public void FetchRating()
 	{
 		// A missing key counts as "Later", so a fresh install can be prompted.
-		if(!PlayerPrefs.GetString(RATE_CHOICE, "Later").Equals(RATE_NEVER))
+		if(!PlayerPrefs.GetString(RATE_CHOICE, RATE_LATER).Equals(RATE_NEVER))
 		{
 			// Prompts only when "LastCrashedAt" holds "MainMenu" or has never been set.
-			if(PlayerPrefs.GetString("LastCrashedAt", "MainMenu").Equals("MainMenu"))
+			if(PlayerPrefs.GetString(Settings.CRASH_INFO, "MainMenu").Equals("MainMenu"))
 			{
 				PromptForRating();
 			}
@@ -72,7 +72,7 @@ public class RateScript : MonoBehaviour {
 		{
 			// The button order here decides which AndroidDialogResult value each button returns to
 			// OnDismissRatePrompt.
-			var rateDialog = AndroidRateUsPopUp.Create("Support Us", "If you enjoy Chicky Duo, do support and rate it!", "http://www.studio.example", CHOICE_NEVER, "Later", CHOICE_NOW);
+			var rateDialog = AndroidRateUsPopUp.Create("Support Us", "If you enjoy Chicky Duo, do support and rate it!", "http://www.studio.example", CHOICE_NEVER, CHOICE_LATER, CHOICE_NOW);
 			rateDialog.OnComplete += OnDismissRatePrompt;
 		}
 	}

@@ -77,10 +77,10 @@ public class iCloudInteraction : MonoBehaviour {
 		{
 			// A value of 1 for "iCloudSaveData" marks that a cloud save exists; the chapter and
 			// achievement counts default to 1 and 0.
-			if (iCloudPrefs.GetInt("iCloudSaveData", 0) == 1)
+			if (iCloudPrefs.GetInt(iCloudSystem.ICLOUD_SAVEDATA, 0) == 1)
 	        {
-				GUIXT.ShowAlert("iCloud Upload", "Data on iCloud contains:\n[" + iCloudPrefs.GetInt("ChaptersUnlocked",1) + "/5] unlocked chapters,\n" +
-	                "[" + iCloudPrefs.GetInt("AchievementsUnlocked", 0) + "/24] unlocked achievements.\n\nWould you like to upload your latest progress, or download your progress saved on the iCloud?", "Cancel", new string[]{"Upload", "Download"});
+				GUIXT.ShowAlert("iCloud Upload", "Data on iCloud contains:\n[" + iCloudPrefs.GetInt(iCloudSystem.CHAPTERS_UNLOCKED, 1) + "/5] unlocked chapters,\n" +
+	                "[" + iCloudPrefs.GetInt(iCloudSystem.ACHIEVEMENTS_UNLOCKED, 0) + "/24] unlocked achievements.\n\nWould you like to upload your latest progress, or download your progress saved on the iCloud?", "Cancel", new string[]{"Upload", "Download"});
 	        }
 	        else
 	        {
@@ -98,7 +98,7 @@ public class iCloudInteraction : MonoBehaviour {
 
         if (e.selectedButtonTitle.Contains("Upload"))
         {
-            if (iCloudPrefs.GetInt("iCloudSaveData", 0) == 1)
+            if (iCloudPrefs.GetInt(iCloudSystem.ICLOUD_SAVEDATA, 0) == 1)
             {
 				GUIXT.ShowAlert("iCloud Upload", "Do you want to upload the current save file to the iCloud?\nNote: You can only have one save file on the iCloud at one time.", "Cancel", new string[]{"Upload"});
                 GUIXT.AlertDismissed -= OnSyncOperationComplete;
@@ -114,7 +114,7 @@ public class iCloudInteraction : MonoBehaviour {
         {
             // Download is offered only when a cloud save exists, and replacing local data needs a
             // second confirmation.
-            if (iCloudPrefs.GetInt("iCloudSaveData", 0) == 1)
+            if (iCloudPrefs.GetInt(iCloudSystem.ICLOUD_SAVEDATA, 0) == 1)
             {
                 GUIXT.ShowAlert("iCloud Download", "Do you want to download the save file from the iCloud?\nThe data on this device will be replaced.", "Cancel", new string[]{"Download"});
                 GUIXT.AlertDismissed -= OnSyncOperationComplete;

@@ -253,7 +253,7 @@ public class iCloudManager : MonoBehaviour
     public bool HasSaveData()
     {
         // The flag is read without synchronizing, so it reflects the local copy of the store.
-        int hasData = iCloudPrefs.GetInt("iCloudSaveData", 0);
+        int hasData = iCloudPrefs.GetInt(iCloudSystem.ICLOUD_SAVEDATA, 0);
 
         if (hasData == 1) return true;
         return false;
