@@ -16,7 +16,7 @@ public class OSButtonHandler : MonoBehaviour
 	{
 		// Casts a zero-length ray at the tap point, so the button only fires when its own 2D
 		// collider is the topmost hit under the finger.
-		Ray ray = new Ray(UnityEngine.Camera.main.ScreenToWorldPoint(Input.mousePosition), Vector2.zero);
+		Ray ray = new Ray(Camera.main.ScreenToWorldPoint(Input.mousePosition), Vector2.zero);
 		RaycastHit2D result = Physics2D.Raycast(ray.origin, ray.direction);
 		
 		if (result.collider != null)

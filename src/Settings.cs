@@ -304,13 +304,12 @@ public class Settings : MonoBehaviour
 		}
 	}
 
-	public static int GetMemorySize(Texture2D tTexture) 
+	public static int GetMemorySize(Texture2D texture) 
 	{
-		int sizeW = tTexture.width;
-		int sizeH = tTexture.height;
-		if (tTexture is Texture2D) 
+		int sizeW = texture.width;
+		int sizeH = texture.height;
+		if (texture is Texture2D) 
 		{
-			Texture2D texture = tTexture as Texture2D;
 			// The formula to calculate a texture memory requirement is:
 			// bits per pixel * mipmap factor * width * height / 8
 			int bitsPerPixel = GetBitsPerPixel(texture.format);
