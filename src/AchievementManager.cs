@@ -530,10 +530,9 @@ public class AchievementManager : SelfCreatedSingleton<AchievementManager>
 
 	public AchievementModel GetAchievementModel(string name)
     {
-        // The out parameter always overwrites this value, so the method never returns it. An
-        // unknown name returns whatever TryGetValue assigns on a miss, which is null for a
+        // An unknown name returns whatever TryGetValue assigns on a miss, which is null for a
         // standard dictionary, and callers check for null.
-        AchievementModel achievementModel = new AchievementModel();
+        AchievementModel achievementModel;
         achievements.TryGetValue(name, out achievementModel);
         return achievementModel;
     }

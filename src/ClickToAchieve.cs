@@ -17,7 +17,7 @@ public class ClickToAchieve : MonoBehaviour {
     {
         // A zero-direction ray tests only the point under the pointer, so the report happens only
         // when this object's 2D collider is the hit at release.
-        RaycastHit2D hit = Physics2D.Raycast((Vector2)Camera.main.ScreenToWorldPoint(Input.mousePosition), Vector2.zero);
+        RaycastHit2D hit = Physics2D.Raycast(Camera.main.ScreenToWorldPoint(Input.mousePosition), Vector2.zero);
         if (hit.collider == null || hit.transform != this.transform) return;
 
         scene.UpdateAchievementCriteria(this.gameObject);

@@ -244,9 +244,7 @@ public class OptionMenu : MonoBehaviour {
 		_pausedAudioList.Clear();
 		_pausedAudioTime.Clear();
 		
-		AudioObject ao = null;
-		foreach (AudioObject obj in AudioController.GetPlayingAudioObjectsInCategory("AllSFX", false)) {
-			ao = obj;
+		foreach (AudioObject ao in AudioController.GetPlayingAudioObjectsInCategory("AllSFX", false)) {
 			_pausedAudioList.Add(ao.audioID);
 			// Elapsed time equals clip length minus time left, e.g. a 4 s clip with 1.5 s left
 			// resumes at 2.5 s.
