@@ -59,7 +59,7 @@ public class MovementCoordinates : MonoBehaviour
 				if(storyBubble != null && storyBubble.activeSelf && storyAnimator.IsPlaying(storyAnimator.CurrentClip))
 				{
 					player.enabled = false; // Prevent ExternalActionHandler from calling WalkTo()
-					SelfCreatedSingleton<SkipBubbleAnimation>.Instance.SkipAnimation();
+					SkipBubbleAnimation.Instance.SkipAnimation();
 					player.WalkTo(Camera.main.ScreenToWorldPoint(Input.mousePosition));
 				}
 				else
