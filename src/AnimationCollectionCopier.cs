@@ -36,12 +36,6 @@ public class AnimationCollectionCopier : MonoBehaviour
 	void CopySourceToDestinationUsingKeyword(tk2dSpriteAnimation src, tk2dSpriteAnimation dest)
 	{
 		string keyword = "SS2";
-		string tmpName = string.Empty;
-
-		string tmpB = string.Empty;
-		string tmpC = string.Empty;
-
-		string tmpCollectiom = string.Empty;
 
 
 		//Get The clips needed in the scene
@@ -72,8 +66,6 @@ public class AnimationCollectionCopier : MonoBehaviour
 	void CopySourceToDestinationUsingCollectionKeyword(tk2dSpriteAnimation src, tk2dSpriteAnimation dest)
 	{
 		string keyword = "CreamBasic";
-		string creamSS2Keyword = "CreamInteract";
-		string creamMagicKeyword = "CreamInteract3";
 
 		//Get The clips needed in the scene
 		for(int i = 0; i < src.clips.Length; i++)

@@ -65,7 +65,7 @@ public class CameraInitializer : MonoBehaviour {
     /// </summary>
     private float RoundFloatToXDecimalPlaces(float floatToRound, int decimalPlaces)
     {
-        int factor = (int)Mathf.Pow(10f, (float)decimalPlaces);
+        int factor = (int)Mathf.Pow(10f, decimalPlaces);
 
         Debug.Log( "FACTOR: " + factor);
 

@@ -67,7 +67,6 @@ public class ExternalActionHandler {
 	}
 	
 	public void AnimationHangingChickyStruggles () {
-		Scene7 sceneScript = Object.FindObjectOfType<Scene7>();		
 		GameObject[] substitutes = GameObject.FindGameObjectsWithTag("Substitute");
 		GameObject hangingChicky = null;
 		

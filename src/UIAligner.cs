@@ -84,7 +84,7 @@ public class UIAligner : MonoBehaviour {
 		float orthoSize = 384f;
 		// World units per pixel, using a fixed half height of 384. On a 768 px high screen this is
 		// 1, so a 1024x768 screen gives orthoWidth 512 and orthoHeight 384.
-		float orthoAspectRatio = 384f / (Screen.height / 2f);
+		float orthoAspectRatio = orthoSize / (Screen.height / 2f);
 		float orthoWidth = (Screen.width/2f) * orthoAspectRatio;
 		float orthoHeight = (Screen.height/2f) * orthoAspectRatio;
 		
