@@ -8,10 +8,6 @@ using System.Collections.Generic;
 public class InteractionBase : MonoBehaviour {
 
 #region Constants
-	/// <summary>
-	/// Speeds are reused as BGM volume steps below: EGG_MOVESPEED as the story bubble reduction and
-	/// NORMAL_MOVESPEED as a multiplier on max volume.
-	/// </summary>
 	protected const float EGG_MOVESPEED = 50f;
 	protected const float PUSHEGG_MOVESPEED = 75f;
 	protected const float NORMAL_MOVESPEED = 100f;
@@ -413,7 +409,7 @@ public class InteractionBase : MonoBehaviour {
 	 */
 	protected void ToneUpBGM(){
 		// Asks for max volume times 100, passing a value larger than the max volume.
-		settings.IncreaseBGMVolume(settings.GetBGMMaxVolume() * NORMAL_MOVESPEED);
+		settings.IncreaseBGMVolume(settings.GetBGMMaxVolume() * 100f);
 	}
 	
 	/*
@@ -461,7 +457,7 @@ public class InteractionBase : MonoBehaviour {
 	protected void ShowStoryBubble(float delay){
 		LeanTween.scale(storyBubble, Vector3.one, 0.2f).setEase(LeanTweenType.easeOutQuad).setDelay(delay);
 		// Volume is reduced here, then raised again only when HideStoryBubble completes.
-		settings.ReduceBGMVolume(EGG_MOVESPEED);
+		settings.ReduceBGMVolume(50f);
 	}
 	
 	protected void ShowStoryBubbleUntouchBGM(float delay){
@@ -476,7 +472,7 @@ public class InteractionBase : MonoBehaviour {
 			}
 			// Runs whether or not doDelegate is set, so the music is always raised back after the
 			// bubble hides.
-			settings.IncreaseBGMVolume(settings.GetBGMMaxVolume() * NORMAL_MOVESPEED);
+			settings.IncreaseBGMVolume(settings.GetBGMMaxVolume() * 100f);
 		};
 	}
 	
