@@ -132,14 +132,14 @@ public class Scene2 : InteractionBase {
 
 		// Remove before add so the handler is registered at most once, even if this frame event
 		// fires again on a replay of the fence chain.
-		SelfCreatedSingleton<SkipBubbleAnimation>.Instance.OnAnimationSkip -= SwitchOffThisSFXWhenSkip;
-		SelfCreatedSingleton<SkipBubbleAnimation>.Instance.OnAnimationSkip += SwitchOffThisSFXWhenSkip;
+		SkipBubbleAnimation.Instance.OnAnimationSkip -= SwitchOffThisSFXWhenSkip;
+		SkipBubbleAnimation.Instance.OnAnimationSkip += SwitchOffThisSFXWhenSkip;
 		AudioController.Play ("S2_ChickyBumpsFencePost");
 	}
 
 	void SwitchOffThisSFXWhenSkip () {
 		AudioController.Stop ("S2_ChickyBumpsFencePost");
-		SelfCreatedSingleton<SkipBubbleAnimation>.Instance.OnAnimationSkip -= SwitchOffThisSFXWhenSkip;
+		SkipBubbleAnimation.Instance.OnAnimationSkip -= SwitchOffThisSFXWhenSkip;
 	}
 
 	void ThinkOfSister (tk2dSpriteAnimator animator, tk2dSpriteAnimationClip clip, int frameNo) {
