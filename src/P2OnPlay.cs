@@ -73,7 +73,7 @@ public class P2OnPlay : MonoBehaviour {
 	public void Reset(){
 		_antsCaught = 1;
 		textMesh.GetComponent<tk2dTextMesh>().text = "1 / 15";
-		rocksCollapse.GetComponent<GAFMovieClip>().gotoAndStop((uint)0);
+		rocksCollapse.GetComponent<GAFMovieClip>().gotoAndStop(0);
 		if (LeanTween.isTweening(queen)) {
 			LeanTween.cancel(queen);
 		}

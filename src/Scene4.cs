@@ -544,7 +544,7 @@ public class Scene4 : InteractionBase {
 					// The cutscene hands control back at frame 50. It finishes the house swap at
 					// the second-to-last frame, one before endFrame, so the swap happens before
 					// the clip stops and deletes itself.
-					kickHouseCutscene.addTrigger(FirstCutsceneUpdate, (uint)50);
+					kickHouseCutscene.addTrigger(FirstCutsceneUpdate, 50);
 					kickHouseCutscene.addTrigger(FirstCutscenePostUpdate, kickHouseCutscene.currentSequence.endFrame - 1);
 					kickHouseCutscene.on_stop_play += DeleteThisCutscene;
 				};
@@ -1189,8 +1189,8 @@ public class Scene4 : InteractionBase {
 			// Cutscene triggers: frame 165 plays the sky sounds, frame 200 swaps the post for the
 			// ants nest, and 10 frames before the end the characters are placed and the puddle is
 			// set up.
-			fencePostCutscene.addTrigger(SecondCutsceneUpdate, (uint)165);
-			fencePostCutscene.addTrigger(SecondCutsceneUpdateTwo, (uint)200);
+			fencePostCutscene.addTrigger(SecondCutsceneUpdate, 165);
+			fencePostCutscene.addTrigger(SecondCutsceneUpdateTwo, 200);
 			fencePostCutscene.addTrigger(SecondCutscenePostUpdate, fencePostCutscene.currentSequence.endFrame - 10);
 			fencePostCutscene.on_stop_play += DeleteThisCutscene;
 			AudioController.Play("S4C_PoleToss", 1f, 0f, 0f);
