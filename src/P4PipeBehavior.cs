@@ -274,9 +274,7 @@ public class P4PipeBehavior : MonoBehaviour
 
 	public void UpdateConnection()
 	{
-		int[] connection = new int[2];
-
-		connection = pipeListScript.GetFlowDestination(gameObject);
+		int[] connection = pipeListScript.GetFlowDestination(gameObject);
 
 		//If this pipe leads to the right slot and the connecting path is the same as its opposite path...
 		if(connection[0] == pipeLocation

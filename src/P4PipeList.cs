@@ -55,8 +55,6 @@ public class P4PipeList : MonoBehaviour
 		{
 			flowingPipes.Add(pipe);
 
-			int currentPipeIndex = flowingPipes.IndexOf(pipe);
-
 			if((flowingPipes.Count) > 1)
 			{
 				P4PipeBehavior behavior = pipe.GetComponent<P4PipeBehavior>();
