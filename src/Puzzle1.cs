@@ -288,9 +288,9 @@ public class Puzzle1 : MonoBehaviour
     private int GetRow(int position)
     {
         int limit = 0;
-        for (int i = 1; i <= 6; ++i)
+        for (int i = 1; i <= MAX_ROWS; ++i)
         {
-            limit = 4 * i;
+            limit = MAX_COLS * i;
             if (position <= limit)
             {
                 return i;
@@ -372,8 +372,8 @@ public class Puzzle1 : MonoBehaviour
         }
 
         // Flat-array steps: one row is 4 slots, one column is 1.
-        int MOVE_UP = -4;
-        int MOVE_DOWN = 4;
+        int MOVE_UP = -MAX_COLS;
+        int MOVE_DOWN = MAX_COLS;
         int MOVE_LEFT = -1;
         int MOVE_RIGHT = 1;
 
@@ -425,10 +425,10 @@ public class Puzzle1 : MonoBehaviour
         {
             // Left probe is the cell before each footprint row; right probe is the cell after its
             // last column.
-            int checkPointLeft = index + (i * 4) - 1; int checkPointRight = index + (limitToConsiderRight - 1) + (i * 4) + 1;
+            int checkPointLeft = index + (i * MAX_COLS) - 1; int checkPointRight = index + (limitToConsiderRight - 1) + (i * MAX_COLS) + 1;
             // Column test uses the top-left index, so a piece in the first column can never go
             // left.
-            if (index % 4 != 0 && checkPointLeft >= 0)
+            if (index % MAX_COLS != 0 && checkPointLeft >= 0)
             {
                 if (PuzzleBox[checkPointLeft] == OCCUPIED) // Check left
                 {
@@ -441,7 +441,7 @@ public class Puzzle1 : MonoBehaviour
             }
             // The footprint's right column is tested, so a wide piece at the right edge can't go
             // right.
-            if ((index + limitToConsiderRight - 1) % 4 != (MAX_COLS - 1) && checkPointRight < TOTAL_SLOTS)
+            if ((index + limitToConsiderRight - 1) % MAX_COLS != (MAX_COLS - 1) && checkPointRight < TOTAL_SLOTS)
             {
                 if (PuzzleBox[checkPointRight] == OCCUPIED) // Check right
                 {
@@ -456,7 +456,7 @@ public class Puzzle1 : MonoBehaviour
         for (int i = 0; i < limitToConsiderRight; ++i)
         {
             // Up probes the row above; down probes the row below the footprint's bottom row.
-            int checkPointUp = index - MAX_COLS + i, checkPointDown = index + ((limitToConsiderUp - 1) * 4) + MAX_COLS + i;
+            int checkPointUp = index - MAX_COLS + i, checkPointDown = index + ((limitToConsiderUp - 1) * MAX_COLS) + MAX_COLS + i;
             if (checkPointUp >= 0)
             {
                 if (PuzzleBox[checkPointUp] == OCCUPIED)
@@ -510,7 +510,7 @@ public class Puzzle1 : MonoBehaviour
     /// </summary>
     private bool CheckPositionByType(int position, int type) // Used upon making an Item
     {
-        int MOVE_DOWN = 4;
+        int MOVE_DOWN = MAX_COLS;
         int MOVE_RIGHT = 1;
         int index = position - 1;
         bool available = false;
@@ -546,7 +546,7 @@ public class Puzzle1 : MonoBehaviour
     private void Occupy(GameObject target, int position) // Used upon being placed on the grid after successfully making an Item
     {
         P1ItemBehavior itemBehavior = target.GetComponent<P1ItemBehavior>();
-        int MOVE_DOWN = 4;
+        int MOVE_DOWN = MAX_COLS;
         int MOVE_RIGHT = 1;
         int index = position - 1;
         switch (itemBehavior.GetItemType())
@@ -566,7 +566,7 @@ public class Puzzle1 : MonoBehaviour
     /// </summary>
     private void Unoccupy(GameObject target) // Used upon moving an item
     {
-        int MOVE_DOWN = 4;
+        int MOVE_DOWN = MAX_COLS;
         int MOVE_RIGHT = 1;
         int index = target.GetComponent<P1ItemBehavior>().GetPosition() - 1;
         switch (target.GetComponent<P1ItemBehavior>().GetItemType())
