@@ -58,11 +58,11 @@ public class CharacterSwitcher : MonoBehaviour
 				{
 					AudioController.Play("CreamSelected");
 					// this corresponds to normal-animation-playback
-					if (currentPlayer.GetComponent<Movement>().GetLibrary() == 0)
+					if (currentPlayer.GetComponent<Movement>().GetLibrary() == Movement.NORMAL_LIBRARY)
 					{
 						currentPlayer.GetComponent<tk2dSpriteAnimator>().Play("Idle");
 					}
-					if (newPlayer.GetComponent<Movement>().GetLibrary() == 0)
+					if (newPlayer.GetComponent<Movement>().GetLibrary() == Movement.NORMAL_LIBRARY)
 					{
 						newPlayer.GetComponent<tk2dSpriteAnimator>().Play("StandUp");
 					}
@@ -72,7 +72,7 @@ public class CharacterSwitcher : MonoBehaviour
 					AudioController.Play("ChickySelected");
 					
 					// this corresponds to normal-animation-playback
-					if (currentPlayer.GetComponent<Movement>().GetLibrary() == 0)
+					if (currentPlayer.GetComponent<Movement>().GetLibrary() == Movement.NORMAL_LIBRARY)
 					{
 						currentPlayer.GetComponent<tk2dSpriteAnimator>().Play("SitDown");	
 						// = a playback; if library 1, the animation playback will be handled by PlayerLibFour;
@@ -135,16 +135,16 @@ public class CharacterSwitcher : MonoBehaviour
 					
 					// this corresponds to normal-animation-playback
 					if(withPlayback){
-						if (currentPlayer.GetComponent<Movement>().GetLibrary() == 0)
+						if (currentPlayer.GetComponent<Movement>().GetLibrary() == Movement.NORMAL_LIBRARY)
 							currentPlayer.GetComponent<tk2dSpriteAnimator>().Play("Idle");
-						if (newPlayer.GetComponent<Movement>().GetLibrary() == 0) 
+						if (newPlayer.GetComponent<Movement>().GetLibrary() == Movement.NORMAL_LIBRARY) 
 							newPlayer.GetComponent<tk2dSpriteAnimator>().Play("StandUp");
 					}
 				}else {                                                // if cream, switch to chicky and play animation
 					if(withAudio) AudioController.Play("ChickySelected");
 					
 					// this corresponds to normal-animation-playback
-					if (withPlayback && currentPlayer.GetComponent<Movement>().GetLibrary() == 0) {
+					if (withPlayback && currentPlayer.GetComponent<Movement>().GetLibrary() == Movement.NORMAL_LIBRARY) {
 						currentPlayer.GetComponent<tk2dSpriteAnimator>().Play("SitDown");	
 						// = a playback; if library 1, the animation playback will be handled by PlayerLibFour;
 					}
