@@ -375,7 +375,7 @@ public class Scene1 : InteractionBase {
 			if(_topHayClicked != 2) {
 				eggCrack.renderer.enabled = true;
 				player.GetComponent<EggAddOnMovement>().SetEggLibraryByCode(0);
-				movement.SetLibrary(5);
+				movement.SetLibrary(Movement.EGGCRACKED_LIBRARY);
 				_eggCracked = true;
 				AudioController.Play("S1_EggCracked",1,0,0);
 			}

@@ -400,7 +400,7 @@ public class Scene3 : InteractionBase {
 			
 			// Switches the player to library 1 and the push-egg speed, which the rest of the scene
 			// relies on after the story.
-			player.GetComponent<Movement>().SetLibrary(1);
+			player.GetComponent<Movement>().SetLibrary(Movement.PUSHEGG_LIBRARY);
 			player.GetComponent<Movement>().SetSpeed(movespeedCheck.GetPushEggMoveSpeed());
 			
 			anim.AnimationCompleted = null;
@@ -547,7 +547,7 @@ public class Scene3 : InteractionBase {
 						
 						hen.AnimationCompleted = delegate(tk2dSpriteAnimator d, tk2dSpriteAnimationClip e) {
 							hen.AnimationCompleted = null;
-							player.GetComponent<Movement>().SetLibrary(0);
+							player.GetComponent<Movement>().SetLibrary(Movement.NORMAL_LIBRARY);
 							
 							ToneDownBGM();
 							AudioController.Play("S3_CreamHatches", 1.0f, 0.0f, 0.0f);

@@ -160,9 +160,9 @@ public class Scene5 : InteractionBase {
 
 		DeactivatePuzzle();
 		this.puzzleRoute = pathway;
-		// PATH_BLUEBIRD and NO_WATER are both 1. On that route the puzzle is moved 2000 units up
-		// and kept rather than destroyed. Every other route destroys it.
-		if(pathway == PATH_BLUEBIRD) {
+		// Without water the puzzle is moved 2000 units up and kept rather than destroyed. Every
+		// other route destroys it.
+		if(pathway == NO_WATER) {
 			
 			pipePuzzle.transform.position = new Vector3(pipePuzzle.transform.position.x, pipePuzzle.transform.position.y + 2000, pipePuzzle.transform.position.z);
 		}
@@ -856,7 +856,7 @@ public class Scene5 : InteractionBase {
 				// Library 2 is the bucket-wearing set. TakeOffTheBucket restores library 0.
 				// LookAtTheCamera and ThinkOfSister skip their Chicky clips unless the library is
 				// 0.
-				chickyMove.SetLibrary(2);
+				chickyMove.SetLibrary(Movement.BUCKET_LIBRARY);
 				MoveCharacterTo(chicky, _chickyBucketPos);
 			};
 		}
@@ -866,7 +866,7 @@ public class Scene5 : InteractionBase {
 			chicky.renderer.enabled = false;
 			chickySubA.renderer.enabled = true;
 			rightBucket.renderer.enabled = false;
-			chickyMove.SetLibrary(2);
+			chickyMove.SetLibrary(Movement.BUCKET_LIBRARY);
 			MoveCharacterTo(chicky, _chickyBucketPos);
 		}
 
@@ -922,7 +922,7 @@ public class Scene5 : InteractionBase {
 					ToneUpBGM();
 					ReinstateWithCheck();
 				});
-				chicky.GetComponent<Movement>().SetLibrary(0);
+				chicky.GetComponent<Movement>().SetLibrary(Movement.NORMAL_LIBRARY);
 				leftBucket.renderer.enabled = true;
 				
 				storyAnimator.AnimationCompleted = null;
@@ -1360,7 +1360,7 @@ public class Scene5 : InteractionBase {
 			
 			// Only the no-water route hands control back here. On the other routes, control comes
 			// back when the bluebird or ball camera pan finishes.
-			if(puzzleRoute == 1) {
+			if(puzzleRoute == NO_WATER) {
 				
 				ReinstateWithCheck();
 			}
@@ -1794,7 +1794,7 @@ public class Scene5 : InteractionBase {
 	
 	void LookAtTheCamera() {
 		
-		if(chicky.GetComponent<Movement>().GetLibrary() == 0) {
+		if(chicky.GetComponent<Movement>().GetLibrary() == Movement.NORMAL_LIBRARY) {
 			
 			chickyAnim.Play("LookAtCamera");
 		}
@@ -1820,7 +1820,7 @@ public class Scene5 : InteractionBase {
 
 		AudioController.Play("S5_ChickyCough", 1f, 0f, 0f);
 		Movement chickyMvmnt = chicky.GetComponent<Movement>();
-		if(chickyMvmnt.GetLibrary() == 0) {
+		if(chickyMvmnt.GetLibrary() == Movement.NORMAL_LIBRARY) {
 
 			chickyAnim.Play("LookUp");
 			chickyAnim.AnimationCompleted = delegate(tk2dSpriteAnimator a, tk2dSpriteAnimationClip b) {
@@ -1839,7 +1839,7 @@ public class Scene5 : InteractionBase {
 			
 			// The library is checked again at completion, since the bucket may have changed it in
 			// the meantime.
-			if(chickyMvmnt.GetLibrary() == 0) {
+			if(chickyMvmnt.GetLibrary() == Movement.NORMAL_LIBRARY) {
 				chickyAnim.Play ("LookDown");
 			}
 		};
