@@ -139,13 +139,13 @@ public class Puzzle4 : MonoBehaviour
 		main.transform.position = new Vector3(main.transform.position.x, 
 												main.transform.position.y + 2000f,
 												main.transform.position.z);
-		scene.SetPipePuzzleOutcome(1);
+		scene.SetPipePuzzleOutcome(Scene5.NO_WATER);
 		main.GetComponentInChildren<PuzzleGuideBehavior>().DeactivateGuide();
 	}
 
 	public void SkipPuzzle()
 	{
-		scene.SetPipePuzzleOutcome(2);
+		scene.SetPipePuzzleOutcome(Scene5.NORMAL_PRESSURE);
 	}
 
 	public void Reset()
@@ -171,13 +171,13 @@ public class Puzzle4 : MonoBehaviour
 		switch (GetPressureZone(currentPressure))
 		{
 		case WHITE_ZONE:
-			scene.SetPipePuzzleOutcome(1);
+			scene.SetPipePuzzleOutcome(Scene5.NO_WATER);
 			break;
 		case GREEN_ZONE:
-			scene.SetPipePuzzleOutcome(2);
+			scene.SetPipePuzzleOutcome(Scene5.NORMAL_PRESSURE);
 			break;
 		case RED_ZONE:
-			scene.SetPipePuzzleOutcome(3);
+			scene.SetPipePuzzleOutcome(Scene5.HIGH_PRESSURE);
 			break;
 		default:
 			CustomLogger.Log("[Puzzle4.cs]: Solve() could not resolve the puzzle outcome.");
