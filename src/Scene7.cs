@@ -530,7 +530,7 @@ public class Scene7 : InteractionBase
     {
         // Movement library 0 means empty-handed; 3 and 4 are the library values set for carrying
         // the plate without and with milk.
-        if (cream.GetComponent<Movement>().GetLibrary() == 0)
+        if (cream.GetComponent<Movement>().GetLibrary() == Movement.NORMAL_LIBRARY)
             PickThePlateUp();
 
         else
@@ -566,12 +566,12 @@ public class Scene7 : InteractionBase
         {
             // Library 4 (plate with milk) blocks the cow button, so a full plate cannot be milked
             // again.
-            cream.GetComponent<Movement>().SetLibrary(4);
+            cream.GetComponent<Movement>().SetLibrary(Movement.PLATEWITHMILK_LIBRARY);
             _button4.GetComponent<HitButton>().SetCondition(false);
         }
 
         else
-            cream.GetComponent<Movement>().SetLibrary(3);
+            cream.GetComponent<Movement>().SetLibrary(Movement.PLATE_LIBRARY);
 
         // While carried, the plate is drawn only as part of Cream's animation.
         plate.renderer.enabled = false;
@@ -610,7 +610,7 @@ public class Scene7 : InteractionBase
 
         // The library is reset at once, before the put-down animation ends, and the buttons are
         // re-enabled at the same moment.
-        cream.GetComponent<Movement>().SetLibrary(0);
+        cream.GetComponent<Movement>().SetLibrary(Movement.NORMAL_LIBRARY);
         EnableBenchButtons();
         EnablePlateButton();
         EnableInteractionButtons();
@@ -887,7 +887,7 @@ public class Scene7 : InteractionBase
 
         // Library 3 (carrying an empty plate) means the cow fills the plate. Otherwise Cream
         // drinks from the cow herself and earns the achievement.
-        if (cream.GetComponent<Movement>().GetLibrary() == 3)
+        if (cream.GetComponent<Movement>().GetLibrary() == Movement.PLATE_LIBRARY)
         {
             creamAnim.Play("GetMilkFromCow2");
 
@@ -906,7 +906,7 @@ public class Scene7 : InteractionBase
 			_plateHasMilk = true;
             UpdatePlateSprite();
             _button4.GetComponent<HitButton>().SetCondition(false);
-            cream.GetComponent<Movement>().SetLibrary(4);
+            cream.GetComponent<Movement>().SetLibrary(Movement.PLATEWITHMILK_LIBRARY);
         }
 
         else
@@ -1520,7 +1520,7 @@ public class Scene7 : InteractionBase
     {
         // Switching to Chicky sets the carried plate down visually, and switching back picks it
         // up, matching library 3 or 4.
-        if (cream.GetComponent<Movement>().GetLibrary() == 3)
+        if (cream.GetComponent<Movement>().GetLibrary() == Movement.PLATE_LIBRARY)
         {
             if (newPlayer == chicky)
                 creamAnim.Play("PlatePutDown");
@@ -1528,7 +1528,7 @@ public class Scene7 : InteractionBase
                 creamAnim.Play("PlatePickUp");
         }
 
-        else if (cream.GetComponent<Movement>().GetLibrary() == 4)
+        else if (cream.GetComponent<Movement>().GetLibrary() == Movement.PLATEWITHMILK_LIBRARY)
         {
             if (newPlayer == chicky)
                 creamAnim.Play("PlatePutDownWithMilk");
