@@ -101,7 +101,7 @@ public class iCloudSystem : MonoBehaviour
             // this far.
             iCloudManager.Instance.WriteKey(ICLOUD_SAVEDATA, 1);
             
-            iCloudManager.Instance.WriteKey("Feathers", PlayerPrefs.GetInt("Feathers"));
+            iCloudManager.Instance.WriteKey(FeatherCollection.FEATHER, PlayerPrefs.GetInt(FeatherCollection.FEATHER));
             
             // One synchronize at the end pushes every staged key together.
             iCloudManager.Instance.SyncAndSaveData();
@@ -153,7 +153,7 @@ public class iCloudSystem : MonoBehaviour
         SaveKeyToPlayerPrefs("Playtime_Scene7");
         SaveKeyToPlayerPrefs("Playtime_Scene8");
 
-        SaveKeyToPlayerPrefs("Feathers");
+        SaveKeyToPlayerPrefs(FeatherCollection.FEATHER);
 
         // Flushed before the refreshes below so they read the restored values.
         PlayerPrefs.Save();
@@ -185,7 +185,7 @@ public class iCloudSystem : MonoBehaviour
             {
                 PlayerPrefs.SetFloat(key, iCloudManager.Instance.GetFloatFromKey(key));
             }
-            else if (!key.Contains("_") && !key.Equals("Feathers"))
+            else if (!key.Contains("_") && !key.Equals(FeatherCollection.FEATHER))
             {
                 PlayerPrefs.SetString(key, iCloudManager.Instance.GetStringFromKey(key));
             }
